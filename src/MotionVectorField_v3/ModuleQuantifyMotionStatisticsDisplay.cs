@@ -3,11 +3,9 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 using VelmeTro.GUI;
-using LifeControls.Forms;
 using SoftwarePatterns;
 using CommonDataStructures;
 using GUISubject;
-using CommonDataStructures.ClonableGenericCollections;
 
 namespace Quantification.Forms
 {

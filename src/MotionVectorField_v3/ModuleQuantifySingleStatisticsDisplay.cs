@@ -2,7 +2,6 @@ using System;
 using System.Drawing;
 using System.Windows.Forms;
 using VelmeTro.GUI;
-using LifeControls.Forms;
 using SoftwarePatterns;
 
 namespace Quantification.Forms

@@ -3,7 +3,6 @@ using System.Collections;
 using System.Drawing;
 using System.Windows.Forms;
 
-using VelmeTro.Drawing;
 using VelmeTro.GUI;
 using Quantification;
 

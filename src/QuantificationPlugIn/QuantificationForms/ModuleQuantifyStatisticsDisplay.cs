@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using VelmeTro.GUI;
-using QuantificationOverview;
 using ResLibrary.ViewModel;
 using SoftwarePatterns;
 

@@ -1,0 +1,96 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using CommonDataStructures;
+using Quantification;
+
+namespace QuantificationHost
+{
+	/// <summary>
+	/// The host's input: CSV files of graphs, the first column the X axis ("Name [unit]"), each
+	/// further column a graph named "ROI/Channel [unit]". The host quantifies them as statistics
+	/// tables and hands them to the results of the plug-in.
+	/// </summary>
+	public class DataFolder
+	{
+		/// <summary>One column of a CSV file.</summary>
+		public class Column
+		{
+			public string Name;
+			public string Unit;
+			public double[] Values;
+		}
+
+		/// <summary>One CSV file: its X axis and graphs.</summary>
+		public class GraphFile
+		{
+			public Column XAxis;
+			public List<Column> Graphs = new List<Column>();
+		}
+
+		private readonly string m_Folder;
+
+		public DataFolder(string folder)
+		{
+			m_Folder = folder;
+		}
+
+		/// <summary>Reads a CSV file of the folder, or null where it is missing.</summary>
+		public GraphFile Read(string fileName)
+		{
+			string path = Path.Combine(m_Folder, fileName);
+			if (!File.Exists(path))
+				return null;
+			string[] lines = File.ReadAllLines(path).Where(l => l.Trim().Length > 0).ToArray();
+			string[] header = lines[0].Split(',');
+			List<Column> columns = new List<Column>();
+			for (int c = 0; c < header.Length; c++)
+			{
+				Column column = ParseHeader(header[c]);
+				column.Values = lines.Skip(1).Select(l => double.Parse(l.Split(',')[c], CultureInfo.InvariantCulture)).ToArray();
+				columns.Add(column);
+			}
+			return new GraphFile { XAxis = columns[0], Graphs = columns.Skip(1).ToList() };
+		}
+
+		/// <summary>Hands the statistics of a CSV file's graphs to results.</summary>
+		public void Load(string fileName, QuantificationResults results)
+		{
+			results.Clear();
+			GraphFile file = Read(fileName);
+			if (file == null)
+				return;
+			foreach (Column graph in file.Graphs)
+			{
+				string[] names = graph.Name.Split('/');
+				Hashtable selectors = new Hashtable();
+				selectors[SelectorName.ROIs] = names[0];
+				selectors[SelectorName.Channels] = names.Length > 1 ? names[1] : "";
+				results.Add(CreateStatistics(file.XAxis, graph), selectors);
+			}
+		}
+
+		/// <summary>The statistics of a graph: mean, minimum, maximum and the X range it covers.</summary>
+		public static Table CreateStatistics(Column xAxis, Column graph)
+		{
+			Table table = new Table(graph.Name);
+			table.Add("Mean", graph.Values.Average(), graph.Unit);
+			table.Add("Minimum", graph.Values.Min(), graph.Unit);
+			table.Add("Maximum", graph.Values.Max(), graph.Unit);
+			table.Add(xAxis.Name + " range", xAxis.Values.Max() - xAxis.Values.Min(), xAxis.Unit);
+			return table;
+		}
+
+		private static Column ParseHeader(string text)
+		{
+			text = text.Trim();
+			int open = text.LastIndexOf('[');
+			if (open < 0 || !text.EndsWith("]"))
+				return new Column { Name = text, Unit = "" };
+			return new Column { Name = text.Substring(0, open).Trim(), Unit = text.Substring(open + 1, text.Length - open - 2) };
+		}
+	}
+}

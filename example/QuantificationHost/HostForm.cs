@@ -1,0 +1,117 @@
+using System;
+using System.Drawing;
+using System.Windows.Forms;
+using GUISubject;
+using Quantification;
+using Quantification.Forms;
+using SoftwarePatterns;
+
+namespace QuantificationHost
+{
+	/// <summary>
+	/// The host's main window: a tab per module panel, the current intensity tool and the sort
+	/// order of the quantification settings, and the help page the panels ask for.
+	/// </summary>
+	public class HostForm : Form
+	{
+		private readonly DataFolder m_Data;
+		private readonly QuantificationResults m_MotionResults = new QuantificationResults(0);
+		private readonly ComboBox m_ToolSelector = new ComboBox();
+		private readonly ComboBox m_SortSelector = new ComboBox();
+		private readonly ToolStripStatusLabel m_HelpLabel = new ToolStripStatusLabel();
+		private readonly IObserver m_Observer;
+		private bool m_DarkScheme;
+
+		public HostForm(string dataFolder)
+		{
+			Text = "Quantification host - " + dataFolder;
+			Size = new Size(1000, 720);
+			m_Data = new DataFolder(dataFolder);
+			LoadData();
+
+			TabControl tabs = new TabControl { Dock = DockStyle.Fill };
+			AddTab(tabs, "Intensity statistics", new ModuleQuantifyStatisticsDisplay());
+			AddTab(tabs, "Line profile statistics", new ModuleQuantifySingleStatisticsDisplay(QuanificationLogic.Instance.QuantifyEntries.LineProfileEntries, QuanificationLogic.Instance.LineProfileResults));
+			AddTab(tabs, "Motion statistics", new ModuleQuantifyMotionStatisticsDisplay(m_MotionResults));
+			Controls.Add(tabs);
+
+			FlowLayoutPanel settings = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 32 };
+			m_ToolSelector.DropDownStyle = m_SortSelector.DropDownStyle = ComboBoxStyle.DropDownList;
+			m_ToolSelector.DataSource = Enum.GetValues(typeof(EQuantifyIntensityToolType));
+			m_SortSelector.DataSource = new[] { EQuantifyDisplaySort.ByChannels, EQuantifyDisplaySort.ByObjects, EQuantifyDisplaySort.AllInOne };
+			m_ToolSelector.SelectedIndexChanged += OnToolSelected;
+			m_SortSelector.SelectedIndexChanged += OnSortSelected;
+			settings.Controls.Add(new Label { Text = "Intensity tool", AutoSize = true, Margin = new Padding(3, 8, 3, 3) });
+			settings.Controls.Add(m_ToolSelector);
+			settings.Controls.Add(new Label { Text = "Sort", AutoSize = true, Margin = new Padding(3, 8, 3, 3) });
+			settings.Controls.Add(m_SortSelector);
+			Controls.Add(settings);
+
+			MenuStrip menu = new MenuStrip();
+			ToolStripMenuItem file = new ToolStripMenuItem("File");
+			file.DropDownItems.Add("Reload data", null, delegate { LoadData(); SubjectManager.Update(); });
+			file.DropDownItems.Add("Exit", null, delegate { Close(); });
+			ToolStripMenuItem view = new ToolStripMenuItem("View");
+			view.DropDownItems.Add("Switch colour scheme", null, delegate { SwitchColourScheme(); });
+			menu.Items.Add(file);
+			menu.Items.Add(view);
+			MainMenuStrip = menu;
+			Controls.Add(menu);
+
+			StatusStrip status = new StatusStrip();
+			status.Items.Add(m_HelpLabel);
+			Controls.Add(status);
+
+			m_Observer = SubjectManager.CreateObserver("HostForm");
+			m_Observer.UpdateEvent += delegate { m_HelpLabel.Text = "Help: " + GUISubjectNode.Instance.HelpID.Value; };
+			m_Observer.Register(GUISubjectNode.Instance.HelpID);
+			SubjectManager.Update();
+		}
+
+		private static void AddTab(TabControl tabs, string text, Control panel)
+		{
+			TabPage page = new TabPage(text);
+			panel.Dock = DockStyle.Fill;
+			page.Controls.Add(panel);
+			tabs.TabPages.Add(page);
+		}
+
+		/// <summary>Hands the results read from the data folder to the quantification logic.</summary>
+		private void LoadData()
+		{
+			QuanificationLogic logic = QuanificationLogic.Instance;
+			m_Data.Load("lineprofile.csv", (QuantificationResults)logic.LineProfileResults.GetResults(logic.LineProfileResults.MainQuantResultID));
+			m_Data.Load("stackprofile.csv", (QuantificationResults)logic.StackProfileResults.GetResults(logic.StackProfileResults.MainQuantResultID));
+			m_Data.Load("histogram.csv", (QuantificationResults)logic.HistogramResults.GetResults(logic.HistogramResults.MainQuantResultID));
+			m_Data.Load("psf.csv", (QuantificationResults)logic.PSFResults.GetResults(logic.PSFResults.MainQuantResultID));
+			m_Data.Load("motion.csv", m_MotionResults);
+			SubjectManager.Update();
+		}
+
+		private void OnToolSelected(object sender, EventArgs e)
+		{
+			QuanificationLogic.Instance.QuantifyEntries.CurrentIntensityTool.Set((EQuantifyIntensityToolType)m_ToolSelector.SelectedItem);
+			SubjectManager.Update();
+		}
+
+		private void OnSortSelected(object sender, EventArgs e)
+		{
+			EQuantifyDisplaySort sort = (EQuantifyDisplaySort)m_SortSelector.SelectedItem;
+			QuantifyEntries entries = QuanificationLogic.Instance.QuantifyEntries;
+			foreach (ChartSubjectEntries tool in new[] { entries.LineProfileEntries, entries.StackProfileEntries, entries.HistogramEntries, entries.PSFEntries })
+				tool.Sorting.Set(sort);
+			SubjectManager.Update();
+		}
+
+		/// <summary>Switches the tables between a light and a dark scheme.</summary>
+		private void SwitchColourScheme()
+		{
+			m_DarkScheme = !m_DarkScheme;
+			QuantificationUIElements.TableCellColor = m_DarkScheme ? Color.FromArgb(48, 48, 48) : Color.White;
+			QuantificationUIElements.TableTextColor = m_DarkScheme ? Color.WhiteSmoke : Color.Black;
+			QuantificationUIElements.TableBackColor = m_DarkScheme ? Color.DimGray : VelmeTro.General.RALVONOColor.GrayWhite;
+			GUISubjectNode.Instance.WinFormColorShemeAltered.Set(GUISubjectNode.Instance.WinFormColorShemeAltered.Value + 1);
+			SubjectManager.Update();
+		}
+	}
+}

@@ -1,0 +1,174 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using SoftwarePatterns;
+
+namespace Quantification
+{
+	/// <summary>
+	/// A result (a graph, a table, an image) filed under selector values such as its ROI and channel.
+	/// </summary>
+	public class ResultObject
+	{
+		private readonly ITSubjectEntry<object> m_SubjectEntry;
+
+		public ResultObject(object obj, Hashtable selectorMap)
+		{
+			SelectorMap = selectorMap ?? new Hashtable();
+			m_SubjectEntry = SubjectManager.CreateSubject("ResultObject").CreateEntry<object>("Object", obj);
+		}
+
+		/// <summary>The result; setting it records a change of <see cref="SubjectEntry"/>.</summary>
+		public object Object
+		{
+			get { return m_SubjectEntry.Value; }
+			set { m_SubjectEntry.Set(value); }
+		}
+
+		/// <summary>Selector name to selector value.</summary>
+		public Hashtable SelectorMap { get; private set; }
+
+		/// <summary>Changes when the result is replaced.</summary>
+		public ISubjectEntry SubjectEntry
+		{
+			get { return m_SubjectEntry; }
+		}
+	}
+
+	/// <summary>The results of one quantification.</summary>
+	public interface IQuantificationResults
+	{
+		uint ID { get; }
+
+		/// <summary>Changes when results are added or removed.</summary>
+		ISubjectEntryReadOnly SubjectEntry { get; }
+
+		/// <summary>The results whose selector values match all of the filter's, ordered by the sort selector if one is given.</summary>
+		ArrayList Select(Hashtable filter, string sortSelector);
+
+		/// <summary>The distinct values of a selector.</summary>
+		ArrayList GetSelectorPossibilities(string selector);
+	}
+
+	/// <summary>The results of one quantification.</summary>
+	public class QuantificationResults : IQuantificationResults
+	{
+		private readonly ArrayList m_Objects = new ArrayList();
+		private readonly ITSubjectEntry<int> m_SubjectEntry;
+
+		public QuantificationResults(uint id)
+		{
+			ID = id;
+			m_SubjectEntry = SubjectManager.CreateSubject("QuantificationResults" + id).CreateEntry<int>("Changes", 0);
+		}
+
+		public uint ID { get; private set; }
+
+		public ISubjectEntryReadOnly SubjectEntry
+		{
+			get { return m_SubjectEntry; }
+		}
+
+		/// <summary>Adds a result filed under the given selector values.</summary>
+		public ResultObject Add(object obj, Hashtable selectorMap)
+		{
+			ResultObject result = new ResultObject(obj, selectorMap);
+			m_Objects.Add(result);
+			m_SubjectEntry.Set(m_SubjectEntry.Value + 1);
+			return result;
+		}
+
+		/// <summary>Removes all results.</summary>
+		public void Clear()
+		{
+			m_Objects.Clear();
+			m_SubjectEntry.Set(m_SubjectEntry.Value + 1);
+		}
+
+		public ArrayList Select(Hashtable filter, string sortSelector)
+		{
+			List<ResultObject> selected = new List<ResultObject>();
+			foreach (ResultObject result in m_Objects)
+			{
+				bool matches = true;
+				foreach (DictionaryEntry condition in filter)
+				{
+					if (!result.SelectorMap.ContainsKey(condition.Key) || !Equals(result.SelectorMap[condition.Key], condition.Value))
+					{
+						matches = false;
+						break;
+					}
+				}
+				if (matches)
+					selected.Add(result);
+			}
+			if (!String.IsNullOrEmpty(sortSelector))
+			{
+				selected = new List<ResultObject>(System.Linq.Enumerable.OrderBy(selected,
+					r => Convert.ToString(r.SelectorMap[sortSelector]), StringComparer.Ordinal));
+			}
+			return new ArrayList(selected);
+		}
+
+		/// <summary>The distinct values of a selector, in the order the results were added.</summary>
+		public ArrayList GetSelectorPossibilities(string selector)
+		{
+			ArrayList values = new ArrayList();
+			foreach (ResultObject result in m_Objects)
+			{
+				if (result.SelectorMap.ContainsKey(selector) && !values.Contains(result.SelectorMap[selector]))
+					values.Add(result.SelectorMap[selector]);
+			}
+			return values;
+		}
+	}
+
+	/// <summary>
+	/// The results of a quantification tool: the main results and further results, each under its ID.
+	/// </summary>
+	public class QuantificationResultsCollection
+	{
+		private readonly SortedList<uint, IQuantificationResults> m_Results = new SortedList<uint, IQuantificationResults>();
+		private readonly ITSubjectEntry<int> m_SubjectEntry;
+
+		public QuantificationResultsCollection(string name)
+		{
+			m_SubjectEntry = SubjectManager.CreateSubject(name).CreateEntry<int>("Changes", 0);
+			m_Results.Add(MainQuantResultID, new QuantificationResults(MainQuantResultID));
+		}
+
+		/// <summary>The ID of the main results.</summary>
+		public uint MainQuantResultID
+		{
+			get { return 0; }
+		}
+
+		/// <summary>Changes when results are added to the collection.</summary>
+		public ISubjectEntryReadOnly SubjectEntry
+		{
+			get { return m_SubjectEntry; }
+		}
+
+		/// <summary>The results of an ID, or null.</summary>
+		public IQuantificationResults GetResults(uint id)
+		{
+			IQuantificationResults results;
+			return m_Results.TryGetValue(id, out results) ? results : null;
+		}
+
+		/// <summary>All results, the main ones first.</summary>
+		public ArrayList GetExistingQuantificationResults()
+		{
+			return new ArrayList((ICollection)m_Results.Values);
+		}
+
+		/// <summary>Adds further results under a new ID.</summary>
+		public QuantificationResults AddResults(uint id)
+		{
+			QuantificationResults results = new QuantificationResults(id);
+			m_Results.Add(id, results);
+			m_SubjectEntry.Set(m_SubjectEntry.Value + 1);
+			return results;
+		}
+	}
+}
