@@ -110,6 +110,7 @@ namespace QuantificationHost
 			QuantificationUIElements.TableCellColor = m_DarkScheme ? Color.FromArgb(48, 48, 48) : Color.White;
 			QuantificationUIElements.TableTextColor = m_DarkScheme ? Color.WhiteSmoke : Color.Black;
 			QuantificationUIElements.TableBackColor = m_DarkScheme ? Color.DimGray : VelmeTro.General.RALVONOColor.GrayWhite;
+			QuantificationUIElements.TableHeaderColor = m_DarkScheme ? Color.Gray : VelmeTro.General.RALVONOColor.GrayWhite;
 			GUISubjectNode.Instance.WinFormColorShemeAltered.Set(GUISubjectNode.Instance.WinFormColorShemeAltered.Value + 1);
 			SubjectManager.Update();
 		}
