@@ -46,11 +46,12 @@ namespace QuantificationHost
 				return null;
 			string[] lines = File.ReadAllLines(path).Where(l => l.Trim().Length > 0).ToArray();
 			string[] header = lines[0].Split(',');
+			string[][] rows = lines.Skip(1).Select(l => l.Split(',')).ToArray();
 			List<Column> columns = new List<Column>();
 			for (int c = 0; c < header.Length; c++)
 			{
 				Column column = ParseHeader(header[c]);
-				column.Values = lines.Skip(1).Select(l => double.Parse(l.Split(',')[c], CultureInfo.InvariantCulture)).ToArray();
+				column.Values = rows.Select(row => double.Parse(row[c], CultureInfo.InvariantCulture)).ToArray();
 				columns.Add(column);
 			}
 			return new GraphFile { XAxis = columns[0], Graphs = columns.Skip(1).ToList() };

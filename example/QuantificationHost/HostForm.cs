@@ -49,7 +49,7 @@ namespace QuantificationHost
 
 			MenuStrip menu = new MenuStrip();
 			ToolStripMenuItem file = new ToolStripMenuItem("File");
-			file.DropDownItems.Add("Reload data", null, delegate { LoadData(); SubjectManager.Update(); });
+			file.DropDownItems.Add("Reload data", null, delegate { LoadData(); });
 			file.DropDownItems.Add("Exit", null, delegate { Close(); });
 			ToolStripMenuItem view = new ToolStripMenuItem("View");
 			view.DropDownItems.Add("Switch colour scheme", null, delegate { SwitchColourScheme(); });

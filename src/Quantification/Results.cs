@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using SoftwarePatterns;
 
 namespace Quantification
@@ -104,8 +105,7 @@ namespace Quantification
 			}
 			if (!String.IsNullOrEmpty(sortSelector))
 			{
-				selected = new List<ResultObject>(System.Linq.Enumerable.OrderBy(selected,
-					r => Convert.ToString(r.SelectorMap[sortSelector]), StringComparer.Ordinal));
+				selected = selected.OrderBy(r => Convert.ToString(r.SelectorMap[sortSelector]), StringComparer.Ordinal).ToList();
 			}
 			return new ArrayList(selected);
 		}
