@@ -11,8 +11,8 @@ namespace QuantificationHost
 {
 	/// <summary>
 	/// The host's input: CSV files of graphs, the first column the X axis ("Name [unit]"), each
-	/// further column a graph named "ROI/Channel [unit]". The host quantifies them as statistics
-	/// tables and hands them to the results of the plug-in.
+	/// further column a graph named "ROI/Channel [unit]". The host hands the graphs and their
+	/// statistics tables to the results of the plug-in.
 	/// </summary>
 	public class DataFolder
 	{
@@ -57,7 +57,7 @@ namespace QuantificationHost
 			return new GraphFile { XAxis = columns[0], Graphs = columns.Skip(1).ToList() };
 		}
 
-		/// <summary>Hands the statistics of a CSV file's graphs to results.</summary>
+		/// <summary>Hands a CSV file's graphs, then their statistics, to results.</summary>
 		public void Load(string fileName, QuantificationResults results)
 		{
 			results.Clear();
@@ -65,13 +65,32 @@ namespace QuantificationHost
 			if (file == null)
 				return;
 			foreach (Column graph in file.Graphs)
-			{
-				string[] names = graph.Name.Split('/');
-				Hashtable selectors = new Hashtable();
-				selectors[SelectorName.ROIs] = names[0];
-				selectors[SelectorName.Channels] = names.Length > 1 ? names[1] : "";
-				results.Add(CreateStatistics(file.XAxis, graph), selectors);
-			}
+				results.Add(CreateGraph(file.XAxis, graph), Selectors(graph));
+			foreach (Column graph in file.Graphs)
+				results.Add(CreateStatistics(file.XAxis, graph), Selectors(graph));
+		}
+
+		private static Hashtable Selectors(Column graph)
+		{
+			string[] names = graph.Name.Split('/');
+			Hashtable selectors = new Hashtable();
+			selectors[SelectorName.ROIs] = names[0];
+			selectors[SelectorName.Channels] = names.Length > 1 ? names[1] : "";
+			return selectors;
+		}
+
+		/// <summary>A column as a graph along the X axis, labelled by its channel; a stack profile where the X axis names a stack dimension.</summary>
+		public static Graph CreateGraph(Column xAxis, Column column)
+		{
+			string[] names = column.Name.Split('/');
+			string label = names[names.Length - 1];
+			EStackProfileDimIdentifier dimension;
+			Graph graph = Enum.TryParse(xAxis.Name, out dimension)
+				? new Graph_StackProfile(label, column.Unit, xAxis.Name, xAxis.Unit, dimension)
+				: new Graph(label, column.Unit, xAxis.Name, xAxis.Unit);
+			for (int i = 0; i < column.Values.Length; i++)
+				graph.Add(xAxis.Values[i], column.Values[i]);
+			return graph;
 		}
 
 		/// <summary>The statistics of a graph: mean, minimum, maximum and the X range it covers.</summary>

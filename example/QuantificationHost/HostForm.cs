@@ -1,6 +1,9 @@
 using System;
+using System.Collections;
 using System.Drawing;
+using System.Drawing.Imaging;
 using System.Windows.Forms;
+using CommonDataStructures;
 using GUISubject;
 using Quantification;
 using Quantification.Forms;
@@ -33,11 +36,13 @@ namespace QuantificationHost
 			AddTab(tabs, "Intensity statistics", new ModuleQuantifyStatisticsDisplay());
 			AddTab(tabs, "Line profile statistics", new ModuleQuantifySingleStatisticsDisplay(QuanificationLogic.Instance.QuantifyEntries.LineProfileEntries, QuanificationLogic.Instance.LineProfileResults));
 			AddTab(tabs, "Motion statistics", new ModuleQuantifyMotionStatisticsDisplay(m_MotionResults));
+			AddTab(tabs, "Motion chart", new ModuleQuantifyMotionChartDisplay(m_MotionResults, new ChartSubjectEntries("MotionChart"), "OVW/Quantify/OVW_quantify_motion_speed.html"));
+			AddTab(tabs, "Object velocity", new ModuleQuantifyObjectTrackChart());
 			Controls.Add(tabs);
 
 			FlowLayoutPanel settings = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 32 };
 			m_ToolSelector.DropDownStyle = m_SortSelector.DropDownStyle = ComboBoxStyle.DropDownList;
-			m_ToolSelector.DataSource = Enum.GetValues(typeof(EQuantifyIntensityToolType));
+			m_ToolSelector.DataSource = new[] { EQuantifyIntensityToolType.LineProfile, EQuantifyIntensityToolType.StackProfile, EQuantifyIntensityToolType.Histogram, EQuantifyIntensityToolType.PSF };
 			m_SortSelector.DataSource = new[] { EQuantifyDisplaySort.ByChannels, EQuantifyDisplaySort.ByObjects, EQuantifyDisplaySort.AllInOne };
 			m_ToolSelector.SelectedIndexChanged += OnToolSelected;
 			m_SortSelector.SelectedIndexChanged += OnSortSelected;
@@ -50,6 +55,7 @@ namespace QuantificationHost
 			MenuStrip menu = new MenuStrip();
 			ToolStripMenuItem file = new ToolStripMenuItem("File");
 			file.DropDownItems.Add("Reload data", null, delegate { LoadData(); });
+			file.DropDownItems.Add("Save chart picture...", null, delegate { SaveChartPicture(); });
 			file.DropDownItems.Add("Exit", null, delegate { Close(); });
 			ToolStripMenuItem view = new ToolStripMenuItem("View");
 			view.DropDownItems.Add("Switch colour scheme", null, delegate { SwitchColourScheme(); });
@@ -85,7 +91,44 @@ namespace QuantificationHost
 			m_Data.Load("histogram.csv", (QuantificationResults)logic.HistogramResults.GetResults(logic.HistogramResults.MainQuantResultID));
 			m_Data.Load("psf.csv", (QuantificationResults)logic.PSFResults.GetResults(logic.PSFResults.MainQuantResultID));
 			m_Data.Load("motion.csv", m_MotionResults);
+			m_Data.Load("tracking.csv", logic.TrackingResults);
 			SubjectManager.Update();
+		}
+
+		/// <summary>A picture of the current tool's graphs over their whole X range, as a report takes it.</summary>
+		public static Bitmap CreateReportPicture()
+		{
+			QuanificationLogic logic = QuanificationLogic.Instance;
+			QuantificationResultsCollection[] tools = { logic.LineProfileResults, logic.StackProfileResults, logic.HistogramResults, logic.PSFResults };
+			IQuantificationResults results = tools[(int)logic.QuantifyEntries.CurrentIntensityTool.Value].GetResults(0);
+			ArrayList graphs = new ArrayList();
+			ChartSubjectEntries entries = new ChartSubjectEntries("Report");
+			GlobalChartDimensions dimensions = new GlobalChartDimensions();
+			foreach (ResultObject result in results.Select(new Hashtable(), SelectorName.ROIs))
+			{
+				IGraph graph = result.Object as IGraph;
+				if (graph == null)
+					continue;
+				dimensions.GlobalXMin = dimensions.ViewXMin = graphs.Count == 0 ? graph.Axis.Min : Math.Min(dimensions.GlobalXMin, graph.Axis.Min);
+				dimensions.GlobalXMax = dimensions.ViewXMax = graphs.Count == 0 ? graph.Axis.Max : Math.Max(dimensions.GlobalXMax, graph.Axis.Max);
+				graphs.Add(result);
+			}
+			entries.GlobalChartDimensionEntry.Set(dimensions);
+			QuantificationSingleChartObserverCreator creator = new QuantificationSingleChartObserverCreator();
+			creator.Construct(entries, results.SystemOfUnits, null, null);
+			creator.ChartName = logic.QuantifyEntries.CurrentIntensityTool.Value.ToString();
+			creator.Initialize(graphs, SelectorName.ROIs);
+			return creator.CreateChartBitmap();
+		}
+
+		private void SaveChartPicture()
+		{
+			using (SaveFileDialog dialog = new SaveFileDialog { Filter = "PNG (*.png)|*.png", DefaultExt = "png" })
+			using (Bitmap picture = CreateReportPicture())
+			{
+				if (dialog.ShowDialog(this) == DialogResult.OK)
+					picture.Save(dialog.FileName, ImageFormat.Png);
+			}
 		}
 
 		private void OnToolSelected(object sender, EventArgs e)

@@ -7,8 +7,6 @@ using CommonDataStructures.ClonableGenericCollections;
 using GUISubject;
 using VelmeTro.General;
 using VelmeTro.GUI;
-using LifeControls;
-using QuantificationAtom;
 using SoftwarePatterns;
 
 namespace Quantification.Forms

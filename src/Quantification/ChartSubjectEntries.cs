@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using CommonDataStructures;
 using SoftwarePatterns;
 
 namespace Quantification
@@ -23,6 +24,35 @@ namespace Quantification
 		public ITSubjectEntry<bool> Sorting_SplitOtherCharts;
 
 		public ITSubjectEntry<bool> Sorting_ShowImageGallery;
+
+		/// <summary>The X range of the tool's charts and the part in view.</summary>
+		public ITSubjectEntry<GlobalChartDimensions> GlobalChartDimensionEntry;
+		public ITSubjectEntry<EAutoScalingType> XAutoScalingTypeEntry;
+		public ITSubjectEntry<EAutoScalingType> YAutoScalingTypeEntry;
+		public ITSubjectEntry<EScalingType> XScalingTypeEntry;
+		public ITSubjectEntry<EScalingType> YScalingTypeEntry;
+		public ITSubjectEntry<EGraphAppearance> DataAppearanceEntry;
+		public ITSubjectEntry<bool> NormalizeEntry;
+		public ITSubjectEntry<uint> Oversampling;
+		public ITSubjectEntry<bool> DiscreteValues;
+		/// <summary>True while the scaling dialog is open.</summary>
+		public ITSubjectEntry<bool> LazyLiveCalculationEntry;
+		/// <summary>The range marker's X positions, which all charts of the tool share.</summary>
+		public ITSubjectEntry<TwoValues> ChartCommonRangeData;
+		/// <summary>The range selections (<see cref="TwoValues"/>).</summary>
+		public ITSubjectEntry<ArrayList> ChartRangeSelection;
+		public ITSubjectEntry<uint> ChartMaxRangeSelections;
+
+		/// <summary>What the charts' menus offer.</summary>
+		public ITSubjectEntry<bool> CanDoRangeMarkerEntry;
+		public ITSubjectEntry<bool> CanDoRangeSelectionEntry;
+		public ITSubjectEntry<bool> CanDoExportEntry;
+		public ITSubjectEntry<bool> CanDoExportAllChartsEntry;
+		public ITSubjectEntry<bool> CanDoScalingEntry;
+		public ITSubjectEntry<bool> CanDoDataPickerEntry;
+		public ITSubjectEntry<bool> CanDoChangeDataAppearanceEntry;
+		public ITSubjectEntry<bool> CanDoNormalizeEntry;
+		public ITSubjectEntry<bool> CanDoExportTODyeDB;
 		#endregion
 
 		#region Private Datamembers
@@ -39,6 +69,28 @@ namespace Quantification
 			Sorting = subject.CreateEntry<EQuantifyDisplaySort>("Sorting", EQuantifyDisplaySort.ByChannels);
 			Sorting_SplitOtherCharts = subject.CreateEntry<bool>("Sorting_SplitOtherCharts", false);
 			Sorting_ShowImageGallery = subject.CreateEntry<bool>("Sorting_ShowImageGallery", true);
+			GlobalChartDimensionEntry = subject.CreateEntry<GlobalChartDimensions>("GlobalChartDimension", new GlobalChartDimensions());
+			XAutoScalingTypeEntry = subject.CreateEntry<EAutoScalingType>("XAutoScalingType", EAutoScalingType.FixedToDefault);
+			YAutoScalingTypeEntry = subject.CreateEntry<EAutoScalingType>("YAutoScalingType", EAutoScalingType.FixedToData);
+			XScalingTypeEntry = subject.CreateEntry<EScalingType>("XScalingType", EScalingType.Linear);
+			YScalingTypeEntry = subject.CreateEntry<EScalingType>("YScalingType", EScalingType.Linear);
+			DataAppearanceEntry = subject.CreateEntry<EGraphAppearance>("DataAppearance", EGraphAppearance.Line);
+			NormalizeEntry = subject.CreateEntry<bool>("Normalize", false);
+			Oversampling = subject.CreateEntry<uint>("Oversampling", 1);
+			DiscreteValues = subject.CreateEntry<bool>("DiscreteValues", false);
+			LazyLiveCalculationEntry = subject.CreateEntry<bool>("LazyLiveCalculation", false);
+			ChartCommonRangeData = subject.CreateEntry<TwoValues>("ChartCommonRangeData", new TwoValues());
+			ChartRangeSelection = subject.CreateEntry<ArrayList>("ChartRangeSelection", new ArrayList());
+			ChartMaxRangeSelections = subject.CreateEntry<uint>("ChartMaxRangeSelections", 5);
+			CanDoRangeMarkerEntry = subject.CreateEntry<bool>("CanDoRangeMarker", true);
+			CanDoRangeSelectionEntry = subject.CreateEntry<bool>("CanDoRangeSelection", true);
+			CanDoExportEntry = subject.CreateEntry<bool>("CanDoExport", true);
+			CanDoExportAllChartsEntry = subject.CreateEntry<bool>("CanDoExportAllCharts", true);
+			CanDoScalingEntry = subject.CreateEntry<bool>("CanDoScaling", true);
+			CanDoDataPickerEntry = subject.CreateEntry<bool>("CanDoDataPicker", true);
+			CanDoChangeDataAppearanceEntry = subject.CreateEntry<bool>("CanDoChangeDataAppearance", true);
+			CanDoNormalizeEntry = subject.CreateEntry<bool>("CanDoNormalize", true);
+			CanDoExportTODyeDB = subject.CreateEntry<bool>("CanDoExportToDyeDB", true);
 
 			m_Results = results;
 			if (m_Results != null)

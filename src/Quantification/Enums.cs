@@ -22,7 +22,53 @@ namespace Quantification
 	{
 		LineProfile,
 		StackProfile,
+		/// <summary>The stack profile, which quantifies ROIs along a stack dimension.</summary>
+		Roi = StackProfile,
 		Histogram,
 		PSF
+	}
+
+	/// <summary>How a chart draws its graphs. The menu spells the values e..._GRAPH: both name the same appearance.</summary>
+	public enum EGraphAppearance
+	{
+		Line,
+		eLINE_GRAPH = Line,
+		Bar,
+		eBAR_GRAPH = Bar,
+		Invisible,
+		eNO_GRAPH = Invisible
+	}
+
+	/// <summary>The stack dimension a stack profile runs along.</summary>
+	public enum EStackProfileDimIdentifier
+	{
+		Time,
+		Z,
+		Channel,
+		/// <summary>Emission wavelength (lambda scan).</summary>
+		Em,
+		/// <summary>Excitation wavelength.</summary>
+		Exc
+	}
+
+	/// <summary>The kinds of acquisition events shown as event markers.</summary>
+	public enum EventMarkerType
+	{
+		Unspecific,
+		UserComment,
+		ChangeRequest,
+		SwitchJob,
+		SwitchJobEnd,
+		PrepareScan,
+		StartScan,
+		StartPause,
+		FinishPause,
+		TriggerIn,
+		WaitTriggerIn,
+		BleachPointLightOn,
+		BleachPointLightOff,
+		TriggerOutOnStart,
+		TriggerOutOnEnd,
+		TriggerOutOnFrame
 	}
 }

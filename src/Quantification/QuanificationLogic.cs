@@ -1,3 +1,4 @@
+using LMSRoutedInterfacesWrapper;
 using SoftwarePatterns;
 
 namespace Quantification
@@ -8,6 +9,9 @@ namespace Quantification
 		/// <summary>The intensity tool whose results are shown.</summary>
 		public ITSubjectEntry<EQuantifyIntensityToolType> CurrentIntensityTool;
 
+		/// <summary>The stack dimension the stack profile runs along.</summary>
+		public ITSubjectEntry<EStackProfileDimIdentifier> WorkingStackDimension;
+
 		public ChartSubjectEntries LineProfileEntries;
 		public ChartSubjectEntries StackProfileEntries;
 		public ChartSubjectEntries HistogramEntries;
@@ -17,10 +21,24 @@ namespace Quantification
 			: base("QuantifyEntries")
 		{
 			CurrentIntensityTool = m_Subject.CreateEntry<EQuantifyIntensityToolType>("CurrentIntensityTool", EQuantifyIntensityToolType.LineProfile);
+			WorkingStackDimension = m_Subject.CreateEntry<EStackProfileDimIdentifier>("WorkingStackDimension", EStackProfileDimIdentifier.Time);
 			LineProfileEntries = new ChartSubjectEntries("LineProfile", logic.LineProfileResults);
 			StackProfileEntries = new ChartSubjectEntries("StackProfile", logic.StackProfileResults);
 			HistogramEntries = new ChartSubjectEntries("Histogram", logic.HistogramResults);
 			PSFEntries = new ChartSubjectEntries("PSF", logic.PSFResults);
+		}
+	}
+
+	/// <summary>What the host viewer shows, which the quantification works on.</summary>
+	public class SourceData : SubjectNode
+	{
+		/// <summary>The image the host viewer shows.</summary>
+		public ITSubjectEntry<string> ViewerCurrentImage;
+
+		public SourceData()
+			: base("SourceData")
+		{
+			ViewerCurrentImage = m_Subject.CreateEntry<string>("ViewerCurrentImage", "");
 		}
 	}
 
@@ -36,6 +54,9 @@ namespace Quantification
 		public readonly QuantificationResultsCollection StackProfileResults = new QuantificationResultsCollection("StackProfileResults");
 		public readonly QuantificationResultsCollection HistogramResults = new QuantificationResultsCollection("HistogramResults");
 		public readonly QuantificationResultsCollection PSFResults = new QuantificationResultsCollection("PSFResults");
+		/// <summary>The object tracker's results; result 3 is the velocity graph.</summary>
+		public readonly QuantificationResults TrackingResults = new QuantificationResults(0);
+		public readonly SourceData SourceData = new SourceData();
 
 		private QuanificationLogic()
 		{
@@ -43,5 +64,18 @@ namespace Quantification
 		}
 
 		public QuantifyEntries QuantifyEntries { get; private set; }
+
+		/// <summary>Hands a spectrum (intensity over wavelength) to the host's dye database.</summary>
+		public void AddROIToSpectralDB(Graph_StackProfile graph, string name, DyeDBSpectrumType type)
+		{
+			double[] wavelengths = new double[graph.Count];
+			double[] intensities = new double[graph.Count];
+			for (uint i = 0; i < graph.Count; i++)
+			{
+				wavelengths[i] = graph[i].AxisValue;
+				intensities[i] = graph[i].Value;
+			}
+			DyeDatabase.Instance.AddSpectrum(name, type, wavelengths, intensities);
+		}
 	}
 }

@@ -71,7 +71,7 @@ namespace Quantification
 			return text.ToString();
 		}
 
-		private static string Quote(string value)
+		internal static string Quote(string value)
 		{
 			if (value.IndexOfAny(new char[] { ',', '"', '\n' }) < 0)
 				return value;

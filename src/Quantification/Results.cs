@@ -1,7 +1,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
+using System.Drawing.Drawing2D;
 using System.Linq;
+using CommonDataStructures.SISystem;
 using SoftwarePatterns;
 
 namespace Quantification
@@ -34,6 +37,27 @@ namespace Quantification
 		{
 			get { return m_SubjectEntry; }
 		}
+
+		/// <summary>The name of the result.</summary>
+		public string Name { get; set; } = "";
+
+		/// <summary>The calculator that made the result; "Fit" for fitted curves.</summary>
+		public string CalculatorName { get; set; } = "";
+
+		/// <summary>Selector name to the colour of the result's curve under that selector.</summary>
+		public Hashtable SelectorColors { get; private set; } = new Hashtable();
+
+		/// <summary>The curve colour under a selector, or <see cref="QuantificationColor.Default"/>.</summary>
+		public Color GetSelectorColor(string selector)
+		{
+			return SelectorColors.ContainsKey(selector ?? "") ? (Color)SelectorColors[selector] : QuantificationColor.Default;
+		}
+
+		/// <summary>The line style of the result's curve under a selector: every curve is drawn solid.</summary>
+		public DashStyle GetSelectorLineStyle(string selector)
+		{
+			return DashStyle.Solid;
+		}
 	}
 
 	/// <summary>The results of one quantification.</summary>
@@ -49,6 +73,9 @@ namespace Quantification
 
 		/// <summary>The distinct values of a selector.</summary>
 		ArrayList GetSelectorPossibilities(string selector);
+
+		/// <summary>The host's system-of-units configuration the results are shown in.</summary>
+		ITSubjectEntryReadOnly<LMSQuantityConfiguration> SystemOfUnits { get; }
 	}
 
 	/// <summary>The results of one quantification.</summary>
@@ -60,10 +87,14 @@ namespace Quantification
 		public QuantificationResults(uint id)
 		{
 			ID = id;
-			m_SubjectEntry = SubjectManager.CreateSubject("QuantificationResults" + id).CreateEntry<int>("Changes", 0);
+			ISubject subject = SubjectManager.CreateSubject("QuantificationResults" + id);
+			m_SubjectEntry = subject.CreateEntry<int>("Changes", 0);
+			SystemOfUnits = subject.CreateEntry<LMSQuantityConfiguration>("SystemOfUnits", new LMSQuantityConfiguration());
 		}
 
 		public uint ID { get; private set; }
+
+		public ITSubjectEntryReadOnly<LMSQuantityConfiguration> SystemOfUnits { get; private set; }
 
 		public ISubjectEntryReadOnly SubjectEntry
 		{

@@ -1,6 +1,8 @@
 // Stand-in for the maker's SoftwarePatterns library: subjects with typed entries and the
 // observers that register for them. A change recorded by Set is delivered by Update: each
-// observer with a changed registered entry gets its UpdateEvent once per round.
+// observer with a changed registered entry gets its UpdateEvent once per round. Entries keep
+// copies of cloneable values (Reference gives the kept object itself); setting a value type
+// or string equal to the current one records no change.
 using System;
 using System.Collections.Generic;
 
@@ -28,6 +30,8 @@ namespace SoftwarePatterns
 	{
 		new T Get();
 		T Value { get; }
+		/// <summary>The kept object itself, not a copy.</summary>
+		T Reference { get; }
 	}
 
 	/// <summary>A typed writable entry.</summary>
@@ -152,20 +156,30 @@ namespace SoftwarePatterns
 		public uint ID { get; private set; }
 		public string Name { get; private set; }
 
-		public T Get() { return m_Value; }
-		object ISubjectEntryReadOnly.Get() { return m_Value; }
+		public T Get() { return Copy(m_Value); }
+		object ISubjectEntryReadOnly.Get() { return Get(); }
+
+		public T Reference { get { return m_Value; } }
 
 		public void Set(T value)
 		{
-			m_Value = value;
-			Changed();
+			bool unchanged = (value is ValueType || value is string) && Equals(m_Value, value);
+			m_Value = Copy(value);
+			if (!unchanged)
+				Changed();
+		}
+
+		private static T Copy(T value)
+		{
+			ICloneable cloneable = value as ICloneable;
+			return cloneable != null && !(value is string) ? (T)cloneable.Clone() : value;
 		}
 
 		void ISubjectEntry.Set(object value) { Set((T)value); }
 
 		public T Value
 		{
-			get { return m_Value; }
+			get { return Get(); }
 			set { Set(value); }
 		}
 
@@ -259,6 +273,56 @@ namespace SoftwarePatterns
 		}
 
 		public ISubject Subject { get { return m_Subject; } }
+	}
+
+	/// <summary>Keeps an observer registered for a changing list of entries.</summary>
+	public class SubjectEntryListHelper
+	{
+		private readonly IObserver m_Observer;
+		private readonly List<ISubjectEntryReadOnly> m_Entries = new List<ISubjectEntryReadOnly>();
+
+		public SubjectEntryListHelper(IObserver observer)
+		{
+			m_Observer = observer;
+		}
+
+		/// <summary>Registers the entries of the list and unregisters those no longer in it.</summary>
+		public void UpdateEntryList(System.Collections.IList entries)
+		{
+			foreach (ISubjectEntryReadOnly entry in m_Entries)
+			{
+				if (!entries.Contains(entry))
+					m_Observer.UnRegister(entry);
+			}
+			m_Entries.Clear();
+			foreach (ISubjectEntryReadOnly entry in entries)
+			{
+				m_Entries.Add(entry);
+				m_Observer.Register(entry);
+			}
+		}
+
+		/// <summary>Whether one of the listed entries is among the observer's changes.</summary>
+		public bool HasOneEntryChanged()
+		{
+			return m_Entries.Exists(m_Observer.HasEntryChanged);
+		}
+	}
+
+	/// <summary>Measures the time since its start, in seconds.</summary>
+	public class HiResTimer
+	{
+		private readonly System.Diagnostics.Stopwatch m_Watch = System.Diagnostics.Stopwatch.StartNew();
+
+		public void Start()
+		{
+			m_Watch.Restart();
+		}
+
+		public double CurrentTime()
+		{
+			return m_Watch.Elapsed.TotalSeconds;
+		}
 	}
 
 	/// <summary>Collects exceptions and writes them to the trace output.</summary>

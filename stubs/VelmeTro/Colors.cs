@@ -11,4 +11,7 @@ namespace VelmeTro.General
 		public static readonly Color CoralRed = Color.FromArgb(0xB3, 0x28, 0x21);
 		public static readonly Color Black = Color.FromArgb(0x0A, 0x0A, 0x0A);
 	}
+
+	/// <summary>The other spelling of <see cref="RALVONOColor"/>.</summary>
+	public class LMSColor : RALVONOColor { }
 }

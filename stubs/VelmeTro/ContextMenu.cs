@@ -61,7 +61,7 @@ namespace VelmeTro.SubControls
 namespace VelmeTro.GUI
 {
 	/// <summary>A context menu made of menu commands.</summary>
-	public class RALVONOContextMenu : IDisposable
+	public class LMSContextMenu : IDisposable
 	{
 		private readonly List<MenuCommand> m_MenuCommands = new List<MenuCommand>();
 		private ContextMenuStrip m_Strip;
@@ -91,4 +91,7 @@ namespace VelmeTro.GUI
 			m_Strip = null;
 		}
 	}
+
+	/// <summary>The other spelling of <see cref="LMSContextMenu"/>.</summary>
+	public class RALVONOContextMenu : LMSContextMenu { }
 }

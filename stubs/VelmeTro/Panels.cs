@@ -1,5 +1,5 @@
 // Stand-in for the maker's VelmeTro.GUI panels: a control panel with caption, caption line
-// and help icon, a scrolling panel and a double buffered panel.
+// and help icon, a scrolling panel, a double buffered panel and the charts' scroll bar.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -22,6 +22,7 @@ namespace VelmeTro.GUI
 		private const int HelpIconSize = 18;
 		private string m_HelpLink;
 		private bool m_CaptionLine;
+		private bool m_HelpIcon;
 
 		public LMSControlPanel()
 		{
@@ -55,11 +56,26 @@ namespace VelmeTro.GUI
 			get { return new Rectangle(Width - HelpIconSize - 8, (CaptionHeight - HelpIconSize) / 2, HelpIconSize, HelpIconSize); }
 		}
 
-		/// <summary>Hands the linked help page to the host.</summary>
+		/// <summary>Shows the help icon without a linked page; a click raises <see cref="HelpClicked"/>.</summary>
+		public bool HelpIcon
+		{
+			get { return m_HelpIcon; }
+			set { m_HelpIcon = value; Invalidate(); }
+		}
+
+		/// <summary>Raised when the help icon is clicked.</summary>
+		public event EventHandler HelpClicked;
+
+		/// <summary>Hands the linked help page to the host and raises <see cref="HelpClicked"/>.</summary>
 		public void OnHelpIconClicked()
 		{
-			GUISubjectNode.Instance.HelpID.Set(m_HelpLink);
-			SubjectManager.Update();
+			if (m_HelpLink != null)
+			{
+				GUISubjectNode.Instance.HelpID.Set(m_HelpLink);
+				SubjectManager.Update();
+			}
+			if (HelpClicked != null)
+				HelpClicked(this, EventArgs.Empty);
 		}
 
 		protected override void OnPaint(PaintEventArgs e)
@@ -74,7 +90,7 @@ namespace VelmeTro.GUI
 				using (Pen pen = new Pen(ForeColor))
 					g.DrawLine(pen, 8, CaptionHeight, Width - 8, CaptionHeight);
 			}
-			if (m_HelpLink != null)
+			if (m_HelpLink != null || m_HelpIcon)
 			{
 				Rectangle r = HelpIconBounds;
 				g.FillEllipse(Brushes.SteelBlue, r);
@@ -89,7 +105,7 @@ namespace VelmeTro.GUI
 		protected override void OnMouseClick(MouseEventArgs e)
 		{
 			base.OnMouseClick(e);
-			if (m_HelpLink != null && e.Button == MouseButtons.Left && HelpIconBounds.Contains(e.Location))
+			if ((m_HelpLink != null || m_HelpIcon) && e.Button == MouseButtons.Left && HelpIconBounds.Contains(e.Location))
 				OnHelpIconClicked();
 		}
 	}
@@ -125,6 +141,55 @@ namespace VelmeTro.GUI
 		public LMSBufferedPanel()
 		{
 			DoubleBuffered = true;
+		}
+	}
+
+	/// <summary>
+	/// The horizontal scroll bar of charts. It takes any range up to Int32.MaxValue and shows it
+	/// on a scroll bar of a fixed resolution.
+	/// </summary>
+	public class LMSHScrollBar : HScrollBar
+	{
+		private const int Resolution = 10000;
+		private int m_Minimum;
+		private int m_Maximum = 100;
+		private int m_Value;
+		private int m_SmallChange = 1;
+		private int m_LargeChange = 10;
+
+		public LMSHScrollBar()
+		{
+			base.Maximum = Resolution;
+			base.Scroll += OnBaseScroll;
+			Apply();
+		}
+
+		public new int Minimum { get { return m_Minimum; } set { m_Minimum = value; Apply(); } }
+		public new int Maximum { get { return m_Maximum; } set { m_Maximum = value; Apply(); } }
+		public new int Value { get { return m_Value; } set { m_Value = value; Apply(); } }
+		public new int SmallChange { get { return m_SmallChange; } set { m_SmallChange = value; Apply(); } }
+		public new int LargeChange { get { return m_LargeChange; } set { m_LargeChange = value; Apply(); } }
+
+		/// <summary>Raised when the user scrolls, with the new value in this bar's range.</summary>
+		public new event ScrollEventHandler Scroll;
+
+		private double Scale
+		{
+			get { return Resolution / Math.Max(1.0, (double)m_Maximum - m_Minimum); }
+		}
+
+		private void Apply()
+		{
+			base.LargeChange = Math.Max(1, Math.Min(Resolution, (int)(m_LargeChange * Scale)));
+			base.SmallChange = Math.Max(1, Math.Min(Resolution, (int)(m_SmallChange * Scale)));
+			base.Value = Math.Max(0, Math.Min(Resolution - base.LargeChange + 1, (int)((m_Value - (double)m_Minimum) * Scale)));
+		}
+
+		private void OnBaseScroll(object sender, ScrollEventArgs e)
+		{
+			m_Value = (int)Math.Min(m_Maximum, m_Minimum + e.NewValue / Scale);
+			if (Scroll != null)
+				Scroll(this, new ScrollEventArgs(e.Type, m_Value));
 		}
 	}
 }

@@ -4,13 +4,8 @@ using System.Collections;
 using SoftwarePatterns;
 using CommonDataStructures;
 
-using RALVONODataContainer;
-
 using ResLibrary.ViewModel;
 
-using Viewer;
-
-using VelmeTro.ProductInformation;
 using VelmeTro.SubControls;
 
 namespace Quantification.Forms

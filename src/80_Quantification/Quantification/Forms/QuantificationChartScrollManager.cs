@@ -3,6 +3,7 @@ using System.Windows.Forms;
 using VelmeTro.GUI;
 using SoftwarePatterns;
 using CommonDataStructures.SISystem;
+using RALVONOQuantity = CommonDataStructures.SISystem.LMSQuantity;
 
 namespace Quantification
 {

@@ -2,7 +2,7 @@ using System.Drawing;
 using System.Windows.Forms;
 using VelmeTro.General;
 using GUISubject;
-using GUISubject.Interfaces;
+using RALVONOQuantityConfiguration = CommonDataStructures.SISystem.LMSQuantityConfiguration;
 using System.Collections;
 using CommonDataStructures.ClonableGenericCollections;
 using CommonDataStructures.SISystem;

@@ -4,13 +4,14 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
-using AlrinorMicrosystems.GUI;
+using VelmeTro.GUI;
+using AlrinorMicrosystems = VelmeTro;
 using ChartControl;
 using SoftwarePatterns;
 using CommonDataStructures;
 using Quantification;
-using LifeControls;
 using CommonDataStructures.SISystem;
+using ClonableGenericCollections = CommonDataStructures.ClonableGenericCollections;
 
 namespace Quantification.Forms
 {
@@ -852,6 +853,7 @@ namespace Quantification.Forms
                 aQuantificationChartContextMenu.EventNormalizeCommand -= new EventHandler(QuantificationSingleChartObserver_EventNormalizeCommand);
                 aQuantificationChartContextMenu.EventShowDataPointsCommand -= new EventHandler(QuantificationSingleChartObserver_EventShowDataPointsCommand);
                 aQuantificationChartContextMenu.EventExportToDyeDBCommand -= new EventHandler(QuantificationSingleChartObserver_EventExportToDyeDBCommand);
+                aQuantificationChartContextMenu.EventCrossMarkerSelect -= new EventHandler(QuantificationSingleChartObserver_EventCrossMarkerSelect);
                 if (!m_bManagedByContainer)
 				{
                     aQuantificationChartContextMenu.EventRangeSelectionAdd -= new EventHandler(QuantificationSingleChartObserver_EventRangeSelectionAdd);
@@ -2011,6 +2013,7 @@ namespace Quantification.Forms
                     aContextMenu.EventNormalizeCommand += new EventHandler(QuantificationSingleChartObserver_EventNormalizeCommand);
                     aContextMenu.EventShowDataPointsCommand += new EventHandler(QuantificationSingleChartObserver_EventShowDataPointsCommand);
                     aContextMenu.EventExportToDyeDBCommand += new EventHandler(QuantificationSingleChartObserver_EventExportToDyeDBCommand);
+                    aContextMenu.EventCrossMarkerSelect += new EventHandler(QuantificationSingleChartObserver_EventCrossMarkerSelect);
                     if (!m_bManagedByContainer)
 					{
                         aContextMenu.EventRangeSelectionAdd += new EventHandler(QuantificationSingleChartObserver_EventRangeSelectionAdd);
