@@ -70,7 +70,7 @@ namespace Quantification
 			Sorting_SplitOtherCharts = subject.CreateEntry<bool>("Sorting_SplitOtherCharts", false);
 			Sorting_ShowImageGallery = subject.CreateEntry<bool>("Sorting_ShowImageGallery", true);
 			GlobalChartDimensionEntry = subject.CreateEntry<GlobalChartDimensions>("GlobalChartDimension", new GlobalChartDimensions());
-			XAutoScalingTypeEntry = subject.CreateEntry<EAutoScalingType>("XAutoScalingType", EAutoScalingType.FixedToDefault);
+			XAutoScalingTypeEntry = subject.CreateEntry<EAutoScalingType>("XAutoScalingType", EAutoScalingType.OptimumView);
 			YAutoScalingTypeEntry = subject.CreateEntry<EAutoScalingType>("YAutoScalingType", EAutoScalingType.FixedToData);
 			XScalingTypeEntry = subject.CreateEntry<EScalingType>("XScalingType", EScalingType.Linear);
 			YScalingTypeEntry = subject.CreateEntry<EScalingType>("YScalingType", EScalingType.Linear);

@@ -12,6 +12,22 @@ using ResLibrary.ViewModel;
 
 namespace Quantification
 {
+	/// <summary>Asks where an export is written.</summary>
+	public static class QuantificationExportFile
+	{
+		/// <summary>Asks for a file of a type filter; null when cancelled. By default a save dialog asks.</summary>
+		public static Func<string, string> Ask = AskWithDialog;
+
+		private static string AskWithDialog(string filter)
+		{
+			using (SaveFileDialog dialog = new SaveFileDialog())
+			{
+				dialog.Filter = filter;
+				return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
+			}
+		}
+	}
+
 	/// <summary>A command that does something with a picture of a chart.</summary>
 	public interface IQuantificationCommandExportImage
 	{
@@ -24,7 +40,7 @@ namespace Quantification
 	{
 		public Bitmap Image { get; set; }
 
-		/// <summary>The file to write; when empty, <see cref="Do"/> asks for it.</summary>
+		/// <summary>The file to write; when empty, <see cref="Do"/> asks <see cref="QuantificationExportFile"/>.</summary>
 		public string FileName { get; set; }
 
 		protected abstract ImageFormat Format { get; }
@@ -33,16 +49,9 @@ namespace Quantification
 		public virtual void Do()
 		{
 			if (String.IsNullOrEmpty(FileName))
-			{
-				using (SaveFileDialog dialog = new SaveFileDialog())
-				{
-					dialog.Filter = Filter;
-					if (dialog.ShowDialog() != DialogResult.OK)
-						return;
-					FileName = dialog.FileName;
-				}
-			}
-			Image.Save(FileName, Format);
+				FileName = QuantificationExportFile.Ask(Filter);
+			if (!String.IsNullOrEmpty(FileName))
+				Image.Save(FileName, Format);
 		}
 	}
 
@@ -87,24 +96,15 @@ namespace Quantification
 
 		public bool NormalizeData { get; set; }
 
-		/// <summary>The file to write; when empty, <see cref="Do"/> asks for it.</summary>
+		/// <summary>The file to write; when empty, <see cref="Do"/> asks <see cref="QuantificationExportFile"/>.</summary>
 		public string FileName { get; set; }
 
 		public virtual void Do()
 		{
 			if (String.IsNullOrEmpty(FileName))
-			{
-				using (SaveFileDialog dialog = new SaveFileDialog())
-				{
-					dialog.Filter = LanguageService.Instance.GetLocalizedString("ID_QuantificationCommand_CSVFilter");
-					dialog.DefaultExt = "csv";
-					dialog.FileName = Name ?? "";
-					if (dialog.ShowDialog() != DialogResult.OK)
-						return;
-					FileName = dialog.FileName;
-				}
-			}
-			File.WriteAllText(FileName, CreateText(), Encoding.UTF8);
+				FileName = QuantificationExportFile.Ask(LanguageService.Instance.GetLocalizedString("ID_QuantificationCommand_CSVFilter"));
+			if (!String.IsNullOrEmpty(FileName))
+				File.WriteAllText(FileName, CreateText(), Encoding.UTF8);
 		}
 
 		/// <summary>The graphs as CSV text, a row per axis value.</summary>

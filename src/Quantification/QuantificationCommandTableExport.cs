@@ -17,23 +17,15 @@ namespace Quantification
 		/// <summary>The results (<see cref="ResultObject"/>) holding the tables.</summary>
 		public ArrayList Tables { get; set; }
 
-		/// <summary>The file to write; when empty, <see cref="Do"/> asks for it.</summary>
+		/// <summary>The file to write; when empty, <see cref="Do"/> asks <see cref="QuantificationExportFile"/>.</summary>
 		public string FileName { get; set; }
 
 		public virtual void Do()
 		{
 			if (String.IsNullOrEmpty(FileName))
-			{
-				using (SaveFileDialog dialog = new SaveFileDialog())
-				{
-					dialog.Filter = LanguageService.Instance.GetLocalizedString("ID_QuantificationCommand_CSVFilter");
-					dialog.DefaultExt = "csv";
-					if (dialog.ShowDialog() != DialogResult.OK)
-						return;
-					FileName = dialog.FileName;
-				}
-			}
-			File.WriteAllText(FileName, CreateText(), Encoding.UTF8);
+				FileName = QuantificationExportFile.Ask(LanguageService.Instance.GetLocalizedString("ID_QuantificationCommand_CSVFilter"));
+			if (!String.IsNullOrEmpty(FileName))
+				File.WriteAllText(FileName, CreateText(), Encoding.UTF8);
 		}
 
 		/// <summary>The tables as CSV text.</summary>

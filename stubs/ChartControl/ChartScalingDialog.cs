@@ -14,8 +14,9 @@ namespace CommonDataStructures
 		False = 0,
 		FixedToData = 1,
 		FixedToDefault = 2,
+		/// <summary>X: the view follows the whole data range.</summary>
 		OptimumView = 4,
-		Total = 8,
+		Total = OptimumView,
 		ManuallyDataBased = 16,
 		AutoSingleGraph = 32
 	}

@@ -150,7 +150,7 @@ namespace SoftwarePatterns
 		{
 			Name = name;
 			ID = SubjectManager.NextEntryID();
-			m_Value = defaultValue;
+			m_Value = Copy(defaultValue);
 		}
 
 		public uint ID { get; private set; }

@@ -62,5 +62,33 @@ namespace Quantification.Tests
 			SubjectManager.Update();
 			Assert.Empty(seen);
 		}
+
+		[Fact]
+		public void Entries_HandOutCopies_AndSettingAnEqualValueIsNoChange()
+		{
+			ISubject subject = SubjectManager.CreateSubject("CopyTest");
+			ArrayList list = new ArrayList { 1 };
+			ITSubjectEntry<ArrayList> entry = subject.CreateEntry("List", list);
+			ITSubjectEntry<GlobalChartDimensions> dimensions = subject.CreateEntry("Dimensions", new GlobalChartDimensions { GlobalXMax = 2 });
+			IObserver observer = SubjectManager.CreateObserver("CopyTest");
+			observer.Register(entry);
+			observer.Register(dimensions);
+			int updates = 0;
+			observer.UpdateEvent += delegate { updates++; };
+
+			list.Add(2);
+			entry.Value.Add(3);
+			Assert.Single(entry.Value);
+			Assert.Same(entry.Reference, entry.Reference);
+			dimensions.Set(new GlobalChartDimensions { GlobalXMax = 2 });
+			SubjectManager.Update();
+			Assert.Equal(0, updates);
+
+			entry.Set(entry.Value);
+			dimensions.Set(new GlobalChartDimensions { GlobalXMax = 3 });
+			SubjectManager.Update();
+			Assert.Equal(1, updates);
+			observer.Dispose();
+		}
 	}
 }
