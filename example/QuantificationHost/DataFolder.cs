@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -57,7 +58,10 @@ namespace QuantificationHost
 			return new GraphFile { XAxis = columns[0], Graphs = columns.Skip(1).ToList() };
 		}
 
-		/// <summary>Hands a CSV file's graphs, then their statistics, to results.</summary>
+		/// <summary>The colours of the ROIs and channels, in the order they come in a file.</summary>
+		private static readonly Color[] s_Colours = { Color.Red, Color.Green, Color.Blue, Color.DarkOrange, Color.Magenta, Color.Teal };
+
+		/// <summary>Hands a CSV file's graphs, coloured by ROI and channel, then their statistics, to results.</summary>
 		public void Load(string fileName, QuantificationResults results)
 		{
 			results.Clear();
@@ -65,7 +69,12 @@ namespace QuantificationHost
 			if (file == null)
 				return;
 			foreach (Column graph in file.Graphs)
-				results.Add(CreateGraph(file.XAxis, graph), Selectors(graph));
+			{
+				Hashtable selectors = Selectors(graph);
+				ResultObject result = results.Add(CreateGraph(file.XAxis, graph), selectors);
+				foreach (string selector in new[] { SelectorName.ROIs, SelectorName.Channels })
+					result.SelectorColors[selector] = s_Colours[results.GetSelectorPossibilities(selector).IndexOf(selectors[selector]) % s_Colours.Length];
+			}
 			foreach (Column graph in file.Graphs)
 				results.Add(CreateStatistics(file.XAxis, graph), Selectors(graph));
 		}

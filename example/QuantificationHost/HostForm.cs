@@ -146,7 +146,7 @@ namespace QuantificationHost
 			SubjectManager.Update();
 		}
 
-		/// <summary>Switches the tables between a light and a dark scheme.</summary>
+		/// <summary>Switches the tables and charts between a light and a dark scheme.</summary>
 		private void SwitchColourScheme()
 		{
 			m_DarkScheme = !m_DarkScheme;
@@ -154,6 +154,9 @@ namespace QuantificationHost
 			QuantificationUIElements.TableTextColor = m_DarkScheme ? Color.WhiteSmoke : Color.Black;
 			QuantificationUIElements.TableBackColor = m_DarkScheme ? Color.DimGray : VelmeTro.General.RALVONOColor.GrayWhite;
 			QuantificationUIElements.TableHeaderColor = m_DarkScheme ? Color.Gray : VelmeTro.General.RALVONOColor.GrayWhite;
+			QuantificationUIElements.ChartBackColor = QuantificationUIElements.TableBackColor;
+			QuantificationUIElements.ChartViewBackColor = QuantificationUIElements.TableCellColor;
+			QuantificationUIElements.ChartAxisColor = QuantificationUIElements.ChartAxisValuesColor = QuantificationUIElements.ChartAxisDescColor = QuantificationUIElements.ChartMarkerColor = QuantificationUIElements.TableTextColor;
 			GUISubjectNode.Instance.WinFormColorShemeAltered.Set(GUISubjectNode.Instance.WinFormColorShemeAltered.Value + 1);
 			SubjectManager.Update();
 		}
