@@ -26,6 +26,16 @@ namespace Quantification
 				return dialog.ShowDialog() == DialogResult.OK ? dialog.FileName : null;
 			}
 		}
+
+		/// <summary>Writes CSV text, asking for the file when none is given; the file written, or null.</summary>
+		internal static string WriteCsv(string fileName, Func<string> text)
+		{
+			if (String.IsNullOrEmpty(fileName))
+				fileName = Ask(LanguageService.Instance.GetLocalizedString("ID_QuantificationCommand_CSVFilter"));
+			if (!String.IsNullOrEmpty(fileName))
+				File.WriteAllText(fileName, text(), Encoding.UTF8);
+			return fileName;
+		}
 	}
 
 	/// <summary>A command that does something with a picture of a chart.</summary>
@@ -101,10 +111,7 @@ namespace Quantification
 
 		public virtual void Do()
 		{
-			if (String.IsNullOrEmpty(FileName))
-				FileName = QuantificationExportFile.Ask(LanguageService.Instance.GetLocalizedString("ID_QuantificationCommand_CSVFilter"));
-			if (!String.IsNullOrEmpty(FileName))
-				File.WriteAllText(FileName, CreateText(), Encoding.UTF8);
+			FileName = QuantificationExportFile.WriteCsv(FileName, CreateText);
 		}
 
 		/// <summary>The graphs as CSV text, a row per axis value.</summary>

@@ -1,10 +1,8 @@
 using System;
 using System.Collections;
-using System.IO;
 using System.Text;
 using System.Windows.Forms;
 using CommonDataStructures;
-using ResLibrary.ViewModel;
 
 namespace Quantification
 {
@@ -22,10 +20,7 @@ namespace Quantification
 
 		public virtual void Do()
 		{
-			if (String.IsNullOrEmpty(FileName))
-				FileName = QuantificationExportFile.Ask(LanguageService.Instance.GetLocalizedString("ID_QuantificationCommand_CSVFilter"));
-			if (!String.IsNullOrEmpty(FileName))
-				File.WriteAllText(FileName, CreateText(), Encoding.UTF8);
+			FileName = QuantificationExportFile.WriteCsv(FileName, CreateText);
 		}
 
 		/// <summary>The tables as CSV text.</summary>

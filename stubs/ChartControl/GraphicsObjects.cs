@@ -32,6 +32,22 @@ namespace ChartControl
 		public MinMax XBounds;
 		public MinMax YBounds;
 		public MinMax ZBounds;
+
+		/// <summary>The X and Y bounds of points and a start point.</summary>
+		public static XYZBounds Of(PointF[] points, PointF start)
+		{
+			XYZBounds bounds = new XYZBounds();
+			bounds.XBounds.Min = bounds.XBounds.Max = start.X;
+			bounds.YBounds.Min = bounds.YBounds.Max = start.Y;
+			foreach (PointF p in points)
+			{
+				bounds.XBounds.Min = Math.Min(bounds.XBounds.Min, p.X);
+				bounds.XBounds.Max = Math.Max(bounds.XBounds.Max, p.X);
+				bounds.YBounds.Min = Math.Min(bounds.YBounds.Min, p.Y);
+				bounds.YBounds.Max = Math.Max(bounds.YBounds.Max, p.Y);
+			}
+			return bounds;
+		}
 	}
 
 	/// <summary>
@@ -189,19 +205,7 @@ namespace ChartControl
 
 		public override XYZBounds GetBounds()
 		{
-			if (!ValidData)
-				return null;
-			XYZBounds bounds = new XYZBounds();
-			bounds.XBounds.Min = bounds.XBounds.Max = m_DataPoints[0].X;
-			bounds.YBounds.Min = bounds.YBounds.Max = m_DataPoints[0].Y;
-			foreach (PointF p in m_DataPoints)
-			{
-				bounds.XBounds.Min = Math.Min(bounds.XBounds.Min, p.X);
-				bounds.XBounds.Max = Math.Max(bounds.XBounds.Max, p.X);
-				bounds.YBounds.Min = Math.Min(bounds.YBounds.Min, p.Y);
-				bounds.YBounds.Max = Math.Max(bounds.YBounds.Max, p.Y);
-			}
-			return bounds;
+			return ValidData ? XYZBounds.Of(m_DataPoints, m_DataPoints[0]) : null;
 		}
 
 		public virtual PointF[] CalcScreenPoints()
@@ -297,17 +301,7 @@ namespace ChartControl
 
 		public override XYZBounds GetBounds()
 		{
-			if (XYWorldData == null || XYWorldData.Length == 0)
-				return null;
-			XYZBounds bounds = new XYZBounds();
-			foreach (PointF p in XYWorldData)
-			{
-				bounds.XBounds.Min = Math.Min(bounds.XBounds.Min, p.X);
-				bounds.XBounds.Max = Math.Max(bounds.XBounds.Max, p.X);
-				bounds.YBounds.Min = Math.Min(bounds.YBounds.Min, p.Y);
-				bounds.YBounds.Max = Math.Max(bounds.YBounds.Max, p.Y);
-			}
-			return bounds;
+			return XYWorldData == null || XYWorldData.Length == 0 ? null : XYZBounds.Of(XYWorldData, new PointF(XYWorldData[0].X, 0));
 		}
 
 		public override void Draw(Graphics grfx)

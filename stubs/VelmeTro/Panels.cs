@@ -173,21 +173,21 @@ namespace VelmeTro.GUI
 		/// <summary>Raised when the user scrolls, with the new value in this bar's range.</summary>
 		public new event ScrollEventHandler Scroll;
 
-		private double Scale
+		private double ValueScale
 		{
 			get { return Resolution / Math.Max(1.0, (double)m_Maximum - m_Minimum); }
 		}
 
 		private void Apply()
 		{
-			base.LargeChange = Math.Max(1, Math.Min(Resolution, (int)(m_LargeChange * Scale)));
-			base.SmallChange = Math.Max(1, Math.Min(Resolution, (int)(m_SmallChange * Scale)));
-			base.Value = Math.Max(0, Math.Min(Resolution - base.LargeChange + 1, (int)((m_Value - (double)m_Minimum) * Scale)));
+			base.LargeChange = Math.Max(1, Math.Min(Resolution, (int)(m_LargeChange * ValueScale)));
+			base.SmallChange = Math.Max(1, Math.Min(Resolution, (int)(m_SmallChange * ValueScale)));
+			base.Value = Math.Max(0, Math.Min(Resolution - base.LargeChange + 1, (int)((m_Value - (double)m_Minimum) * ValueScale)));
 		}
 
 		private void OnBaseScroll(object sender, ScrollEventArgs e)
 		{
-			m_Value = (int)Math.Min(m_Maximum, m_Minimum + e.NewValue / Scale);
+			m_Value = (int)Math.Min(m_Maximum, m_Minimum + e.NewValue / ValueScale);
 			if (Scroll != null)
 				Scroll(this, new ScrollEventArgs(e.Type, m_Value));
 		}
