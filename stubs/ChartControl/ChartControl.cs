@@ -377,7 +377,7 @@ namespace ChartControl
 					float sx = t.TransWorldToScreen_X(x);
 					g.DrawLine(pen, sx, m_ChartArea.Top, sx, m_ChartArea.Bottom);
 				}
-				foreach (double y in m_YAxis.CalculateTicks(t.m_ymin, t.m_ymax))
+				foreach (double y in m_YAxis.TickValues())
 				{
 					float sy = t.TransWorldToScreen_Y(y);
 					g.DrawLine(pen, m_ChartArea.Left, sy, m_ChartArea.Right, sy);

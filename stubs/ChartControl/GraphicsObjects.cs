@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Globalization;
+using System.Linq;
 using CommonDataStructures;
 using CommonDataStructures.SISystem;
 
@@ -552,6 +553,14 @@ namespace ChartControl
 			return Normalize ? (TheTransform.m_ymax != 0 ? TheTransform.m_ymax : 1) : Math.Pow(10, exponent);
 		}
 
+		/// <summary>The world values of the ticks: nice values of the labels.</summary>
+		public IEnumerable<double> TickValues()
+		{
+			int exponent;
+			double divisor = Divisor(out exponent);
+			return CalculateTicks(TheTransform.m_ymin / divisor, TheTransform.m_ymax / divisor).Select(v => v * divisor);
+		}
+
 		/// <summary>The width the labels and the description need.</summary>
 		public float CalculateWidth(Graphics g)
 		{
@@ -560,8 +569,8 @@ namespace ChartControl
 			int exponent;
 			double divisor = Divisor(out exponent);
 			float width = g.MeasureString(UnitText(exponent), LabelFont).Width / 2;
-			foreach (double v in CalculateTicks(TheTransform.m_ymin, TheTransform.m_ymax))
-				width = Math.Max(width, g.MeasureString(Label(v / divisor), LabelFont).Width);
+			foreach (double v in CalculateTicks(TheTransform.m_ymin / divisor, TheTransform.m_ymax / divisor))
+				width = Math.Max(width, g.MeasureString(Label(v), LabelFont).Width);
 			return width + TickLength + 4 + g.MeasureString("Ag", DescFont).Height;
 		}
 
@@ -577,11 +586,11 @@ namespace ChartControl
 			using (SolidBrush desc = new SolidBrush(DescColor))
 			{
 				g.DrawLine(line, ChartArea.Left, ChartArea.Top, ChartArea.Left, ChartArea.Bottom);
-				foreach (double v in CalculateTicks(TheTransform.m_ymin, TheTransform.m_ymax))
+				foreach (double v in CalculateTicks(TheTransform.m_ymin / divisor, TheTransform.m_ymax / divisor))
 				{
-					float y = TheTransform.TransWorldToScreen_Y(v);
+					float y = TheTransform.TransWorldToScreen_Y(v * divisor);
 					g.DrawLine(tick, ChartArea.Left - TickLength, y, ChartArea.Left, y);
-					string text = Label(v / divisor);
+					string text = Label(v);
 					SizeF size = g.MeasureString(text, LabelFont);
 					g.DrawString(text, LabelFont, label, ChartArea.Left - TickLength - 2 - size.Width, y - size.Height / 2);
 				}
