@@ -207,8 +207,12 @@ namespace CommonDataStructures
 			uint first, last;
 			if (GetRangeBounds(axisMin, axisMax, graph, out first, out last) == 0)
 			{
+				// no sample in the range: the two samples around it, where the line crosses it
 				pauses = new uint[0];
-				return new PointF[0];
+				uint next = 0;
+				while (next < graph.Count && graph[next].AxisValue < Math.Min(axisMin, axisMax))
+					next++;
+				return !withNeighbours || next == 0 || next == graph.Count ? new PointF[0] : new[] { graph[next - 1].ToPointF(), graph[next].ToPointF() };
 			}
 			uint inRange = last - first + 1;
 			if (clusterSize <= 1 && pixelWidth > 0 && inRange > 4 * (uint)pixelWidth)
