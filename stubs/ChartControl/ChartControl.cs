@@ -335,9 +335,7 @@ namespace ChartControl
 			Rectangle area = CalculateOptimalChartArea(grfx, ChartRect);
 			if (area != m_ChartArea)
 				SetChartArea(area);
-			UpdateTransform();
 			ApplyAxisStyle();
-			m_YAxis.DrawMinorTicks = false;
 			using (SolidBrush brush = new SolidBrush(BackColor))
 				grfx.FillRectangle(brush, ChartRect);
 			using (SolidBrush brush = new SolidBrush(ChartBackColor))

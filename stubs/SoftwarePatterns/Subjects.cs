@@ -172,7 +172,7 @@ namespace SoftwarePatterns
 		private static T Copy(T value)
 		{
 			ICloneable cloneable = value as ICloneable;
-			return cloneable != null && !(value is string) ? (T)cloneable.Clone() : value;
+			return cloneable != null ? (T)cloneable.Clone() : value;
 		}
 
 		void ISubjectEntry.Set(object value) { Set((T)value); }

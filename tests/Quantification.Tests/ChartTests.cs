@@ -86,8 +86,8 @@ namespace Quantification.Tests
 			return (T)type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(obj);
 		}
 
-		/// <summary>Pixels of a bitmap that are neither white nor grey.</summary>
-		private static int ColouredOrDarkPixels(Bitmap bitmap)
+		/// <summary>Pixels of a bitmap darker than its background and grid: axes, texts and curves.</summary>
+		private static int DarkPixels(Bitmap bitmap)
 		{
 			int count = 0;
 			for (int x = 0; x < bitmap.Width; x++)
@@ -200,12 +200,12 @@ namespace Quantification.Tests
 			var creator = new QuantificationSingleChartObserverCreator();
 			creator.Construct(entries, results.SystemOfUnits, null, null);
 			creator.Initialize(empty.Select(new Hashtable(), ""), SelectorName.ROIs);
-			int axesOnly = ColouredOrDarkPixels(creator.CreateChartBitmap());
+			int axesOnly = DarkPixels(creator.CreateChartBitmap());
 			creator.Initialize(results.Select(new Hashtable(), ""), SelectorName.ROIs);
 			Bitmap picture = creator.CreateChartBitmap();
 
 			Assert.Equal(new Size(600, 400), picture.Size);
-			Assert.True(ColouredOrDarkPixels(picture) > axesOnly + 1000);
+			Assert.True(DarkPixels(picture) > axesOnly + 1000);
 		}
 
 		[Fact]
