@@ -1,13 +1,16 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
 using CommonDataStructures;
 using SoftwarePatterns;
 
 namespace Quantification
 {
 	/// <summary>
-	/// The settings of a quantification tool's charts and tables: the ROI and channel selection
-	/// lists and the sort order. Given the tool's results, it fills the selection lists from them.
+	/// The settings of a quantification tool's charts and tables: the ROI, channel and further
+	/// graph selection lists, the sort order and the X range. Given the tool's results, it fills
+	/// the selection lists and the X range from them.
 	/// </summary>
 	public class ChartSubjectEntries : IDisposable
 	{
@@ -21,9 +24,18 @@ namespace Quantification
 		/// <summary>How the results are split into tables and charts.</summary>
 		public ITSubjectEntry<EQuantifyDisplaySort> Sorting;
 
+		/// <summary>Whether the further results get a chart each or one per unit.</summary>
 		public ITSubjectEntry<bool> Sorting_SplitOtherCharts;
 
+		/// <summary>Whether the gallery of the source image's frames is shown under the charts.</summary>
 		public ITSubjectEntry<bool> Sorting_ShowImageGallery;
+		public ITSubjectEntry<bool> Show_ShowImageGallery;
+
+		/// <summary>The graphs (<see cref="ROIChannelInfo"/>) of the further results, named "main selector_result name".</summary>
+		public ITSubjectEntry<ArrayList> OtherGraphSelection;
+
+		/// <summary>The calculator whose results are shown.</summary>
+		public ITSubjectEntry<string> CalculatorSelection;
 
 		/// <summary>The X range of the tool's charts and the part in view.</summary>
 		public ITSubjectEntry<GlobalChartDimensions> GlobalChartDimensionEntry;
@@ -69,6 +81,9 @@ namespace Quantification
 			Sorting = subject.CreateEntry<EQuantifyDisplaySort>("Sorting", EQuantifyDisplaySort.ByChannels);
 			Sorting_SplitOtherCharts = subject.CreateEntry<bool>("Sorting_SplitOtherCharts", false);
 			Sorting_ShowImageGallery = subject.CreateEntry<bool>("Sorting_ShowImageGallery", true);
+			Show_ShowImageGallery = subject.CreateEntry<bool>("Show_ShowImageGallery", true);
+			OtherGraphSelection = subject.CreateEntry<ArrayList>("OtherGraphSelection", new ArrayList());
+			CalculatorSelection = subject.CreateEntry<string>("CalculatorSelection", "");
 			GlobalChartDimensionEntry = subject.CreateEntry<GlobalChartDimensions>("GlobalChartDimension", new GlobalChartDimensions());
 			XAutoScalingTypeEntry = subject.CreateEntry<EAutoScalingType>("XAutoScalingType", EAutoScalingType.OptimumView);
 			YAutoScalingTypeEntry = subject.CreateEntry<EAutoScalingType>("YAutoScalingType", EAutoScalingType.FixedToData);
@@ -97,7 +112,7 @@ namespace Quantification
 			{
 				m_Observer = SubjectManager.CreateObserver("ChartSubjectEntries." + subjectName);
 				m_Observer.UpdateEvent += OnUpdateObserver;
-				m_Observer.Register(m_Results.GetResults(m_Results.MainQuantResultID).SubjectEntry);
+				m_Observer.Register(m_Results.SubjectEntry);
 				UpdateSelections();
 			}
 		}
@@ -121,15 +136,56 @@ namespace Quantification
 			UpdateSelections();
 		}
 
-		/// <summary>Lists the ROIs and channels of the main results, keeping what was deselected.</summary>
+		/// <summary>
+		/// Lists the ROIs and channels of the main results and the graphs of the further ones,
+		/// keeping what was deselected, and sets the X range to that of all graphs.
+		/// </summary>
 		private void UpdateSelections()
 		{
 			IQuantificationResults results = m_Results.GetResults(m_Results.MainQuantResultID);
 			UpdateSelection(ROISelection, results.GetSelectorPossibilities(SelectorName.ROIs), SelectorName.ROIs);
 			UpdateSelection(ChannelSelection, results.GetSelectorPossibilities(SelectorName.Channels), SelectorName.Channels);
+
+			ArrayList otherGraphs = new ArrayList();
+			ArrayList otherTexts = new ArrayList();
+			List<IGraph> graphs = new List<IGraph>();
+			foreach (IQuantificationResults res in m_Results.GetExistingQuantificationResults())
+			{
+				m_Observer.Register(res.SubjectEntry);
+				foreach (ResultObject obj in res.GetAllResultObjects())
+				{
+					if (obj.Object is IGraph)
+					{
+						graphs.Add((IGraph)obj.Object);
+						if (res.ID != m_Results.MainQuantResultID)
+						{
+							otherGraphs.Add(res.Selectors[0] + "_" + obj.Name);
+							otherTexts.Add(obj.Name);
+						}
+					}
+				}
+			}
+			UpdateSelection(OtherGraphSelection, otherGraphs, SelectorName.ROIs, otherTexts);
+			UpdateGlobalChartDimension(graphs);
 		}
 
-		private static void UpdateSelection(ITSubjectEntry<ArrayList> entry, ArrayList values, string selector)
+		/// <summary>Sets the X range to that of the graphs' axes and shows all of it, unless it is unchanged.</summary>
+		private void UpdateGlobalChartDimension(List<IGraph> graphs)
+		{
+			if (graphs.Count == 0)
+				return;
+			GlobalChartDimensions dim = GlobalChartDimensionEntry.Value;
+			double min = graphs.Min(g => Math.Min(g.Axis.Min, g.Axis.Max));
+			double max = graphs.Max(g => Math.Max(g.Axis.Min, g.Axis.Max));
+			if (dim.GlobalXMin == min && dim.GlobalXMax == max && dim.XUnit == graphs[0].Axis.Unit)
+				return;
+			dim.GlobalXMin = dim.ViewXMin = min;
+			dim.GlobalXMax = dim.ViewXMax = max;
+			dim.XUnit = graphs[0].Axis.Unit;
+			GlobalChartDimensionEntry.Set(dim);
+		}
+
+		private static void UpdateSelection(ITSubjectEntry<ArrayList> entry, ArrayList values, string selector, ArrayList texts = null)
 		{
 			ArrayList oldList = entry.Value;
 			ArrayList newList = new ArrayList();
@@ -143,7 +199,10 @@ namespace Quantification
 					if (old.name == name)
 						selected = old.Selected;
 				}
-				newList.Add(new ROIChannelInfo(name, selector, selected));
+				ROIChannelInfo info = new ROIChannelInfo(name, selector, selected);
+				if (texts != null)
+					info.Text = (string)texts[i];
+				newList.Add(info);
 				if (!changed && ((ROIChannelInfo)oldList[i]).name != name)
 					changed = true;
 			}

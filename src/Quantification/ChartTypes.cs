@@ -94,6 +94,15 @@ namespace Quantification
 		}
 	}
 
+	/// <summary>The Y scaling a chart container keeps for one of its charts.</summary>
+	public class ChartScalingParams
+	{
+		public double ymin;
+		public double ymax;
+		public EScalingType YScalingType;
+		public EAutoScalingType YAutoScalingType;
+	}
+
 	/// <summary>The position of the viewer in a stack, shown as a marker on the stack axis.</summary>
 	public class PositionMarker
 	{

@@ -35,10 +35,18 @@ namespace Quantification
 		/// <summary>The image the host viewer shows.</summary>
 		public ITSubjectEntry<string> ViewerCurrentImage;
 
+		/// <summary>The data container element (an image or a collection of images) the host viewer shows, 0 for none.</summary>
+		public ITSubjectEntry<int> ViewerInputElementID;
+
+		/// <summary>The channels the host viewer shows: bit n for channel n.</summary>
+		public ITSubjectEntry<ulong> ViewerActiveChannelMask;
+
 		public SourceData()
 			: base("SourceData")
 		{
 			ViewerCurrentImage = m_Subject.CreateEntry<string>("ViewerCurrentImage", "");
+			ViewerInputElementID = m_Subject.CreateEntry<int>("ViewerInputElementID", 0);
+			ViewerActiveChannelMask = m_Subject.CreateEntry<ulong>("ViewerActiveChannelMask", ulong.MaxValue);
 		}
 	}
 

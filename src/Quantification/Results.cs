@@ -4,6 +4,8 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Drawing2D;
 using System.Linq;
+using CommonDataStructures;
+using CommonDataStructures.ClonableGenericCollections;
 using CommonDataStructures.SISystem;
 using SoftwarePatterns;
 
@@ -53,6 +55,20 @@ namespace Quantification
 			return SelectorColors.ContainsKey(selector ?? "") ? (Color)SelectorColors[selector] : QuantificationColor.Default;
 		}
 
+		/// <summary>The smallest value of the result's graph (0 for other results).</summary>
+		public double GetSelectorMinPossVal(string selector)
+		{
+			IGraph graph = Object as IGraph;
+			return graph != null && graph.Count > 0 ? Enumerable.Range(0, (int)graph.Count).Min(i => graph[(uint)i].Value) : 0;
+		}
+
+		/// <summary>The largest value of the result's graph (0 for other results).</summary>
+		public double GetSelectorMaxPossVal(string selector)
+		{
+			IGraph graph = Object as IGraph;
+			return graph != null && graph.Count > 0 ? Enumerable.Range(0, (int)graph.Count).Max(i => graph[(uint)i].Value) : 0;
+		}
+
 		/// <summary>The line style of the result's curve under a selector: every curve is drawn solid.</summary>
 		public DashStyle GetSelectorLineStyle(string selector)
 		{
@@ -76,6 +92,24 @@ namespace Quantification
 
 		/// <summary>The host's system-of-units configuration the results are shown in.</summary>
 		ITSubjectEntryReadOnly<LMSQuantityConfiguration> SystemOfUnits { get; }
+
+		/// <summary>The name of the results.</summary>
+		string Name { get; }
+
+		/// <summary>The selector names the results are filed under, the main one first.</summary>
+		ArrayList Selectors { get; }
+
+		/// <summary>The viewer's positions shown on the charts of the results.</summary>
+		ITSubjectEntry<ClonableList<PositionMarker>> PositionMarkers { get; }
+
+		/// <summary>All results, in the order they were added.</summary>
+		ArrayList GetAllResultObjects();
+
+		/// <summary>The smallest value the results can take (of the image they were measured on); 0 when not known.</summary>
+		double GetMinimalPossibleValue();
+
+		/// <summary>The largest value the results can take; 0 when not known.</summary>
+		double GetMaximalPossibleValue();
 	}
 
 	/// <summary>The results of one quantification.</summary>
@@ -83,6 +117,8 @@ namespace Quantification
 	{
 		private readonly ArrayList m_Objects = new ArrayList();
 		private readonly ITSubjectEntry<int> m_SubjectEntry;
+		private double m_MinimalPossibleValue;
+		private double m_MaximalPossibleValue;
 
 		public QuantificationResults(uint id)
 		{
@@ -90,11 +126,42 @@ namespace Quantification
 			ISubject subject = SubjectManager.CreateSubject("QuantificationResults" + id);
 			m_SubjectEntry = subject.CreateEntry<int>("Changes", 0);
 			SystemOfUnits = subject.CreateEntry<LMSQuantityConfiguration>("SystemOfUnits", new LMSQuantityConfiguration());
+			PositionMarkers = subject.CreateEntry<ClonableList<PositionMarker>>("PositionMarkers", new ClonableList<PositionMarker>());
+			Selectors = new ArrayList { SelectorName.ROIs, SelectorName.Channels };
 		}
 
 		public uint ID { get; private set; }
 
 		public ITSubjectEntryReadOnly<LMSQuantityConfiguration> SystemOfUnits { get; private set; }
+
+		public string Name { get; set; } = "";
+
+		public ArrayList Selectors { get; private set; }
+
+		public ITSubjectEntry<ClonableList<PositionMarker>> PositionMarkers { get; private set; }
+
+		public ArrayList GetAllResultObjects()
+		{
+			return new ArrayList(m_Objects);
+		}
+
+		/// <summary>Sets the range the values can take, such as the grey values of the measured image.</summary>
+		public void SetPossibleValueRange(double min, double max)
+		{
+			m_MinimalPossibleValue = min;
+			m_MaximalPossibleValue = max;
+			m_SubjectEntry.Set(m_SubjectEntry.Value + 1);
+		}
+
+		public double GetMinimalPossibleValue()
+		{
+			return m_MinimalPossibleValue;
+		}
+
+		public double GetMaximalPossibleValue()
+		{
+			return m_MaximalPossibleValue;
+		}
 
 		public ISubjectEntryReadOnly SubjectEntry
 		{
@@ -179,6 +246,21 @@ namespace Quantification
 		{
 			get { return m_SubjectEntry; }
 		}
+
+		/// <summary>The system of units of the main results.</summary>
+		public ITSubjectEntryReadOnly<LMSQuantityConfiguration> SystemOfUnits
+		{
+			get { return GetResults(MainQuantResultID).SystemOfUnits; }
+		}
+
+		/// <summary>The position markers of the main results.</summary>
+		public ITSubjectEntry<ClonableList<PositionMarker>> PositionMarkers
+		{
+			get { return GetResults(MainQuantResultID).PositionMarkers; }
+		}
+
+		/// <summary>The acquisition events shown on the charts.</summary>
+		public EventMarkers EventMarkers { get; private set; } = new EventMarkers();
 
 		/// <summary>The results of an ID, or null.</summary>
 		public IQuantificationResults GetResults(uint id)

@@ -25,9 +25,13 @@ namespace Quantification
 		/// <summary>Whether the results of this value are shown.</summary>
 		public bool Selected;
 
+		/// <summary>The text shown for the value.</summary>
+		public string Text;
+
 		public ROIChannelInfo(string name, string selectorName, bool selected)
 		{
 			this.name = name;
+			Text = name;
 			SelectorName = selectorName;
 			Selected = selected;
 		}

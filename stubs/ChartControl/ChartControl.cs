@@ -117,7 +117,6 @@ namespace ChartControl
 		private LMSContextMenu m_ContextMenu;
 		private bool m_bRangeDragging;
 		private Point m_DragStart;
-		private bool m_bSilentRangeBar;
 		private static readonly Bitmap s_MeasureBitmap = new Bitmap(1, 1);
 
 		public LMSChartControl()
@@ -179,6 +178,13 @@ namespace ChartControl
 		public bool ShowLineGraphPoints { get; set; }
 		/// <summary>Whether the user has chosen the Y scaling.</summary>
 		public bool AutoScalingChangedByUser { get; set; }
+		/// <summary>The Y scaling type, which the chart keeps for its owner.</summary>
+		public EScalingType YScaling { get; set; }
+		/// <summary>The area the graphs are drawn in.</summary>
+		public Rectangle ChartArea { get { return m_ChartArea; } }
+		/// <summary>The X data range.</summary>
+		public double XAxisMin { get { return m_XAxisMin; } }
+		public double XAxisMax { get { return m_XAxisMax; } }
 
 		/// <summary>How the Y axis is scaled: to the objects' bounds (FixedToData) or to YAxisMin..YAxisMax.</summary>
 		public EAutoScalingType AutoScalingType
@@ -292,12 +298,12 @@ namespace ChartControl
 			{
 				axis.TheTransform = m_Chart.TheTransform;
 				axis.ChartArea = m_ChartArea;
-				axis.LabelFont = FontLabelText;
-				axis.DescFont = FontDescText;
+				axis.FontLabelText = FontLabelText;
+				axis.FontDescText = FontDescText;
 				axis.LineColor = AxisLineColor;
 				axis.TickColor = TickColor;
-				axis.LabelColor = LabelTextColor;
-				axis.DescColor = DescTextColor;
+				axis.LabelTextColor = LabelTextColor;
+				axis.DescTextColor = DescTextColor;
 			}
 		}
 
@@ -529,19 +535,13 @@ namespace ChartControl
 			Invalidate();
 		}
 
-		private void OnRangeBarDataChanged(object sender, EventArgs e)
-		{
-			if (!m_bSilentRangeBar)
-				OnRangeSelectionEventDataChanged(sender, e);
-		}
-
 		private void EnsureRangeSelectionBar()
 		{
 			if (m_RangeSelectionBar != null)
 				return;
 			m_RangeSelectionBar = new LMSMultipleRangeBar();
 			m_RangeSelectionBar.Height = m_RangeSelectionBar.MinHeight;
-			m_RangeSelectionBar.EventDataChanged += OnRangeBarDataChanged;
+			m_RangeSelectionBar.EventDataChanged += OnRangeSelectionEventDataChanged;
 			Controls.Add(m_RangeSelectionBar);
 		}
 
@@ -580,10 +580,10 @@ namespace ChartControl
 		{
 			EnsureRangeSelectionBar();
 			UpdateRangeSelectionControl(false);
-			m_bSilentRangeBar = !bGenerateEvent;
 			m_RangeSelectionBar.AddRangeMarker();
-			m_bSilentRangeBar = false;
 			PlaceRangeSelectionBar();
+			if (bGenerateEvent)
+				OnRangeSelectionEventDataChanged(m_RangeSelectionBar, EventArgs.Empty);
 		}
 
 		/// <summary>Removes the active (or last) range selection.</summary>
@@ -591,10 +591,11 @@ namespace ChartControl
 		{
 			if (m_RangeSelectionBar == null)
 				return;
-			m_bSilentRangeBar = !bGenerateEvent;
-			m_RangeSelectionBar.RemoveActiveRangeMarker();
-			m_bSilentRangeBar = false;
+			int index = m_RangeSelectionBar.ActiveControl();
+			m_RangeSelectionBar.RemoveControl(index >= 0 ? index : m_RangeSelectionBar.NumberOfRangeMarkers - 1);
 			PlaceRangeSelectionBar();
+			if (bGenerateEvent)
+				OnRangeSelectionEventDataChanged(m_RangeSelectionBar, EventArgs.Empty);
 		}
 
 		/// <summary>Shows the given range selections.</summary>
@@ -603,11 +604,9 @@ namespace ChartControl
 			if (m_RangeSelectionBar == null && x1.Count == 0)
 				return;
 			EnsureRangeSelectionBar();
-			m_bSilentRangeBar = true;
 			m_RangeSelectionBar.RemoveAllRangeMarkers();
 			for (int i = 0; i < x1.Count; i++)
-				m_RangeSelectionBar.AddRangeMarker(x1[i], x2[i]);
-			m_bSilentRangeBar = false;
+				m_RangeSelectionBar.AddControl(x1[i], x2[i]);
 			PlaceRangeSelectionBar();
 		}
 		#endregion

@@ -18,7 +18,13 @@ namespace CommonDataStructures
 		OptimumView = 4,
 		Total = OptimumView,
 		ManuallyDataBased = 16,
-		AutoSingleGraph = 32
+		AutoSingleGraph = 32,
+		/// <summary>Y: fixed limits (the container's name of False).</summary>
+		ManualFixed = False,
+		/// <summary>Y: follows the data of all graphs of the chart (the container's name of FixedToData).</summary>
+		AutoAllGraphs = FixedToData,
+		/// <summary>Both axes follow the data.</summary>
+		AutoAll = FixedToData | FixedToDefault
 	}
 }
 

@@ -431,12 +431,12 @@ namespace ChartControl
 		public ScaleTransform TheTransform;
 		public RectangleF ChartArea;
 		public LMSQuantityConfiguration SystemOfUnits = new LMSQuantityConfiguration();
-		public Font LabelFont = new Font("Arial", 7);
-		public Font DescFont = new Font("Arial", 10);
+		public Font FontLabelText = new Font("Arial", 7);
+		public Font FontDescText = new Font("Arial", 10);
 		public Color LineColor = Color.Black;
 		public Color TickColor = Color.Black;
-		public Color LabelColor = Color.Black;
-		public Color DescColor = Color.Black;
+		public Color LabelTextColor = Color.Black;
+		public Color DescTextColor = Color.Black;
 		protected const int TickLength = 5;
 
 		/// <summary>Ticks at multiples of 1, 2 or 5 times a power of ten between min and max.</summary>
@@ -493,7 +493,7 @@ namespace ChartControl
 
 		public float CalculateXAxisDrawRectHeight(Graphics g)
 		{
-			return TickLength + 2 + g.MeasureString("0", LabelFont).Height + 2 + g.MeasureString("Ag", DescFont).Height + 2;
+			return TickLength + 2 + g.MeasureString("0", FontLabelText).Height + 2 + g.MeasureString("Ag", FontDescText).Height + 2;
 		}
 
 		public void Draw(Graphics g)
@@ -508,8 +508,8 @@ namespace ChartControl
 			float labelTop = ChartArea.Bottom + TickLength + 2;
 			using (Pen line = new Pen(LineColor))
 			using (Pen tick = new Pen(TickColor))
-			using (SolidBrush label = new SolidBrush(LabelColor))
-			using (SolidBrush desc = new SolidBrush(DescColor))
+			using (SolidBrush label = new SolidBrush(LabelTextColor))
+			using (SolidBrush desc = new SolidBrush(DescTextColor))
 			{
 				g.DrawLine(line, ChartArea.Left, ChartArea.Bottom, ChartArea.Right, ChartArea.Bottom);
 				List<double> ticks = CalculateTicks(min, max);
@@ -518,8 +518,8 @@ namespace ChartControl
 					float x = TheTransform.TransWorldToScreen_X(v);
 					g.DrawLine(tick, x, ChartArea.Bottom, x, ChartArea.Bottom + TickLength);
 					string text = Label(v / Math.Pow(10, exponent));
-					float w = g.MeasureString(text, LabelFont).Width;
-					g.DrawString(text, LabelFont, label, x - w / 2, labelTop);
+					float w = g.MeasureString(text, FontLabelText).Width;
+					g.DrawString(text, FontLabelText, label, x - w / 2, labelTop);
 				}
 				if (DrawMinorTicks && ticks.Count > 1)
 				{
@@ -532,10 +532,10 @@ namespace ChartControl
 					}
 				}
 				string unit = UnitText(exponent);
-				float unitWidth = g.MeasureString(unit, LabelFont).Width;
-				float descTop = labelTop + g.MeasureString("0", LabelFont).Height + 2;
-				g.DrawString(unit, LabelFont, label, ChartArea.Right - unitWidth, descTop);
-				g.DrawString(DescText, DescFont, desc, ChartArea.Left, descTop);
+				float unitWidth = g.MeasureString(unit, FontLabelText).Width;
+				float descTop = labelTop + g.MeasureString("0", FontLabelText).Height + 2;
+				g.DrawString(unit, FontLabelText, label, ChartArea.Right - unitWidth, descTop);
+				g.DrawString(DescText, FontDescText, desc, ChartArea.Left, descTop);
 			}
 		}
 	}
@@ -568,10 +568,10 @@ namespace ChartControl
 				return 40;
 			int exponent;
 			double divisor = Divisor(out exponent);
-			float width = g.MeasureString(UnitText(exponent), LabelFont).Width / 2;
+			float width = g.MeasureString(UnitText(exponent), FontLabelText).Width / 2;
 			foreach (double v in CalculateTicks(TheTransform.m_ymin / divisor, TheTransform.m_ymax / divisor))
-				width = Math.Max(width, g.MeasureString(Label(v), LabelFont).Width);
-			return width + TickLength + 4 + g.MeasureString("Ag", DescFont).Height;
+				width = Math.Max(width, g.MeasureString(Label(v), FontLabelText).Width);
+			return width + TickLength + 4 + g.MeasureString("Ag", FontDescText).Height;
 		}
 
 		public void Draw(Graphics g)
@@ -582,8 +582,8 @@ namespace ChartControl
 			double divisor = Divisor(out exponent);
 			using (Pen line = new Pen(LineColor))
 			using (Pen tick = new Pen(TickColor))
-			using (SolidBrush label = new SolidBrush(LabelColor))
-			using (SolidBrush desc = new SolidBrush(DescColor))
+			using (SolidBrush label = new SolidBrush(LabelTextColor))
+			using (SolidBrush desc = new SolidBrush(DescTextColor))
 			{
 				g.DrawLine(line, ChartArea.Left, ChartArea.Top, ChartArea.Left, ChartArea.Bottom);
 				foreach (double v in CalculateTicks(TheTransform.m_ymin / divisor, TheTransform.m_ymax / divisor))
@@ -591,19 +591,19 @@ namespace ChartControl
 					float y = TheTransform.TransWorldToScreen_Y(v * divisor);
 					g.DrawLine(tick, ChartArea.Left - TickLength, y, ChartArea.Left, y);
 					string text = Label(v);
-					SizeF size = g.MeasureString(text, LabelFont);
-					g.DrawString(text, LabelFont, label, ChartArea.Left - TickLength - 2 - size.Width, y - size.Height / 2);
+					SizeF size = g.MeasureString(text, FontLabelText);
+					g.DrawString(text, FontLabelText, label, ChartArea.Left - TickLength - 2 - size.Width, y - size.Height / 2);
 				}
 				string unit = Normalize ? "" : UnitText(exponent);
-				SizeF unitSize = g.MeasureString(unit, LabelFont);
-				g.DrawString(unit, LabelFont, label, Math.Max(0, ChartArea.Left - unitSize.Width / 2), ChartArea.Top - unitSize.Height - 2);
+				SizeF unitSize = g.MeasureString(unit, FontLabelText);
+				g.DrawString(unit, FontLabelText, label, Math.Max(0, ChartArea.Left - unitSize.Width / 2), ChartArea.Top - unitSize.Height - 2);
 				if (!String.IsNullOrEmpty(DescText))
 				{
 					GraphicsState state = g.Save();
-					SizeF size = g.MeasureString(DescText, DescFont);
+					SizeF size = g.MeasureString(DescText, FontDescText);
 					g.TranslateTransform(0, ChartArea.Top + ChartArea.Height / 2 + size.Width / 2);
 					g.RotateTransform(-90);
-					g.DrawString(DescText, DescFont, desc, 0, 0);
+					g.DrawString(DescText, FontDescText, desc, 0, 0);
 					g.Restore(state);
 				}
 			}

@@ -37,16 +37,26 @@ namespace CommonDataStructures
 		}
 	}
 
-	/// <summary>The physical axis of a graph.</summary>
+	/// <summary>The physical axis of a graph: the axis value of each sample.</summary>
 	public class GraphAxis
 	{
+		private readonly List<double> m_Values = new List<double>();
 		public string Label;
 		public string Unit;
 
+		/// <summary>Number of samples.</summary>
+		public int Count { get { return m_Values.Count; } }
+		/// <summary>The axis value of a sample.</summary>
+		public double this[int index] { get { return m_Values[index]; } }
 		/// <summary>Axis value of the first sample (0 when empty).</summary>
-		public double Min { get; internal set; }
+		public double Min { get { return Count > 0 ? m_Values[0] : 0; } }
 		/// <summary>Axis value of the last sample (0 when empty).</summary>
-		public double Max { get; internal set; }
+		public double Max { get { return Count > 0 ? m_Values[Count - 1] : 0; } }
+
+		internal void Add(double value)
+		{
+			m_Values.Add(value);
+		}
 	}
 
 	/// <summary>A sampled curve along a physical axis.</summary>
@@ -94,9 +104,7 @@ namespace CommonDataStructures
 		public void Add(double axisValue, double value, bool pauseAfter = false)
 		{
 			m_Samples.Add(new PhysicalGraphValue { AxisIndex = (uint)m_Samples.Count, AxisValue = axisValue, Value = value, PauseAfter = pauseAfter });
-			if (m_Samples.Count == 1)
-				Axis.Min = axisValue;
-			Axis.Max = axisValue;
+			Axis.Add(axisValue);
 		}
 	}
 

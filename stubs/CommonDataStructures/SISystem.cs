@@ -4,8 +4,8 @@ using System.Globalization;
 
 namespace CommonDataStructures.SISystem
 {
-	/// <summary>How a quantity is written.</summary>
-	public enum EnumDataFormat { Standard, Exponent }
+	/// <summary>How a quantity is written: Standard (Automatic) plain where readable, else with SI prefix; Exponent always with SI prefix.</summary>
+	public enum EnumDataFormat { Standard, Automatic = Standard, Exponent }
 
 	/// <summary>The host's system-of-units configuration.</summary>
 	public class LMSQuantityConfiguration : ICloneable
@@ -73,17 +73,28 @@ namespace CommonDataStructures.SISystem
 		/// <summary>Value and unit, with SI prefix where the unit takes one.</summary>
 		public override string ToString()
 		{
+			return ToString(null);
+		}
+
+		/// <summary>As <see cref="ToString()"/> with the given number of decimals.</summary>
+		public string ToStringPrecision(int digits)
+		{
+			return ToString("F" + digits);
+		}
+
+		private string ToString(string numberFormat)
+		{
 			CultureInfo inv = CultureInfo.InvariantCulture;
 			string unit = BaseUnit ?? "";
 			if (UseImperialUnits && unit == "m")
-				return Text((Value / 0.0254).ToString("G4", inv), "in");
+				return Text((Value / 0.0254).ToString(numberFormat ?? "G4", inv), "in");
 			if (double.IsNaN(Value) || LMSUnits.UnitForbidsPotentials(unit))
-				return Text(Value.ToString("G4", inv), unit);
+				return Text(Value.ToString(numberFormat ?? "G4", inv), unit);
 			double abs = Math.Abs(Value);
 			if (Format == EnumDataFormat.Standard && (abs == 0 || (abs >= 0.001 && abs < 100000)))
-				return Text(Value.ToString("G6", inv), unit);
+				return Text(Value.ToString(numberFormat ?? "G6", inv), unit);
 			int exp = Math.Max(-12, Math.Min(12, GetNiceExponent(Value)));
-			return Text((Value / Math.Pow(10, exp)).ToString("G4", inv), s_Prefixes[exp / 3 + 4] + unit);
+			return Text((Value / Math.Pow(10, exp)).ToString(numberFormat ?? "G4", inv), s_Prefixes[exp / 3 + 4] + unit);
 		}
 
 		private static string Text(string number, string unit)

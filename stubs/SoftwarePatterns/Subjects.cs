@@ -41,8 +41,8 @@ namespace SoftwarePatterns
 		new T Value { get; set; }
 	}
 
-	/// <summary>A named group of entries.</summary>
-	public interface ISubject
+	/// <summary>A named group of entries; disposing it detaches its entries from their observers.</summary>
+	public interface ISubject : IDisposable
 	{
 		string Name { get; }
 		ITSubjectEntry<T> CreateEntry<T>(string name, T defaultValue);
@@ -116,6 +116,8 @@ namespace SoftwarePatterns
 
 		private class Subject : ISubject
 		{
+			private readonly List<SubjectEntryBase> m_Entries = new List<SubjectEntryBase>();
+
 			public Subject(string name)
 			{
 				Name = name;
@@ -125,7 +127,18 @@ namespace SoftwarePatterns
 
 			public ITSubjectEntry<T> CreateEntry<T>(string name, T defaultValue)
 			{
-				return new SubjectEntry<T>(Name + "." + name, defaultValue);
+				SubjectEntry<T> entry = new SubjectEntry<T>(Name + "." + name, defaultValue);
+				m_Entries.Add(entry);
+				return entry;
+			}
+
+			public void Dispose()
+			{
+				foreach (SubjectEntryBase entry in m_Entries)
+				{
+					foreach (Observer observer in entry.Observers.ToArray())
+						observer.UnRegister((ISubjectEntryReadOnly)entry);
+				}
 			}
 		}
 	}

@@ -1,5 +1,6 @@
 // Stand-in for the maker's VelmeTro.GUI panels: a control panel with caption, caption line
-// and help icon, a scrolling panel, a double buffered panel and the charts' scroll bar.
+// and help icon, a panel with its own drawing buffer, a scrolling panel, double buffered
+// panels and the charts' scroll bar.
 using System;
 using System.Drawing;
 using System.Windows.Forms;
@@ -113,6 +114,84 @@ namespace VelmeTro.GUI
 	/// <summary>The other spelling of <see cref="LMSControlPanel"/>.</summary>
 	public class RALVONOControlPanel : LMSControlPanel { }
 
+	/// <summary>A bitmap that a control draws into and paints from.</summary>
+	public class DoubleBuffer : IDisposable
+	{
+		private Bitmap m_Bitmap;
+		private Graphics m_Graphics;
+
+		/// <summary>Drops the drawn bitmap.</summary>
+		public void ResetBuffer()
+		{
+			if (m_Graphics != null)
+				m_Graphics.Dispose();
+			if (m_Bitmap != null)
+				m_Bitmap.Dispose();
+			m_Graphics = null;
+			m_Bitmap = null;
+		}
+
+		/// <summary>The bitmap of the given size, a new one if the size differs.</summary>
+		public Bitmap GetBufferBitmap(Size size)
+		{
+			size = new Size(Math.Max(1, size.Width), Math.Max(1, size.Height));
+			if (m_Bitmap == null || m_Bitmap.Size != size)
+			{
+				ResetBuffer();
+				m_Bitmap = new Bitmap(size.Width, size.Height);
+			}
+			return m_Bitmap;
+		}
+
+		/// <summary>Graphics of the bitmap of the given size, cleared with the colour.</summary>
+		public Graphics GetBufferGraphicsDevice(Color backColor, Size size)
+		{
+			Bitmap bitmap = GetBufferBitmap(size);
+			if (m_Graphics == null)
+				m_Graphics = Graphics.FromImage(bitmap);
+			m_Graphics.Clear(backColor);
+			return m_Graphics;
+		}
+
+		/// <summary>Paints the bitmap at x, y.</summary>
+		public void PaintBuffer(Graphics grfx, int x, int y)
+		{
+			if (m_Bitmap != null)
+				grfx.DrawImageUnscaled(m_Bitmap, x, y);
+		}
+
+		public void Dispose()
+		{
+			ResetBuffer();
+		}
+	}
+
+	/// <summary>A panel with a drawing buffer.</summary>
+	public class LMSPanel : Panel
+	{
+		protected DoubleBuffer m_DoubleBuffer = new DoubleBuffer();
+
+		public LMSPanel()
+			: this(false)
+		{
+		}
+
+		public LMSPanel(bool doubleBuffered)
+		{
+			DoubleBuffered = doubleBuffered;
+		}
+
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+				m_DoubleBuffer.Dispose();
+			base.Dispose(disposing);
+		}
+	}
+
+	/// <summary>The other spelling of <see cref="LMSPanel"/>.</summary>
+	public class RALVONOPanel : LMSPanel { }
+
 	/// <summary>A panel that scrolls the controls added to it.</summary>
 	public class LMSScrollPanel : Panel
 	{
@@ -143,6 +222,9 @@ namespace VelmeTro.GUI
 			DoubleBuffered = true;
 		}
 	}
+
+	/// <summary>A double buffered panel that lays out the controls drawn on it.</summary>
+	public class LMSBufferedDrawPanel : LMSBufferedPanel { }
 
 	/// <summary>
 	/// The horizontal scroll bar of charts. It takes any range up to Int32.MaxValue and shows it

@@ -12,10 +12,8 @@ using System.Collections.Generic;
 using CommonDataStructures;
 using CommonDataStructures.SISystem;
 using VelmeTro.GUI;
-using VelmeTro.Drawing;
 using SoftwarePatterns;
 using ChartControl;
-using LifeControls;
 namespace Quantification.Forms
 {
     #region QuantificationChartContainer
