@@ -7,13 +7,15 @@ using System.IO;
 using System.Linq;
 using CommonDataStructures;
 using Quantification;
+using RALVONODataContainerWrapper;
 
 namespace QuantificationHost
 {
 	/// <summary>
 	/// The host's input: CSV files of graphs, the first column the X axis ("Name [unit]"), each
-	/// further column a graph named "ROI/Channel [unit]". The host hands the graphs and their
-	/// statistics tables to the results of the plug-in.
+	/// further column a graph named "ROI/Channel [unit]", and PNG frames of a time series. The
+	/// host hands the graphs and their statistics tables to the results of the plug-in, and the
+	/// frames as an image to its data container.
 	/// </summary>
 	public class DataFolder
 	{
@@ -56,6 +58,20 @@ namespace QuantificationHost
 				columns.Add(column);
 			}
 			return new GraphFile { XAxis = columns[0], Graphs = columns.Skip(1).ToList() };
+		}
+
+		/// <summary>The PNG files "name_*.png" of the folder, in name order, as the frames of a time series image; null where there are none.</summary>
+		public DMImage ReadFrames(string name)
+		{
+			string[] files = Directory.GetFiles(m_Folder, name + "_*.png").OrderBy(f => f, StringComparer.Ordinal).ToArray();
+			if (files.Length == 0)
+				return null;
+			List<Bitmap> frames = files.Select(f => new Bitmap(f)).ToList();
+			ImageDescription description = new ImageDescription(
+				new DimDescription(EDimIdentifier.DimensionX, (ulong)frames[0].Width),
+				new DimDescription(EDimIdentifier.DimensionY, (ulong)frames[0].Height),
+				new DimDescription(EDimIdentifier.DimensionT, (ulong)frames.Count));
+			return new DMImage(description, frames);
 		}
 
 		/// <summary>The colours of the ROIs and channels, in the order they come in a file.</summary>

@@ -7,6 +7,7 @@ using CommonDataStructures;
 using GUISubject;
 using Quantification;
 using Quantification.Forms;
+using RALVONODataContainerWrapper;
 using SoftwarePatterns;
 
 namespace QuantificationHost
@@ -19,6 +20,7 @@ namespace QuantificationHost
 	{
 		private readonly DataFolder m_Data;
 		private readonly QuantificationResults m_MotionResults = new QuantificationResults(0);
+		private readonly ChartSubjectEntries m_LineProfileChartEntries = new ChartSubjectEntries("LineProfileChart", QuanificationLogic.Instance.LineProfileResults);
 		private readonly ComboBox m_ToolSelector = new ComboBox();
 		private readonly ComboBox m_SortSelector = new ComboBox();
 		private readonly ToolStripStatusLabel m_HelpLabel = new ToolStripStatusLabel();
@@ -33,6 +35,8 @@ namespace QuantificationHost
 			LoadData();
 
 			TabControl tabs = new TabControl { Dock = DockStyle.Fill };
+			AddTab(tabs, "Intensity charts", new ModuleQuantifyIntensityChartDisplay());
+			AddTab(tabs, "Line profile charts", new ModuleQuantifySingleChartDisplay(m_LineProfileChartEntries, QuanificationLogic.Instance.LineProfileResults));
 			AddTab(tabs, "Intensity statistics", new ModuleQuantifyStatisticsDisplay());
 			AddTab(tabs, "Line profile statistics", new ModuleQuantifySingleStatisticsDisplay(QuanificationLogic.Instance.QuantifyEntries.LineProfileEntries, QuanificationLogic.Instance.LineProfileResults));
 			AddTab(tabs, "Motion statistics", new ModuleQuantifyMotionStatisticsDisplay(m_MotionResults));
@@ -54,7 +58,7 @@ namespace QuantificationHost
 
 			MenuStrip menu = new MenuStrip();
 			ToolStripMenuItem file = new ToolStripMenuItem("File");
-			file.DropDownItems.Add("Reload data", null, delegate { LoadData(); });
+			file.DropDownItems.Add("Reload data", null, delegate { LoadData(); OpenSourceImage(); });
 			file.DropDownItems.Add("Save chart picture...", null, delegate { SaveChartPicture(); });
 			file.DropDownItems.Add("Exit", null, delegate { Close(); });
 			ToolStripMenuItem view = new ToolStripMenuItem("View");
@@ -71,7 +75,7 @@ namespace QuantificationHost
 			m_Observer = SubjectManager.CreateObserver("HostForm");
 			m_Observer.UpdateEvent += delegate { m_HelpLabel.Text = "Help: " + GUISubjectNode.Instance.HelpID.Value; };
 			m_Observer.Register(GUISubjectNode.Instance.HelpID);
-			SubjectManager.Update();
+			OpenSourceImage();
 		}
 
 		private static void AddTab(TabControl tabs, string text, Control panel)
@@ -92,6 +96,14 @@ namespace QuantificationHost
 			m_Data.Load("psf.csv", (QuantificationResults)logic.PSFResults.GetResults(logic.PSFResults.MainQuantResultID));
 			m_Data.Load("motion.csv", m_MotionResults);
 			m_Data.Load("tracking.csv", logic.TrackingResults);
+			SubjectManager.Update();
+		}
+
+		/// <summary>Adds the stack profile's source image to the data container and shows it in the viewer.</summary>
+		private void OpenSourceImage()
+		{
+			DMImage frames = m_Data.ReadFrames("stackprofile");
+			QuanificationLogic.Instance.SourceData.ViewerInputElementID.Set(frames != null ? DataContainerClient.Instance().GetFactory().AddElement(frames) : 0);
 			SubjectManager.Update();
 		}
 
@@ -141,7 +153,7 @@ namespace QuantificationHost
 		{
 			EQuantifyDisplaySort sort = (EQuantifyDisplaySort)m_SortSelector.SelectedItem;
 			QuantifyEntries entries = QuanificationLogic.Instance.QuantifyEntries;
-			foreach (ChartSubjectEntries tool in new[] { entries.LineProfileEntries, entries.StackProfileEntries, entries.HistogramEntries, entries.PSFEntries })
+			foreach (ChartSubjectEntries tool in new[] { entries.LineProfileEntries, entries.StackProfileEntries, entries.HistogramEntries, entries.PSFEntries, m_LineProfileChartEntries })
 				tool.Sorting.Set(sort);
 			SubjectManager.Update();
 		}

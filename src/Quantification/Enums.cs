@@ -2,16 +2,17 @@ namespace Quantification
 {
 	/// <summary>
 	/// How the results are split into tables and charts. The statistics spell the values
-	/// By..., the charts Per...: both name the same sort.
+	/// By... (what a table is for), the charts Per... (what a chart's curves are for): one table
+	/// per channel goes with one chart per channel, a curve per region of interest.
 	/// </summary>
 	public enum EQuantifyDisplaySort
 	{
 		/// <summary>One table or chart per channel.</summary>
 		ByChannels = 0,
-		PerChannel = ByChannels,
+		PerAreaOfInterest = ByChannels,
 		/// <summary>One table or chart per region of interest.</summary>
 		ByObjects = 1,
-		PerAreaOfInterest = ByObjects,
+		PerChannel = ByObjects,
 		/// <summary>Everything in one table or chart.</summary>
 		AllInOne = 2,
 		AllInOneChart = AllInOne

@@ -568,7 +568,8 @@ namespace ChartControl
 				return 40;
 			int exponent;
 			double divisor = Divisor(out exponent);
-			float width = g.MeasureString(UnitText(exponent), FontLabelText).Width / 2;
+			// At least four digits wide, so that charts stacked over a common X axis line up.
+			float width = Math.Max(g.MeasureString(UnitText(exponent), FontLabelText).Width / 2, g.MeasureString("-8888", FontLabelText).Width);
 			foreach (double v in CalculateTicks(TheTransform.m_ymin / divisor, TheTransform.m_ymax / divisor))
 				width = Math.Max(width, g.MeasureString(Label(v), FontLabelText).Width);
 			return width + TickLength + 4 + g.MeasureString("Ag", FontDescText).Height;

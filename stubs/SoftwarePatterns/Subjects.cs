@@ -2,7 +2,7 @@
 // observers that register for them. A change recorded by Set is delivered by Update: each
 // observer with a changed registered entry gets its UpdateEvent once per round. Entries keep
 // copies of cloneable values (Reference gives the kept object itself); setting a value type
-// or string equal to the current one records no change.
+// or string, or a list of them, equal to the current one records no change.
 using System;
 using System.Collections.Generic;
 
@@ -176,10 +176,26 @@ namespace SoftwarePatterns
 
 		public void Set(T value)
 		{
-			bool unchanged = (value is ValueType || value is string) && Equals(m_Value, value);
+			bool unchanged = SameValue(m_Value, value);
 			m_Value = Copy(value);
 			if (!unchanged)
 				Changed();
+		}
+
+		/// <summary>Equal value types or strings, or two lists of equal value types or strings.</summary>
+		private static bool SameValue(object current, object value)
+		{
+			if (value is ValueType || value is string)
+				return Equals(current, value);
+			System.Collections.IList a = current as System.Collections.IList, b = value as System.Collections.IList;
+			if (a == null || b == null || a == b || a.Count != b.Count)
+				return false;
+			for (int i = 0; i < a.Count; i++)
+			{
+				if (!(b[i] is ValueType || b[i] is string) || !Equals(a[i], b[i]))
+					return false;
+			}
+			return true;
 		}
 
 		private static T Copy(T value)

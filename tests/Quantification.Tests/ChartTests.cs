@@ -23,7 +23,7 @@ namespace Quantification.Tests
 	{
 		#region Helpers
 		/// <summary>A graph over the time 0..n-1 s.</summary>
-		private static Graph Line(params double[] values)
+		internal static Graph Line(params double[] values)
 		{
 			Graph graph = new Graph("Intensity", "a.u.", "Time", "s");
 			for (int i = 0; i < values.Length; i++)
@@ -51,7 +51,7 @@ namespace Quantification.Tests
 			return chart;
 		}
 
-		private static MenuCommand Command(QuantificationSingleChartObserver chart, params string[] path)
+		internal static MenuCommand Command(QuantificationSingleChartObserver chart, params string[] path)
 		{
 			MenuCommand command = null;
 			foreach (string text in path)
@@ -59,26 +59,26 @@ namespace Quantification.Tests
 			return command;
 		}
 
-		private static void Click(QuantificationSingleChartObserver chart, params string[] path)
+		internal static void Click(QuantificationSingleChartObserver chart, params string[] path)
 		{
 			Command(chart, path).PerformClick();
 			Pump();
 		}
 
-		private static void Mouse(Control control, string method, MouseButtons button, double worldX, float y, int delta = 0)
+		internal static void Mouse(Control control, string method, MouseButtons button, double worldX, float y, int delta = 0)
 		{
 			int x = (int)Math.Round(((LMSChartControl)control).ChartDisplay.TheTransform.TransWorldToScreen_X(worldX));
 			MethodInfo handler = typeof(Control).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance);
 			handler.Invoke(control, new object[] { new MouseEventArgs(button, 1, x, (int)y, delta) });
 		}
 
-		private static float MiddleY(LMSChartControl chart)
+		internal static float MiddleY(LMSChartControl chart)
 		{
 			RectangleF area = chart.ChartDisplay.TheTransform.ChartArea;
 			return area.Top + area.Height / 2;
 		}
 
-		private static T Field<T>(object obj, string name)
+		internal static T Field<T>(object obj, string name)
 		{
 			Type type = obj.GetType();
 			while (type.GetField(name, BindingFlags.NonPublic | BindingFlags.Instance) == null)

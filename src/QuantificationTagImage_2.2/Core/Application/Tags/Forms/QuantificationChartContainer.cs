@@ -1511,6 +1511,7 @@ namespace Quantification.Forms
 
             newWidthCharts = Math.Max( m_MinChartWidth, m_MainChartContainer.Width-16);
 
+            if (m_PanelGallery != null) m_SizeableChartsLayouter.Controls.SetChildIndex(m_PanelGallery, m_SizeableChartsLayouter.Controls.Count - 1);
             SortLayouter();
 
             int xPos = 0;
