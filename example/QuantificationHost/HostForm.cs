@@ -91,7 +91,10 @@ namespace QuantificationHost
 		{
 			QuanificationLogic logic = QuanificationLogic.Instance;
 			m_Data.Load("lineprofile.csv", (QuantificationResults)logic.LineProfileResults.GetResults(logic.LineProfileResults.MainQuantResultID));
-			m_Data.Load("stackprofile.csv", (QuantificationResults)logic.StackProfileResults.GetResults(logic.StackProfileResults.MainQuantResultID));
+			QuantificationResults stackProfile = (QuantificationResults)logic.StackProfileResults.GetResults(logic.StackProfileResults.MainQuantResultID);
+			m_Data.Load("stackprofile.csv", stackProfile);
+			// Measured on the 8-bit frames of the source image.
+			stackProfile.SetPossibleValueRange(0, 255);
 			m_Data.Load("histogram.csv", (QuantificationResults)logic.HistogramResults.GetResults(logic.HistogramResults.MainQuantResultID));
 			m_Data.Load("psf.csv", (QuantificationResults)logic.PSFResults.GetResults(logic.PSFResults.MainQuantResultID));
 			m_Data.Load("motion.csv", m_MotionResults);

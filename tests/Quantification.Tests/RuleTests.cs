@@ -81,10 +81,11 @@ namespace Quantification.Tests
 			Assert.Single(entry.Value);
 			Assert.Same(entry.Reference, entry.Reference);
 			dimensions.Set(new GlobalChartDimensions { GlobalXMax = 2 });
+			entry.Set(new ArrayList { 1 });
 			SubjectManager.Update();
 			Assert.Equal(0, updates);
 
-			entry.Set(entry.Value);
+			entry.Set(new ArrayList { 1, 2 });
 			dimensions.Set(new GlobalChartDimensions { GlobalXMax = 3 });
 			SubjectManager.Update();
 			Assert.Equal(1, updates);
