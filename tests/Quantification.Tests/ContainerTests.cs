@@ -241,6 +241,20 @@ namespace Quantification.Tests
 				for (int t = 1; t < 4; t++)
 					Assert.Equal(colours[t].ToArgb(), picture.GetPixel(gallery.Width * t / 4 + 3, 10).ToArgb());
 
+				// A collection of single frames shows them one after the other.
+				DMCollection collection = new DMCollection();
+				foreach (Bitmap frame in frames.AsEnumerable().Reverse())
+				{
+					DMImage single = new DMImage(new ImageDescription(new DimDescription(EDimIdentifier.DimensionX, 20), new DimDescription(EDimIdentifier.DimensionY, 20)), new[] { frame });
+					DataContainerClient.Instance().GetFactory().AddElement(single);
+					collection.Elements.Add(single);
+				}
+				Logic.SourceData.ViewerInputElementID.Set(DataContainerClient.Instance().GetFactory().AddElement(collection));
+				Pump();
+				gallery.DrawGallery(ref grfx, 0, 0);
+				for (int t = 1; t < 4; t++)
+					Assert.Equal(colours[4 - t].ToArgb(), picture.GetPixel(gallery.Width * t / 4 + 3, 10).ToArgb());
+
 				Logic.QuantifyEntries.StackProfileEntries.Sorting_ShowImageGallery.Set(false);
 				Pump();
 				Assert.False(gallery.Visible);
