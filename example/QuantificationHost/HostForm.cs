@@ -46,7 +46,8 @@ namespace QuantificationHost
 
 			FlowLayoutPanel settings = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 32 };
 			m_ToolSelector.DropDownStyle = m_SortSelector.DropDownStyle = ComboBoxStyle.DropDownList;
-			m_ToolSelector.DataSource = new[] { EQuantifyIntensityToolType.LineProfile, EQuantifyIntensityToolType.StackProfile, EQuantifyIntensityToolType.Histogram, EQuantifyIntensityToolType.PSF };
+			// By name: StackProfile shares its value with Roi.
+			m_ToolSelector.DataSource = new[] { "LineProfile", "StackProfile", "Histogram", "PSF" };
 			m_SortSelector.DataSource = new[] { EQuantifyDisplaySort.ByChannels, EQuantifyDisplaySort.ByObjects, EQuantifyDisplaySort.AllInOne };
 			m_ToolSelector.SelectedIndexChanged += OnToolSelected;
 			m_SortSelector.SelectedIndexChanged += OnSortSelected;
@@ -148,7 +149,7 @@ namespace QuantificationHost
 
 		private void OnToolSelected(object sender, EventArgs e)
 		{
-			QuanificationLogic.Instance.QuantifyEntries.CurrentIntensityTool.Set((EQuantifyIntensityToolType)m_ToolSelector.SelectedItem);
+			QuanificationLogic.Instance.QuantifyEntries.CurrentIntensityTool.Set((EQuantifyIntensityToolType)Enum.Parse(typeof(EQuantifyIntensityToolType), (string)m_ToolSelector.SelectedItem));
 			SubjectManager.Update();
 		}
 

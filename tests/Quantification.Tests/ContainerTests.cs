@@ -255,6 +255,22 @@ namespace Quantification.Tests
 				for (int t = 1; t < 4; t++)
 					Assert.Equal(colours[4 - t].ToArgb(), picture.GetPixel(gallery.Width * t / 4 + 3, 10).ToArgb());
 
+				// The picture of all charts has the gallery under the chart.
+				string file = Path.GetTempFileName();
+				Func<string, string> ask = QuantificationExportFile.Ask;
+				QuantificationExportFile.Ask = filter => file;
+				try
+				{
+					Click(chart, "Export all", "Tif");
+					using (Bitmap all = new Bitmap(file))
+						Assert.Equal(colours[3].ToArgb(), all.GetPixel(chart.ChartArea.Left + gallery.Width / 4 + 3, chart.Height + 3 + 10).ToArgb());
+				}
+				finally
+				{
+					QuantificationExportFile.Ask = ask;
+					File.Delete(file);
+				}
+
 				Logic.QuantifyEntries.StackProfileEntries.Sorting_ShowImageGallery.Set(false);
 				Pump();
 				Assert.False(gallery.Visible);
