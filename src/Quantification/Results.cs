@@ -58,15 +58,21 @@ namespace Quantification
 		/// <summary>The smallest value of the result's graph (0 for other results).</summary>
 		public double GetSelectorMinPossVal(string selector)
 		{
-			IGraph graph = Object as IGraph;
-			return graph != null && graph.Count > 0 ? Enumerable.Range(0, (int)graph.Count).Min(i => graph[(uint)i].Value) : 0;
+			return GraphValues().Min();
 		}
 
 		/// <summary>The largest value of the result's graph (0 for other results).</summary>
 		public double GetSelectorMaxPossVal(string selector)
 		{
+			return GraphValues().Max();
+		}
+
+		/// <summary>The values of the result's graph; a single 0 for other results and empty graphs.</summary>
+		private IEnumerable<double> GraphValues()
+		{
 			IGraph graph = Object as IGraph;
-			return graph != null && graph.Count > 0 ? Enumerable.Range(0, (int)graph.Count).Max(i => graph[(uint)i].Value) : 0;
+			uint count = graph != null ? graph.Count : 0;
+			return Enumerable.Range(0, (int)count).Select(i => graph[(uint)i].Value).DefaultIfEmpty(0);
 		}
 
 		/// <summary>The line style of the result's curve under a selector: every curve is drawn solid.</summary>

@@ -213,11 +213,7 @@ namespace Quantification.Tests
 		{
 			ChartSubjectEntries entries = new ChartSubjectEntries("ExportTest");
 			var chart = Chart(entries, Results(Line(1, 2), Line(3, 4)));
-			string folder = Path.Combine(Path.GetTempPath(), "chart-export-" + Guid.NewGuid());
-			Directory.CreateDirectory(folder);
-			Func<string, string> ask = QuantificationExportFile.Ask;
-			QuantificationExportFile.Ask = filter => Path.Combine(folder, filter.Split('|')[0].Split(' ')[0]);
-			try
+			WithExportFolder(folder =>
 			{
 				using (Show(chart))
 				{
@@ -235,12 +231,7 @@ namespace Quantification.Tests
 					Assert.Equal(csv, Clipboard.GetText());
 					Assert.Null(Command(chart, "Export all"));
 				}
-			}
-			finally
-			{
-				QuantificationExportFile.Ask = ask;
-				Directory.Delete(folder, true);
-			}
+			});
 		}
 
 		[Fact]

@@ -256,20 +256,12 @@ namespace Quantification.Tests
 					Assert.Equal(colours[4 - t].ToArgb(), picture.GetPixel(gallery.Width * t / 4 + 3, 10).ToArgb());
 
 				// The picture of all charts has the gallery under the chart.
-				string file = Path.GetTempFileName();
-				Func<string, string> ask = QuantificationExportFile.Ask;
-				QuantificationExportFile.Ask = filter => file;
-				try
+				WithExportFolder(folder =>
 				{
 					Click(chart, "Export all", "Tif");
-					using (Bitmap all = new Bitmap(file))
+					using (Bitmap all = new Bitmap(Path.Combine(folder, "TIFF")))
 						Assert.Equal(colours[3].ToArgb(), all.GetPixel(chart.ChartArea.Left + gallery.Width / 4 + 3, chart.Height + 3 + 10).ToArgb());
-				}
-				finally
-				{
-					QuantificationExportFile.Ask = ask;
-					File.Delete(file);
-				}
+				});
 
 				Logic.QuantifyEntries.StackProfileEntries.Sorting_ShowImageGallery.Set(false);
 				Pump();
@@ -362,36 +354,24 @@ namespace Quantification.Tests
 		public void ExportAll_WritesOnePictureOfAllCharts_CopyAllPutsItOnTheClipboard()
 		{
 			LoadLineProfile();
-			string folder = Path.Combine(Path.GetTempPath(), "container-export-" + Guid.NewGuid());
-			Directory.CreateDirectory(folder);
-			Func<string, string> ask = QuantificationExportFile.Ask;
-			QuantificationExportFile.Ask = filter => Path.Combine(folder, filter.Split('|')[0].Split(' ')[0]);
-			try
+			WithExportFolder(folder => WithIntensityCharts(display =>
 			{
-				WithIntensityCharts(display =>
+				var charts = Charts(display);
+				Click(charts[1], "Export all", "Jpeg");
+				Click(charts[1], "Export all", "Tif");
+				using (Image tiff = Image.FromFile(Path.Combine(folder, "TIFF")))
 				{
-					var charts = Charts(display);
-					Click(charts[1], "Export all", "Jpeg");
-					Click(charts[1], "Export all", "Tif");
-					using (Image tiff = Image.FromFile(Path.Combine(folder, "TIFF")))
-					{
-						Assert.Equal(ImageFormat.Tiff, tiff.RawFormat);
-						Assert.True(tiff.Height > charts[0].Height + charts[1].Height);
-						Assert.Equal(charts.Max(c => c.Width), tiff.Width);
-					}
-					using (Image jpeg = Image.FromFile(Path.Combine(folder, "JPEG")))
-						Assert.Equal(ImageFormat.Jpeg, jpeg.RawFormat);
+					Assert.Equal(ImageFormat.Tiff, tiff.RawFormat);
+					Assert.True(tiff.Height > charts[0].Height + charts[1].Height);
+					Assert.Equal(charts.Max(c => c.Width), tiff.Width);
+				}
+				using (Image jpeg = Image.FromFile(Path.Combine(folder, "JPEG")))
+					Assert.Equal(ImageFormat.Jpeg, jpeg.RawFormat);
 
-					Clipboard.Clear();
-					Click(charts[1], "Copy all");
-					Assert.True(Clipboard.ContainsImage());
-				});
-			}
-			finally
-			{
-				QuantificationExportFile.Ask = ask;
-				Directory.Delete(folder, true);
-			}
+				Clipboard.Clear();
+				Click(charts[1], "Copy all");
+				Assert.True(Clipboard.ContainsImage());
+			}));
 		}
 
 		[Fact]

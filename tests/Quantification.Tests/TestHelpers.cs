@@ -1,5 +1,7 @@
+using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using System.Windows.Forms;
@@ -58,6 +60,27 @@ namespace Quantification.Tests
 				Thread.Sleep(60);
 			}
 			Application.DoEvents();
+		}
+
+		/// <summary>
+		/// Runs a test with the exports' file question answered by a file in a new folder, named
+		/// after the first word of the file filter (JPEG, TIFF, CSV); the folder is removed afterwards.
+		/// </summary>
+		public static void WithExportFolder(Action<string> test)
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid());
+			Directory.CreateDirectory(folder);
+			Func<string, string> ask = QuantificationExportFile.Ask;
+			QuantificationExportFile.Ask = filter => Path.Combine(folder, filter.Split('|')[0].Split(' ')[0]);
+			try
+			{
+				test(folder);
+			}
+			finally
+			{
+				QuantificationExportFile.Ask = ask;
+				Directory.Delete(folder, true);
+			}
 		}
 
 		/// <summary>Shows a panel in a form, as the host does.</summary>
