@@ -5,6 +5,8 @@ using System.Drawing.Imaging;
 using System.Windows.Forms;
 using CommonDataStructures;
 using GUISubject;
+using GUISubject.ViewerSubjectNodes;
+using LASLife.Modules;
 using Quantification;
 using Quantification.Forms;
 using RALVONODataContainerWrapper;
@@ -14,7 +16,8 @@ namespace QuantificationHost
 {
 	/// <summary>
 	/// The host's main window: a tab per module panel, the current intensity tool and the sort
-	/// order of the quantification settings, and the help page the panels ask for.
+	/// order of the quantification settings, the frame the host viewer is at, and the help page
+	/// the panels ask for. For the motion analysis it hands in the motion at the viewer's frame.
 	/// </summary>
 	public class HostForm : Form
 	{
@@ -23,6 +26,8 @@ namespace QuantificationHost
 		private readonly ChartSubjectEntries m_LineProfileChartEntries = new ChartSubjectEntries("LineProfileChart", QuanificationLogic.Instance.LineProfileResults);
 		private readonly ComboBox m_ToolSelector = new ComboBox();
 		private readonly ComboBox m_SortSelector = new ComboBox();
+		private readonly NumericUpDown m_FrameSelector = new NumericUpDown { Width = 50 };
+		private DMImage m_SourceImage;
 		private readonly ToolStripStatusLabel m_HelpLabel = new ToolStripStatusLabel();
 		private readonly IObserver m_Observer;
 		private bool m_DarkScheme;
@@ -33,6 +38,7 @@ namespace QuantificationHost
 			Size = new Size(1000, 720);
 			m_Data = new DataFolder(dataFolder);
 			LoadData();
+			GUISubjectNode.Instance.QuantifyActive.Set(true);
 
 			TabControl tabs = new TabControl { Dock = DockStyle.Fill };
 			AddTab(tabs, "Intensity charts", new ModuleQuantifyIntensityChartDisplay());
@@ -42,6 +48,8 @@ namespace QuantificationHost
 			AddTab(tabs, "Motion statistics", new ModuleQuantifyMotionStatisticsDisplay(m_MotionResults));
 			AddTab(tabs, "Motion chart", new ModuleQuantifyMotionChartDisplay(m_MotionResults, new ChartSubjectEntries("MotionChart"), "OVW/Quantify/OVW_quantify_motion_speed.html"));
 			AddTab(tabs, "Object velocity", new ModuleQuantifyObjectTrackChart());
+			AddTab(tabs, "Motion field", new ModuleQuantifyMotionFieldViewer());
+			AddTab(tabs, "Object path", new ModuleQuantifyObjectTrackView());
 			Controls.Add(tabs);
 
 			FlowLayoutPanel settings = new FlowLayoutPanel { Dock = DockStyle.Top, Height = 32 };
@@ -51,10 +59,13 @@ namespace QuantificationHost
 			m_SortSelector.DataSource = new[] { EQuantifyDisplaySort.ByChannels, EQuantifyDisplaySort.ByObjects, EQuantifyDisplaySort.AllInOne };
 			m_ToolSelector.SelectedIndexChanged += OnToolSelected;
 			m_SortSelector.SelectedIndexChanged += OnSortSelected;
+			m_FrameSelector.ValueChanged += delegate { ShowFrame((int)m_FrameSelector.Value); };
 			settings.Controls.Add(new Label { Text = "Intensity tool", AutoSize = true, Margin = new Padding(3, 8, 3, 3) });
 			settings.Controls.Add(m_ToolSelector);
 			settings.Controls.Add(new Label { Text = "Sort", AutoSize = true, Margin = new Padding(3, 8, 3, 3) });
 			settings.Controls.Add(m_SortSelector);
+			settings.Controls.Add(new Label { Text = "Viewer frame", AutoSize = true, Margin = new Padding(3, 8, 3, 3) });
+			settings.Controls.Add(m_FrameSelector);
 			Controls.Add(settings);
 
 			MenuStrip menu = new MenuStrip();
@@ -64,8 +75,11 @@ namespace QuantificationHost
 			file.DropDownItems.Add("Exit", null, delegate { Close(); });
 			ToolStripMenuItem view = new ToolStripMenuItem("View");
 			view.DropDownItems.Add("Switch colour scheme", null, delegate { SwitchColourScheme(); });
+			ToolStripMenuItem tracking = new ToolStripMenuItem("Tracking");
+			tracking.DropDownItems.Add("Snapshot of the object path (tracking result 4 changed)", null, delegate { MarkObjectPathChanged(); });
 			menu.Items.Add(file);
 			menu.Items.Add(view);
+			menu.Items.Add(tracking);
 			MainMenuStrip = menu;
 			Controls.Add(menu);
 
@@ -106,8 +120,46 @@ namespace QuantificationHost
 		/// <summary>Adds the stack profile's source image to the data container and shows it in the viewer.</summary>
 		private void OpenSourceImage()
 		{
-			DMImage frames = m_Data.ReadFrames("stackprofile");
-			QuanificationLogic.Instance.SourceData.ViewerInputElementID.Set(frames != null ? DataContainerClient.Instance().GetFactory().AddElement(frames) : 0);
+			m_SourceImage = m_Data.ReadFrames("stackprofile");
+			QuanificationLogic.Instance.SourceData.ViewerInputElementID.Set(m_SourceImage != null ? DataContainerClient.Instance().GetFactory().AddElement(m_SourceImage) : 0);
+			m_FrameSelector.Maximum = m_SourceImage != null ? m_SourceImage.Frames.Count - 1 : 0;
+			ShowFrame((int)m_FrameSelector.Value);
+		}
+
+		/// <summary>Moves the viewer to a frame of the time series and hands in the motion from it to the next frame.</summary>
+		private void ShowFrame(int frame)
+		{
+			ViewerSubjectNode.Instance.CurrentDimPositions.Set(new ulong[] { 0, 0, (ulong)frame });
+			QuantificationResults motionField = QuanificationLogic.Instance.MotionVectorFieldResults;
+			motionField.Clear();
+			if (m_SourceImage != null && frame + 1 < m_SourceImage.Frames.Count)
+				motionField.Add(MotionImage(m_SourceImage.Frames[frame], m_SourceImage.Frames[frame + 1]), new Hashtable());
+			SubjectManager.Update();
+		}
+
+		/// <summary>
+		/// The motion from one frame to the next as an image, standing for the host's motion-vector
+		/// field: green where the first channel grows, red where it falls, clear where it stays.
+		/// </summary>
+		private static DMImage MotionImage(Bitmap from, Bitmap to)
+		{
+			Bitmap motion = new Bitmap(from.Width, from.Height);
+			for (int y = 0; y < from.Height; y++)
+			{
+				for (int x = 0; x < from.Width; x++)
+				{
+					int change = to.GetPixel(x, y).R - from.GetPixel(x, y).R;
+					motion.SetPixel(x, y, Color.FromArgb(Math.Min(255, 4 * Math.Abs(change)), change > 0 ? Color.Lime : Color.Red));
+				}
+			}
+			return DMImage.CreateNewImage("Motion", "Motion", motion, false);
+		}
+
+		/// <summary>Marks tracking result 4 changed, as the object tracker does when it asks the object path view for a snapshot.</summary>
+		private static void MarkObjectPathChanged()
+		{
+			ResultObject objectPath = (ResultObject)QuanificationLogic.Instance.TrackingResults.GetAllResultObjects()[4];
+			objectPath.Object = objectPath.Object;
 			SubjectManager.Update();
 		}
 

@@ -5,15 +5,12 @@ using System.Windows.Forms;
 using CommonDataStructures;
 using CommonDataStructures.LUTs;
 using GUISubject;
-using GUISubject.EventDistributors.MicroscopeEvents;
 using GUISubject.ViewerSubjectNodes;
 using ImageProcessing;
 using VelmeTro.GUI;
-using LifeControls;
-using LifeControls.LMSWindows;
-using LMSDataContainerWrapper;
+using RALVONODataContainerWrapper;
+using SoftwarePatterns;
 using Quantification;
-using ToolBox;
 using Viewer;
 using Viewer.Decorator;
 

@@ -29,6 +29,14 @@ namespace Quantification
 		PSF
 	}
 
+	/// <summary>The motion quantification tools: the motion speed chart, the motion-vector field, the object tracker.</summary>
+	public enum EQuantifyMotionToolType
+	{
+		MotionSpeed,
+		MotionVectorField,
+		ObjectTracking
+	}
+
 	/// <summary>How a chart draws its graphs. The menu spells the values e..._GRAPH: both name the same appearance.</summary>
 	public enum EGraphAppearance
 	{

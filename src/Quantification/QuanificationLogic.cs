@@ -1,3 +1,4 @@
+using GUISubject.ViewerSubjectNodes;
 using LMSRoutedInterfacesWrapper;
 using SoftwarePatterns;
 
@@ -8,6 +9,9 @@ namespace Quantification
 	{
 		/// <summary>The intensity tool whose results are shown.</summary>
 		public ITSubjectEntry<EQuantifyIntensityToolType> CurrentIntensityTool;
+
+		/// <summary>The motion tool whose results are shown.</summary>
+		public ITSubjectEntry<EQuantifyMotionToolType> CurrentMotionTool;
 
 		/// <summary>The stack dimension the stack profile runs along.</summary>
 		public ITSubjectEntry<EStackProfileDimIdentifier> WorkingStackDimension;
@@ -21,6 +25,7 @@ namespace Quantification
 			: base("QuantifyEntries")
 		{
 			CurrentIntensityTool = m_Subject.CreateEntry<EQuantifyIntensityToolType>("CurrentIntensityTool", EQuantifyIntensityToolType.LineProfile);
+			CurrentMotionTool = m_Subject.CreateEntry<EQuantifyMotionToolType>("CurrentMotionTool", EQuantifyMotionToolType.MotionVectorField);
 			WorkingStackDimension = m_Subject.CreateEntry<EStackProfileDimIdentifier>("WorkingStackDimension", EStackProfileDimIdentifier.Time);
 			LineProfileEntries = new ChartSubjectEntries("LineProfile", logic.LineProfileResults);
 			StackProfileEntries = new ChartSubjectEntries("StackProfile", logic.StackProfileResults);
@@ -29,14 +34,17 @@ namespace Quantification
 		}
 	}
 
-	/// <summary>What the host viewer shows, which the quantification works on.</summary>
+	/// <summary>What the host viewer shows, which the quantification works on: the host viewer's own entries.</summary>
 	public class SourceData : SubjectNode
 	{
-		/// <summary>The image the host viewer shows.</summary>
-		public ITSubjectEntry<string> ViewerCurrentImage;
+		/// <summary>The image the host viewer shows: its data container element.</summary>
+		public ITSubjectEntry<int> ViewerCurrentImage;
 
 		/// <summary>The data container element (an image or a collection of images) the host viewer shows, 0 for none.</summary>
 		public ITSubjectEntry<int> ViewerInputElementID;
+
+		/// <summary>The host viewer's position along each dimension of the image.</summary>
+		public ITSubjectEntry<ulong[]> ViewerDimPositions;
 
 		/// <summary>The channels the host viewer shows: bit n for channel n.</summary>
 		public ITSubjectEntry<ulong> ViewerActiveChannelMask;
@@ -44,8 +52,8 @@ namespace Quantification
 		public SourceData()
 			: base("SourceData")
 		{
-			ViewerCurrentImage = m_Subject.CreateEntry<string>("ViewerCurrentImage", "");
-			ViewerInputElementID = m_Subject.CreateEntry<int>("ViewerInputElementID", 0);
+			ViewerCurrentImage = ViewerInputElementID = ViewerSubjectNode.Instance.CurrentImageID;
+			ViewerDimPositions = ViewerSubjectNode.Instance.CurrentDimPositions;
 			ViewerActiveChannelMask = m_Subject.CreateEntry<ulong>("ViewerActiveChannelMask", ulong.MaxValue);
 		}
 	}
@@ -62,7 +70,9 @@ namespace Quantification
 		public readonly QuantificationResultsCollection StackProfileResults = new QuantificationResultsCollection("StackProfileResults");
 		public readonly QuantificationResultsCollection HistogramResults = new QuantificationResultsCollection("HistogramResults");
 		public readonly QuantificationResultsCollection PSFResults = new QuantificationResultsCollection("PSFResults");
-		/// <summary>The object tracker's results; result 3 is the velocity graph.</summary>
+		/// <summary>The motion-vector field's results: an image of the motion at the host viewer's position.</summary>
+		public readonly QuantificationResults MotionVectorFieldResults = new QuantificationResults(0);
+		/// <summary>The object tracker's results; result 3 is the velocity graph, result 4 the object path's picture.</summary>
 		public readonly QuantificationResults TrackingResults = new QuantificationResults(0);
 		public readonly SourceData SourceData = new SourceData();
 

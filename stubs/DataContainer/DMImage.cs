@@ -1,6 +1,7 @@
 // Plain stand-in for the host's data container: images and collections of images under element
 // IDs, the description of an image's dimensions, the frames of an image as bitmaps, and the
-// experiment's input list. The container may dispose an image while results still refer to it.
+// experiment's input list, and the data manager that gives the image of an ID. The container may
+// dispose an image while results still refer to it.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -68,6 +69,18 @@ namespace RALVONODataContainerWrapper
 			m_Description = description;
 			Frames = frames;
 		}
+
+		/// <summary>A single frame image of a bitmap, added to the data container where asked.</summary>
+		public static DMImage CreateNewImage(string name, string description, Bitmap bitmap, bool addToContainer)
+		{
+			DMImage image = new DMImage(new ImageDescription(new DimDescription(EDimIdentifier.DimensionX, (ulong)bitmap.Width), new DimDescription(EDimIdentifier.DimensionY, (ulong)bitmap.Height)), new[] { bitmap });
+			image.Name = name;
+			if (addToContainer)
+				DataContainerClient.Instance().GetFactory().AddElement(image);
+			return image;
+		}
+
+		public string Name { get; private set; } = "";
 
 		public IList<Bitmap> Frames { get; private set; }
 
@@ -144,6 +157,16 @@ namespace RALVONODataContainerWrapper
 		{
 			DMObject element;
 			return m_Elements.TryGetValue(elementID, out element) ? element : null;
+		}
+	}
+
+	/// <summary>Gives the images of the data container.</summary>
+	public static class DataManager
+	{
+		/// <summary>The image of an element ID, or null where the element is no image.</summary>
+		public static DMImage RetrieveImage(int elementID)
+		{
+			return DataContainerClient.Instance().GetFactory().GetElement(elementID) as DMImage;
 		}
 	}
 

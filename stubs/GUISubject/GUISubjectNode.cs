@@ -14,11 +14,15 @@ namespace GUISubject
 		/// <summary>The help page the host is asked to show.</summary>
 		public ITSubjectEntry<string> HelpID;
 
+		/// <summary>Whether the host shows its quantification.</summary>
+		public ITSubjectEntry<bool> QuantifyActive;
+
 		private GUISubjectNode()
 			: base("GUISubject")
 		{
 			WinFormColorShemeAltered = m_Subject.CreateEntry<int>("WinFormColorShemeAltered", 0);
 			HelpID = m_Subject.CreateEntry<string>("HelpID", "");
+			QuantifyActive = m_Subject.CreateEntry<bool>("QuantifyActive", false);
 		}
 	}
 }

@@ -35,15 +35,38 @@ namespace ImageProcessing
 			return count;
 		}
 
+		/// <summary>The index of the frame at the given position along each dimension of the image (X and Y and missing ones count as 0); the first further dimension runs fastest.</summary>
+		public static ulong CalculateFrameIndex(ImageDescription description, ulong[] dimPositions)
+		{
+			ulong index = 0, stride = 1;
+			for (int i = 2; i < description.NumberOfDimensions; i++)
+			{
+				index += (i < dimPositions.Length ? dimPositions[i] : 0) * stride;
+				stride *= description.GetDimDescription(i).Size;
+			}
+			return index;
+		}
+
+		/// <summary>The number of frames of the input image, 0 without one.</summary>
 		public ulong GetFrameCount()
 		{
+			if (InputImage == null)
+				return 0;
 			ImageDescription description = InputImage.GetImageDescription();
 			return CalculateFrameCount(description, description.GetDimDescription(0).DimID, description.GetDimDescription(1).DimID);
 		}
 
-		/// <summary>A frame as an image of its own.</summary>
+		/// <summary>The frame at a position along each dimension, as an image of its own; null without input image.</summary>
+		public IImage GetFrame(ulong[] dimPositions)
+		{
+			return InputImage == null ? null : GetFrame(CalculateFrameIndex(InputImage.GetImageDescription(), dimPositions));
+		}
+
+		/// <summary>A frame as an image of its own; null without input image.</summary>
 		public IImage GetFrame(ulong index)
 		{
+			if (InputImage == null)
+				return null;
 			ImageDescription description = InputImage.GetImageDescription();
 			return new DMImage(new ImageDescription(description.GetDimDescription(0), description.GetDimDescription(1)), new[] { InputImage.Frames[(int)index] });
 		}

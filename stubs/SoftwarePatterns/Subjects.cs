@@ -1,6 +1,7 @@
 // Stand-in for the maker's SoftwarePatterns library: subjects with typed entries and the
 // observers that register for them. A change recorded by Set is delivered by Update: each
-// observer with a changed registered entry gets its UpdateEvent once per round. Entries keep
+// observer with a changed registered entry gets its UpdateEvent once per round; what an
+// observer changes in its own UpdateEvent goes to the others only. Entries keep
 // copies of cloneable values (Reference gives the kept object itself); setting a value type
 // or string, or a list of them, equal to the current one records no change.
 using System;
@@ -217,6 +218,8 @@ namespace SoftwarePatterns
 
 	internal class Observer : IObserver
 	{
+		/// <summary>The observer whose UpdateEvent runs.</summary>
+		private static Observer s_Delivering;
 		private readonly string m_Name;
 		private readonly List<ISubjectEntryReadOnly> m_Registered = new List<ISubjectEntryReadOnly>();
 		private HashSet<ISubjectEntryReadOnly> m_Pending = new HashSet<ISubjectEntryReadOnly>();
@@ -260,15 +263,19 @@ namespace SoftwarePatterns
 			SubjectManager.Update();
 		}
 
+		/// <summary>Records a change, unless the observer made it in its own UpdateEvent.</summary>
 		internal void MarkChanged(ISubjectEntryReadOnly entry)
 		{
-			m_Pending.Add(entry);
+			if (this != s_Delivering)
+				m_Pending.Add(entry);
 		}
 
 		internal void Deliver()
 		{
 			m_Changed = m_Pending;
 			m_Pending = new HashSet<ISubjectEntryReadOnly>();
+			Observer delivering = s_Delivering;
+			s_Delivering = this;
 			try
 			{
 				if (UpdateEvent != null)
@@ -276,6 +283,7 @@ namespace SoftwarePatterns
 			}
 			finally
 			{
+				s_Delivering = delivering;
 				m_Changed = new HashSet<ISubjectEntryReadOnly>();
 			}
 		}

@@ -41,7 +41,7 @@ namespace Quantification.Tests
 			SubjectManager.Update();
 		}
 
-		private static List<T> Find<T>(Control root) where T : Control
+		internal static List<T> Find<T>(Control root) where T : Control
 		{
 			List<T> found = new List<T>();
 			foreach (Control child in root.Controls)

@@ -46,14 +46,14 @@ namespace Quantification.Tests
 				seen.Add("first:" + first.HasEntryChanged(a) + "," + first.HasEntryChanged(b));
 				first.Update(); // no recursion
 				if (first.HasEntryChanged(a))
-					b.Set(5); // goes out in a further round
+					b.Set(5); // goes out to the others in a further round, not back to first
 			};
 			second.UpdateEvent += delegate { seen.Add("second:" + b.Value); };
 
 			a.Set(1);
 			a.Set(1);
 			SubjectManager.Update();
-			Assert.Equal(new[] { "first:True,False", "first:False,True", "second:5" }, seen);
+			Assert.Equal(new[] { "first:True,False", "second:5" }, seen);
 
 			seen.Clear();
 			second.UnRegister(b);
