@@ -23,6 +23,9 @@ namespace Viewer
 	public class ViewerDisplayImage : Control
 	{
 		private readonly LMSBitArray m_ActiveChannels;
+		private LUT m_ExternalLUT;
+		/// <summary>The frame through the colour table, made at the first paint after a new frame or table.</summary>
+		private Bitmap m_Shown;
 
 		/// <summary>A display of the given channels (the red, green and blue parts of a frame as channels 0, 1 and 2), decoratable where asked; every display is drawn alike whatever its flags.</summary>
 		public ViewerDisplayImage(LMSBitArray activeChannels, EDisplayFlags flags, bool decoratable)
@@ -37,7 +40,11 @@ namespace Viewer
 		}
 
 		/// <summary>The colour table the brightest active channel goes through; without one the frame is drawn as it is.</summary>
-		public LUT ExternalLUT { get; set; }
+		public LUT ExternalLUT
+		{
+			get { return m_ExternalLUT; }
+			set { m_ExternalLUT = value; DropShown(); }
+		}
 
 		/// <summary>The decorators; null for a display that is not decoratable.</summary>
 		public DecoratableImpl DecoratableImpl { get; private set; }
@@ -47,6 +54,7 @@ namespace Viewer
 		public void SetInputImage(IImage image, bool invalidate)
 		{
 			InputImage = image;
+			DropShown();
 			if (invalidate)
 				Invalidate();
 		}
@@ -77,13 +85,21 @@ namespace Viewer
 			Rectangle imageArea = new Rectangle(new Point((Width - size.Width) / 2, (Height - size.Height) / 2), size);
 			grfx.InterpolationMode = InterpolationMode.NearestNeighbor;
 			grfx.PixelOffsetMode = PixelOffsetMode.Half;
-			using (Bitmap shown = ApplyLUT(frame))
-				grfx.DrawImage(shown, imageArea);
+			if (m_Shown == null)
+				m_Shown = ApplyLUT(frame);
+			grfx.DrawImage(m_Shown, imageArea);
 			if (DecoratableImpl != null)
 			{
 				foreach (DecoratorBase decorator in DecoratableImpl.EventProxy.Decorators)
 					decorator.Draw(grfx, imageArea);
 			}
+		}
+
+		private void DropShown()
+		{
+			if (m_Shown != null)
+				m_Shown.Dispose();
+			m_Shown = null;
 		}
 
 		private Bitmap ApplyLUT(Bitmap frame)

@@ -24,7 +24,7 @@ namespace Quantification.Tests
 	public class ContainerTests
 	{
 		#region Helpers
-		private static QuanificationLogic Logic
+		internal static QuanificationLogic Logic
 		{
 			get { return QuanificationLogic.Instance; }
 		}

@@ -21,11 +21,6 @@ namespace Quantification.Tests
 	public class ViewerTests
 	{
 		#region Helpers
-		private static QuanificationLogic Logic
-		{
-			get { return QuanificationLogic.Instance; }
-		}
-
 		/// <summary>
 		/// Opens a time series of three frames in the host viewer, at frame 0: frame t is filled with
 		/// the value 40 * (t + 1) in its first channel.
