@@ -95,6 +95,19 @@ namespace QuantificationHost
 				results.Add(CreateStatistics(file.XAxis, graph), Selectors(graph));
 		}
 
+		/// <summary>
+		/// Hands the graphs of "tracking.csv", in column order, to the object tracker's results 0 to 3
+		/// (3 the velocity), which stay the same objects; a result without a column gets none.
+		/// Result 4, the object path's picture, is the object path view's.
+		/// </summary>
+		public void LoadTracking(QuantificationResults tracking)
+		{
+			GraphFile file = Read("tracking.csv");
+			ArrayList results = tracking.GetAllResultObjects();
+			for (int i = 0; i < 4; i++)
+				((ResultObject)results[i]).Object = file != null && i < file.Graphs.Count ? CreateGraph(file.XAxis, file.Graphs[i]) : null;
+		}
+
 		private static Hashtable Selectors(Column graph)
 		{
 			string[] names = graph.Name.Split('/');

@@ -113,7 +113,7 @@ namespace QuantificationHost
 			m_Data.Load("histogram.csv", (QuantificationResults)logic.HistogramResults.GetResults(logic.HistogramResults.MainQuantResultID));
 			m_Data.Load("psf.csv", (QuantificationResults)logic.PSFResults.GetResults(logic.PSFResults.MainQuantResultID));
 			m_Data.Load("motion.csv", m_MotionResults);
-			m_Data.Load("tracking.csv", logic.TrackingResults);
+			m_Data.LoadTracking(logic.TrackingResults);
 			SubjectManager.Update();
 		}
 

@@ -1,3 +1,4 @@
+using System.Collections;
 using GUISubject.ViewerSubjectNodes;
 using LMSRoutedInterfacesWrapper;
 using SoftwarePatterns;
@@ -72,13 +73,18 @@ namespace Quantification
 		public readonly QuantificationResultsCollection PSFResults = new QuantificationResultsCollection("PSFResults");
 		/// <summary>The motion-vector field's results: an image of the motion at the host viewer's position.</summary>
 		public readonly QuantificationResults MotionVectorFieldResults = new QuantificationResults(0);
-		/// <summary>The object tracker's results; result 3 is the velocity graph, result 4 the object path's picture.</summary>
+		/// <summary>
+		/// The object tracker's results, there from the start, before any tracking has run, and the same
+		/// objects whatever comes in: result 0 is the tracked object, 3 its velocity graph, 4 the object path's picture.
+		/// </summary>
 		public readonly QuantificationResults TrackingResults = new QuantificationResults(0);
 		public readonly SourceData SourceData = new SourceData();
 
 		private QuanificationLogic()
 		{
 			QuantifyEntries = new QuantifyEntries(this);
+			for (int i = 0; i < 5; i++)
+				TrackingResults.Add(null, new Hashtable());
 		}
 
 		public QuantifyEntries QuantifyEntries { get; private set; }

@@ -10,8 +10,10 @@ using ChartControl;
 using CommonDataStructures;
 using CommonDataStructures.ClonableGenericCollections;
 using GUISubject;
+using LASLife.Modules;
 using LMSRoutedInterfacesWrapper;
 using Quantification.Forms;
+using QuantificationHost;
 using SoftwarePatterns;
 using VelmeTro.SubControls;
 using Xunit;
@@ -168,25 +170,37 @@ namespace Quantification.Tests
 		}
 
 		[Fact]
-		public void VelocityChart_ShowsTrackingResult3_AndFollowsItsChanges()
+		public void TrackingPanels_AreMadeOnEmptyTrackingResults_AndShowTheVelocityOnceItComesIn()
 		{
-			QuantificationResults tracking = QuanificationLogic.Instance.TrackingResults;
-			tracking.Clear();
-			for (int i = 0; i < 3; i++)
-				tracking.Add(Line(0, 1), Selectors("Object 1", "Position " + i));
-			ResultObject velocity = tracking.Add(Line(0, 2, 4, 3), Selectors("Object 1", "Velocity"));
-			var display = new ModuleQuantifyObjectTrackChart();
-			using (Show(display))
+			WithFolder(folder =>
 			{
-				var chart = (QuantificationSingleChartObserver)display.Controls[0];
-				Assert.Equal("Object Velocity", display.Text);
-				Assert.Equal(4, chart.YAxisMax);
-				Assert.Equal(3, chart.ChartDisplay.TheTransform.m_xmax);
+				DataFolder data = new DataFolder(folder);
+				QuantificationResults tracking = QuanificationLogic.Instance.TrackingResults;
+				data.LoadTracking(tracking);
+				SubjectManager.Update();
+				var display = new ModuleQuantifyObjectTrackChart();
+				using (Show(new ModuleQuantifyObjectTrackView()))
+				using (Show(display))
+				{
+					var chart = (QuantificationSingleChartObserver)display.Controls[0];
+					Assert.Equal("Object Velocity", display.Text);
+					Assert.Empty(chart.ChartDisplay.Objects.OfType<LineGraph>());
 
-				velocity.Object = Line(0, 8);
-				Pump();
-				Assert.Equal(8, chart.YAxisMax);
-			}
+					string file = Path.Combine(folder, "tracking.csv");
+					File.WriteAllLines(file, new[] { "Time [s],Object 1/X [µm],Object 1/Y [µm],Object 1/Distance [µm],Object 1/Velocity [µm/s]", "0,0,0,0,0", "1,1,1,1,2", "2,2,2,2,4", "3,3,3,3,3" });
+					data.LoadTracking(tracking);
+					Pump();
+					Assert.Single(chart.ChartDisplay.Objects.OfType<LineGraph>());
+					Assert.Equal(4, chart.YAxisMax);
+					Assert.Equal(3, chart.ChartDisplay.TheTransform.m_xmax);
+
+					// Fewer columns: no velocity.
+					File.WriteAllLines(file, new[] { "Time [s],Object 1/X [µm]", "0,0", "1,1" });
+					data.LoadTracking(tracking);
+					Pump();
+					Assert.Empty(chart.ChartDisplay.Objects.OfType<LineGraph>());
+				}
+			});
 		}
 
 		[Fact]

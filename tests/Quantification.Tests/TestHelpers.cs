@@ -68,17 +68,32 @@ namespace Quantification.Tests
 		/// </summary>
 		public static void WithExportFolder(Action<string> test)
 		{
-			string folder = Path.Combine(Path.GetTempPath(), "export-" + Guid.NewGuid());
+			WithFolder(folder =>
+			{
+				Func<string, string> ask = QuantificationExportFile.Ask;
+				QuantificationExportFile.Ask = filter => Path.Combine(folder, filter.Split('|')[0].Split(' ')[0]);
+				try
+				{
+					test(folder);
+				}
+				finally
+				{
+					QuantificationExportFile.Ask = ask;
+				}
+			});
+		}
+
+		/// <summary>Runs a test with a new folder, which is removed afterwards.</summary>
+		public static void WithFolder(Action<string> test)
+		{
+			string folder = Path.Combine(Path.GetTempPath(), "test-" + Guid.NewGuid());
 			Directory.CreateDirectory(folder);
-			Func<string, string> ask = QuantificationExportFile.Ask;
-			QuantificationExportFile.Ask = filter => Path.Combine(folder, filter.Split('|')[0].Split(' ')[0]);
 			try
 			{
 				test(folder);
 			}
 			finally
 			{
-				QuantificationExportFile.Ask = ask;
 				Directory.Delete(folder, true);
 			}
 		}

@@ -49,15 +49,12 @@ namespace Quantification.Tests
 			Pump();
 		}
 
-		/// <summary>The object tracker's results: four graphs and the object path's result 4; the host shows its quantification.</summary>
+		/// <summary>The object tracker's result 4, the object path, holding a table; the host shows its quantification.</summary>
 		private static ResultObject LoadTracking()
 		{
 			GUISubjectNode.Instance.QuantifyActive.Set(true);
-			QuantificationResults tracking = Logic.TrackingResults;
-			tracking.Clear();
-			foreach (string graph in new[] { "X", "Y", "Distance", "Velocity" })
-				tracking.Add(Line(0, 1), Selectors("Object 1", graph));
-			ResultObject objectPath = tracking.Add(Statistics(1, 2), Selectors("Object 1", "Path"));
+			ResultObject objectPath = (ResultObject)Logic.TrackingResults.GetAllResultObjects()[4];
+			objectPath.Object = Statistics(1, 2);
 			SubjectManager.Update();
 			return objectPath;
 		}
