@@ -88,11 +88,43 @@ namespace QuantificationHost
 			{
 				Hashtable selectors = Selectors(graph);
 				ResultObject result = results.Add(CreateGraph(file.XAxis, graph), selectors);
+				result.Name = graph.Name;
 				foreach (string selector in new[] { SelectorName.ROIs, SelectorName.Channels })
 					result.SelectorColors[selector] = s_Colours[results.GetSelectorPossibilities(selector).IndexOf(selectors[selector]) % s_Colours.Length];
 			}
 			foreach (Column graph in file.Graphs)
-				results.Add(CreateStatistics(file.XAxis, graph), Selectors(graph));
+				results.Add(CreateStatistics(file.XAxis, graph), Selectors(graph)).Name = graph.Name;
+		}
+
+		/// <summary>
+		/// Hands the files "tool.ID.csv" to the tool's further results under each ID, each result
+		/// named after its column; the further results whose file is gone are emptied.
+		/// </summary>
+		public void LoadFurther(string tool, QuantificationResultsCollection collection)
+		{
+			IEnumerable<string> files = Directory.GetFiles(m_Folder, tool + ".*.csv").Select(f => Path.GetFileNameWithoutExtension(f).Substring(tool.Length + 1));
+			IEnumerable<uint> ids = collection.GetExistingQuantificationResults().Cast<IQuantificationResults>().Select(r => r.ID).Where(r => r != collection.MainQuantResultID)
+				.Union(files.Where(n => n.Length > 0 && n.All(Char.IsDigit)).Select(UInt32.Parse));
+			foreach (uint further in ids.ToList())
+			{
+				QuantificationResults results = (QuantificationResults)(collection.GetResults(further) ?? collection.AddResults(further));
+				results.Name = "Further results " + further;
+				Load(tool + "." + further + ".csv", results);
+			}
+		}
+
+		/// <summary>Hands the acquisition events of "events.csv" (header "Time [s],Event", an event a row) to the event markers, in place of those there.</summary>
+		public void LoadEvents(EventMarkers markers)
+		{
+			markers.Events.Clear();
+			string path = Path.Combine(m_Folder, "events.csv");
+			if (!File.Exists(path))
+				return;
+			foreach (string line in File.ReadAllLines(path).Skip(1).Where(l => l.Trim().Length > 0))
+			{
+				int comma = line.IndexOf(',');
+				markers.Add(new AcquisitionEvent { RelativeTime = double.Parse(line.Substring(0, comma), CultureInfo.InvariantCulture), Name = line.Substring(comma + 1).Trim() });
+			}
 		}
 
 		/// <summary>

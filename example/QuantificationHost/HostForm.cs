@@ -2,8 +2,10 @@ using System;
 using System.Collections;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.Linq;
 using System.Windows.Forms;
 using CommonDataStructures;
+using CommonDataStructures.ClonableGenericCollections;
 using GUISubject;
 using GUISubject.ViewerSubjectNodes;
 using LASLife.Modules;
@@ -15,9 +17,10 @@ using SoftwarePatterns;
 namespace QuantificationHost
 {
 	/// <summary>
-	/// The host's main window: a tab per module panel, the current intensity tool and the sort
-	/// order of the quantification settings, the frame the host viewer is at, and the help page
-	/// the panels ask for. For the motion analysis it hands in the motion at the viewer's frame.
+	/// The host's main window: a tab per module panel, the quantification settings (the current
+	/// intensity tool, the sort order, the gallery and split switches, the ROI and channel
+	/// selection), the frame the host viewer is at, and the help page the panels ask for. At the
+	/// viewer's frame it hands in the stack profile's position marker and the motion from there.
 	/// </summary>
 	public class HostForm : Form
 	{
@@ -75,10 +78,19 @@ namespace QuantificationHost
 			file.DropDownItems.Add("Exit", null, delegate { Close(); });
 			ToolStripMenuItem view = new ToolStripMenuItem("View");
 			view.DropDownItems.Add("Switch colour scheme", null, delegate { SwitchColourScheme(); });
+			ToolStripMenuItem gallery = new ToolStripMenuItem("Show image gallery") { Checked = true, CheckOnClick = true };
+			gallery.CheckedChanged += delegate { SetAllTools(tool => tool.Sorting_ShowImageGallery, gallery.Checked); };
+			ToolStripMenuItem split = new ToolStripMenuItem("Split further results") { CheckOnClick = true };
+			split.CheckedChanged += delegate { SetAllTools(tool => tool.Sorting_SplitOtherCharts, split.Checked); };
+			view.DropDownItems.AddRange(new ToolStripItem[] { gallery, split });
+			ToolStripMenuItem selection = new ToolStripMenuItem("Selection");
+			selection.DropDownItems.Add(new ToolStripMenuItem("ROIs and channels of the current tool") { Enabled = false });
+			selection.DropDownOpening += delegate { FillSelection(selection.DropDownItems); };
 			ToolStripMenuItem tracking = new ToolStripMenuItem("Tracking");
 			tracking.DropDownItems.Add("Snapshot of the object path (tracking result 4 changed)", null, delegate { MarkObjectPathChanged(); });
 			menu.Items.Add(file);
 			menu.Items.Add(view);
+			menu.Items.Add(selection);
 			menu.Items.Add(tracking);
 			MainMenuStrip = menu;
 			Controls.Add(menu);
@@ -93,6 +105,16 @@ namespace QuantificationHost
 			OpenSourceImage();
 		}
 
+		protected override void Dispose(bool disposing)
+		{
+			if (disposing)
+			{
+				m_Observer.Dispose();
+				m_LineProfileChartEntries.Dispose();
+			}
+			base.Dispose(disposing);
+		}
+
 		private static void AddTab(TabControl tabs, string text, Control panel)
 		{
 			TabPage page = new TabPage(text);
@@ -101,17 +123,53 @@ namespace QuantificationHost
 			tabs.TabPages.Add(page);
 		}
 
+		/// <summary>The intensity tools' results, in the order of <see cref="EQuantifyIntensityToolType"/>.</summary>
+		private static QuantificationResultsCollection[] Tools
+		{
+			get
+			{
+				QuanificationLogic logic = QuanificationLogic.Instance;
+				return new[] { logic.LineProfileResults, logic.StackProfileResults, logic.HistogramResults, logic.PSFResults };
+			}
+		}
+
+		/// <summary>The intensity tools' settings, in the order of <see cref="EQuantifyIntensityToolType"/>.</summary>
+		private static ChartSubjectEntries[] ToolEntries
+		{
+			get
+			{
+				QuantifyEntries entries = QuanificationLogic.Instance.QuantifyEntries;
+				return new[] { entries.LineProfileEntries, entries.StackProfileEntries, entries.HistogramEntries, entries.PSFEntries };
+			}
+		}
+
+		private static QuantificationResults MainResults(QuantificationResultsCollection tool)
+		{
+			return (QuantificationResults)tool.GetResults(tool.MainQuantResultID);
+		}
+
+		/// <summary>The first graph of the stack profile, or null.</summary>
+		private static IGraph StackProfile()
+		{
+			return MainResults(QuanificationLogic.Instance.StackProfileResults).GetAllResultObjects().Cast<ResultObject>().Select(r => r.Object).OfType<IGraph>().FirstOrDefault();
+		}
+
 		/// <summary>Hands the results read from the data folder to the quantification logic.</summary>
 		private void LoadData()
 		{
 			QuanificationLogic logic = QuanificationLogic.Instance;
-			m_Data.Load("lineprofile.csv", (QuantificationResults)logic.LineProfileResults.GetResults(logic.LineProfileResults.MainQuantResultID));
-			QuantificationResults stackProfile = (QuantificationResults)logic.StackProfileResults.GetResults(logic.StackProfileResults.MainQuantResultID);
-			m_Data.Load("stackprofile.csv", stackProfile);
+			string[] files = { "lineprofile", "stackprofile", "histogram", "psf" };
+			for (int i = 0; i < files.Length; i++)
+			{
+				m_Data.Load(files[i] + ".csv", MainResults(Tools[i]));
+				m_Data.LoadFurther(files[i], Tools[i]);
+			}
 			// Measured on the 8-bit frames of the source image.
-			stackProfile.SetPossibleValueRange(0, 255);
-			m_Data.Load("histogram.csv", (QuantificationResults)logic.HistogramResults.GetResults(logic.HistogramResults.MainQuantResultID));
-			m_Data.Load("psf.csv", (QuantificationResults)logic.PSFResults.GetResults(logic.PSFResults.MainQuantResultID));
+			MainResults(logic.StackProfileResults).SetPossibleValueRange(0, 255);
+			Graph_StackProfile profile = StackProfile() as Graph_StackProfile;
+			if (profile != null)
+				logic.QuantifyEntries.WorkingStackDimension.Set(profile.SrcDimension);
+			m_Data.LoadEvents(logic.StackProfileResults.EventMarkers);
 			m_Data.Load("motion.csv", m_MotionResults);
 			m_Data.LoadTracking(logic.TrackingResults);
 			SubjectManager.Update();
@@ -126,10 +184,19 @@ namespace QuantificationHost
 			ShowFrame((int)m_FrameSelector.Value);
 		}
 
-		/// <summary>Moves the viewer to a frame of the time series and hands in the motion from it to the next frame.</summary>
+		/// <summary>
+		/// Moves the viewer to a frame of the time series and hands in the marker of that position
+		/// on the stack profile (its X value there) and the motion from that frame to the next.
+		/// </summary>
 		private void ShowFrame(int frame)
 		{
 			ViewerSubjectNode.Instance.CurrentDimPositions.Set(new ulong[] { 0, 0, (ulong)frame });
+			IGraph profile = StackProfile();
+			ClonableList<PositionMarker> position = new ClonableList<PositionMarker>();
+			if (profile != null && frame < profile.Count)
+				position.Add(new PositionMarker { AxisIndex = (uint)frame, AxisValue = profile[(uint)frame].AxisValue });
+			foreach (IQuantificationResults results in QuanificationLogic.Instance.StackProfileResults.GetExistingQuantificationResults())
+				results.PositionMarkers.Set(position);
 			QuantificationResults motionField = QuanificationLogic.Instance.MotionVectorFieldResults;
 			motionField.Clear();
 			if (m_SourceImage != null && frame + 1 < m_SourceImage.Frames.Count)
@@ -167,8 +234,7 @@ namespace QuantificationHost
 		public static Bitmap CreateReportPicture()
 		{
 			QuanificationLogic logic = QuanificationLogic.Instance;
-			QuantificationResultsCollection[] tools = { logic.LineProfileResults, logic.StackProfileResults, logic.HistogramResults, logic.PSFResults };
-			IQuantificationResults results = tools[(int)logic.QuantifyEntries.CurrentIntensityTool.Value].GetResults(0);
+			IQuantificationResults results = Tools[(int)logic.QuantifyEntries.CurrentIntensityTool.Value].GetResults(0);
 			ArrayList graphs = new ArrayList();
 			ChartSubjectEntries entries = new ChartSubjectEntries("Report");
 			GlobalChartDimensions dimensions = new GlobalChartDimensions();
@@ -207,11 +273,40 @@ namespace QuantificationHost
 
 		private void OnSortSelected(object sender, EventArgs e)
 		{
-			EQuantifyDisplaySort sort = (EQuantifyDisplaySort)m_SortSelector.SelectedItem;
-			QuantifyEntries entries = QuanificationLogic.Instance.QuantifyEntries;
-			foreach (ChartSubjectEntries tool in new[] { entries.LineProfileEntries, entries.StackProfileEntries, entries.HistogramEntries, entries.PSFEntries, m_LineProfileChartEntries })
-				tool.Sorting.Set(sort);
+			SetAllTools(tool => tool.Sorting, (EQuantifyDisplaySort)m_SortSelector.SelectedItem);
+		}
+
+		/// <summary>Sets a quantification setting of all intensity tools.</summary>
+		private void SetAllTools<T>(Func<ChartSubjectEntries, ITSubjectEntry<T>> setting, T value)
+		{
+			foreach (ChartSubjectEntries tool in ToolEntries.Concat(new[] { m_LineProfileChartEntries }))
+				setting(tool).Set(value);
 			SubjectManager.Update();
+		}
+
+		/// <summary>Lists the current tool's ROIs and channels after the menu's first item, checked where they are shown; a click shows or hides one.</summary>
+		private static void FillSelection(ToolStripItemCollection items)
+		{
+			while (items.Count > 1)
+				items.RemoveAt(1);
+			ChartSubjectEntries tool = ToolEntries[(int)QuanificationLogic.Instance.QuantifyEntries.CurrentIntensityTool.Value];
+			foreach (ITSubjectEntry<ArrayList> list in new[] { tool.ROISelection, tool.ChannelSelection })
+			{
+				foreach (ROIChannelInfo info in list.Value)
+				{
+					ToolStripMenuItem item = new ToolStripMenuItem(info.Text) { Checked = info.Selected, CheckOnClick = true };
+					string name = info.name;
+					item.CheckedChanged += delegate
+					{
+						ArrayList values = list.Value;
+						foreach (ROIChannelInfo value in values)
+							value.Selected = value.name == name ? item.Checked : value.Selected;
+						list.Set(values);
+						SubjectManager.Update();
+					};
+					items.Add(item);
+				}
+			}
 		}
 
 		/// <summary>Switches the tables and charts between a light and a dark scheme.</summary>

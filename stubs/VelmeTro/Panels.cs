@@ -187,6 +187,26 @@ namespace VelmeTro.GUI
 				m_DoubleBuffer.Dispose();
 			base.Dispose(disposing);
 		}
+
+		private bool m_NoHeight;
+
+		protected override void SetBoundsCore(int x, int y, int width, int height, BoundsSpecified specified)
+		{
+			m_NoHeight = height == 0;
+			base.SetBoundsCore(x, y, width, height, specified);
+		}
+
+		/// <summary>
+		/// A hidden panel set to no height is given its old height back by Mono's X11 windows, so
+		/// that the height it gets when shown again is no change; a panel shown after it was set
+		/// to no height lays out as resized, as it is where it keeps no height while hidden.
+		/// </summary>
+		protected override void OnVisibleChanged(EventArgs e)
+		{
+			base.OnVisibleChanged(e);
+			if (Visible && m_NoHeight)
+				OnResize(e);
+		}
 	}
 
 	/// <summary>The other spelling of <see cref="LMSPanel"/>.</summary>

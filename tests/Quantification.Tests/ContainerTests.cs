@@ -54,7 +54,7 @@ namespace Quantification.Tests
 		}
 
 		/// <summary>The charts shown in a control, top to bottom.</summary>
-		private static List<QuantificationSingleChartObserver> Charts(Control root)
+		internal static List<QuantificationSingleChartObserver> Charts(Control root)
 		{
 			return Find<QuantificationSingleChartObserver>(root).OrderBy(c => c.Top).ToList();
 		}
@@ -79,9 +79,14 @@ namespace Quantification.Tests
 			}
 			finally
 			{
-				foreach (string name in new[] { "m_LineProfileCharts", "m_StackProfileCharts", "m_HistogramCharts", "m_PSFCharts" })
-					Field<Control>(display, name).Dispose();
+				DisposeContainers(display);
 			}
+		}
+
+		internal static void DisposeContainers(ModuleQuantifyIntensityChartDisplay display)
+		{
+			foreach (string name in new[] { "m_LineProfileCharts", "m_StackProfileCharts", "m_HistogramCharts", "m_PSFCharts" })
+				Field<Control>(display, name).Dispose();
 		}
 
 		/// <summary>A mouse event at a pixel of a control.</summary>
@@ -266,8 +271,11 @@ namespace Quantification.Tests
 				Logic.QuantifyEntries.StackProfileEntries.Sorting_ShowImageGallery.Set(false);
 				Pump();
 				Assert.False(gallery.Visible);
+				// Switched on again, it shows the frames again.
 				Logic.QuantifyEntries.StackProfileEntries.Sorting_ShowImageGallery.Set(true);
-				SubjectManager.Update();
+				Pump();
+				gallery.DrawToBitmap(picture, new Rectangle(0, 0, gallery.Width, gallery.Height));
+				Assert.Equal(colours[2].ToArgb(), picture.GetPixel(gallery.Width * 2 / 4 + 3, 10).ToArgb());
 			});
 		}
 
