@@ -306,6 +306,24 @@ namespace Quantification.Tests
 		}
 
 		[Fact]
+		public void BarView_OfCoupledCharts_PutsAValueAtTheSameXInTheChartsAndOnTheCommonAxis()
+		{
+			LoadLineProfile();
+			WithIntensityCharts(display =>
+			{
+				var charts = Charts(display);
+				XAxis axis = Field<XAxis>(Find<QuantificationChartContainer>(display).Single(), "m_CommonXAxis");
+				foreach (string view in new[] { "Bar graph", "Line graph" })
+				{
+					Click(charts[0], "Graph view", view);
+					foreach (var chart in charts)
+						Assert.Equal(axis.TheTransform.TransWorldToScreen_X(3), chart.ChartDisplay.TheTransform.TransWorldToScreen_X(3), 1);
+				}
+				Assert.Equal(0, axis.TheTransform.m_xmin);
+			});
+		}
+
+		[Fact]
 		public void DraggingTheGapBetweenCharts_ResizesThem_ADoubleClickThereResetsThem()
 		{
 			LoadLineProfile();

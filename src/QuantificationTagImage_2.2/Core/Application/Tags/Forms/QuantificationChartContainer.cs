@@ -184,6 +184,7 @@ namespace Quantification.Forms
             m_Observer.Register(m_QEntries.ROISelection);
             m_Observer.Register(m_QEntries.ChannelSelection);
             m_Observer.Register(m_QEntries.OtherGraphSelection);
+            m_Observer.Register(m_QEntries.DataAppearanceEntry);
 
             if (m_CoupleCharts)
             {
