@@ -300,7 +300,10 @@ namespace QuantificationHost
 					{
 						ArrayList values = list.Value;
 						foreach (ROIChannelInfo value in values)
-							value.Selected = value.name == name ? item.Checked : value.Selected;
+						{
+							if (value.name == name)
+								value.Selected = item.Checked;
+						}
 						list.Set(values);
 						SubjectManager.Update();
 					};
