@@ -159,10 +159,11 @@ namespace QuantificationHost
 		{
 			QuanificationLogic logic = QuanificationLogic.Instance;
 			string[] files = { "lineprofile", "stackprofile", "histogram", "psf" };
+			QuantificationResultsCollection[] tools = Tools;
 			for (int i = 0; i < files.Length; i++)
 			{
-				m_Data.Load(files[i] + ".csv", MainResults(Tools[i]));
-				m_Data.LoadFurther(files[i], Tools[i]);
+				m_Data.Load(files[i] + ".csv", MainResults(tools[i]));
+				m_Data.LoadFurther(files[i], tools[i]);
 			}
 			// Measured on the 8-bit frames of the source image.
 			MainResults(logic.StackProfileResults).SetPossibleValueRange(0, 255);
