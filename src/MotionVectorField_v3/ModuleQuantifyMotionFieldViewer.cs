@@ -129,8 +129,8 @@ namespace Quantification.Forms
 			{
 				UpdateMotionVectorFieldResult();
 			}
-
-			if (m_MotionVectorFieldResult != null && m_Observer.HasEntryChanged(m_MotionVectorFieldResult.SubjectEntry))
+			else if (m_Observer.HasEntryChanged(ViewerSubjectNode.Instance.CurrentImageID) || m_Observer.HasEntryChanged(ViewerSubjectNode.Instance.CurrentDimPositions)
+				|| (m_MotionVectorFieldResult != null && m_Observer.HasEntryChanged(m_MotionVectorFieldResult.SubjectEntry)))
 			{
 				UpdateMotionImage();
 			}

@@ -57,7 +57,7 @@ namespace Quantification.Forms
 			ArrayList TableResultList = m_MotionResults.Select(new Hashtable(), "");
 			MinMaxUpdate(TableResultList);
 			ArrayList ResultGraphList = new ArrayList();
-			if (m_obj.Object is Graph)
+			if (m_obj != null && m_obj.Object is Graph)
 			{
 				ResultGraphList.Add(m_obj);
 			}

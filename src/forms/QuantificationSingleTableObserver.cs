@@ -22,15 +22,15 @@ namespace Quantification.Forms
 			
 			m_SelectorName = SelectorName;
 			                                             			
-			m_DataTables = DataTables;
+			m_DataTables = new ArrayList();
 						
 			SetVelmeTroUIStyles();
 
 			// Create an observer
 			CreateObserver();
 						
-			// Rebuild the table as a result of observing
-			RebuildTables();
+			// Observe the tables and rebuild them
+			SetTables( DataTables );
 			
 			// create the context menus
 			CreateContextMenu();

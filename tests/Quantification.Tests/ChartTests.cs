@@ -509,6 +509,12 @@ namespace Quantification.Tests
 				Assert.Equal(3, chart.ChartDisplay.TheTransform.m_xmax);
 				Assert.Equal(0, chart.YAxisMin);
 
+				// The menu that normalizing makes anew keeps the view checked.
+				Click(chart, "Normalize");
+				Assert.True(Command(chart, "Graph view", "Bar graph").Checked);
+				Assert.False(Command(chart, "Graph view", "Line graph").Checked);
+				Click(chart, "Normalize");
+
 				Click(chart, "Graph view", "Line graph");
 				Assert.Single(chart.ChartDisplay.Objects.OfType<LineGraph>());
 				Assert.Empty(chart.ChartDisplay.Objects.OfType<BarGraph>());

@@ -170,6 +170,20 @@ namespace Quantification.Tests
 		}
 
 		[Fact]
+		public void Table_MadeWithItsTables_RebuildsWhenOneChanges()
+		{
+			var results = new QuantificationResults(0);
+			ResultObject result = results.Add(Statistics(10, 20), Selectors("ROI 1", "Ch 1"));
+			var table = new QuantificationSingleTableObserver(results.Select(new Hashtable(), ""), SelectorName.Channels);
+			using (Show(table))
+			{
+				result.Object = Statistics(12, 22);
+				Pump();
+				Assert.Equal("12", table.GetItemText(0, 0));
+			}
+		}
+
+		[Fact]
 		public void ColourSchemeChange_RestylesTheTables()
 		{
 			var table = new QuantificationSingleTableObserver();

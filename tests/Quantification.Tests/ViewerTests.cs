@@ -121,8 +121,9 @@ namespace Quantification.Tests
 				Assert.Same(motion, decorator.MotionImage);
 				Assert.Same(image.Frames[1], Display(viewer).InputImage.Frames[0]);
 
-				// A new motion at another position shows the frame there.
+				// Another position shows the frame there, while the motion stays, and so does a new motion.
 				MoveViewer(0);
+				Assert.Same(image.Frames[0], Display(viewer).InputImage.Frames[0]);
 				DMImage next = DMImage.CreateNewImage("Motion", "Motion", new Bitmap(8, 6), false);
 				result.Object = next;
 				Pump();

@@ -100,6 +100,8 @@ namespace Quantification.Forms
                     return;
                 FrameFilter Frames = new FrameFilter();
                 m_DoubleBuffer.ResetBuffer();
+                if (m_BitmapFilter != null)
+                    m_BitmapFilter.Dispose();
                 m_BitmapFilter = new BitmapFilter();
                 m_imageRectangle = new Rectangle();
 
@@ -170,6 +172,8 @@ namespace Quantification.Forms
                     return;
                 FrameFilter Frames = new FrameFilter();
                 m_DoubleBuffer.ResetBuffer();
+                if (m_BitmapFilter != null)
+                    m_BitmapFilter.Dispose();
                 m_BitmapFilter = new BitmapFilter();
                 m_imageRectangle = new Rectangle();
 

@@ -454,10 +454,12 @@ namespace Quantification.Forms
 
                 MCBarGraph       = new MenuCommand();
                 MCBarGraph.Text  = LanguageService.Instance.GetLocalizedString("ID_QuantificationChartContextMenu_MenuBarGraph");
+                MCBarGraph.Checked = m_ChartEntries.DataAppearanceEntry.Value == EGraphAppearance.eBAR_GRAPH;
                 MCBarGraph.Click += new EventHandler(this.OnMCShowBarGraph);
 
                 MCLineGraph       = new MenuCommand();
                 MCLineGraph.Text  = LanguageService.Instance.GetLocalizedString("ID_QuantificationChartContextMenu_MenuLineGraph");
+                MCLineGraph.Checked = m_ChartEntries.DataAppearanceEntry.Value == EGraphAppearance.eLINE_GRAPH;
                 MCLineGraph.Click += new EventHandler(this.OnMCShowLineGraph);
 
                 mcGraphView.MenuCommands.Add(MCLineGraph);

@@ -1483,6 +1483,7 @@ namespace Quantification.Forms
             int nScrollBarHeight = 0;
             Graphics grfxCommonXAxis = CreateGraphics();
             m_nHeightXAxis = m_CommonXAxis != null ? (int)m_CommonXAxis.CalculateXAxisDrawRectHeight(grfxCommonXAxis) : 0;
+            grfxCommonXAxis.Dispose();
             nScrollBarHeight = nScrollBarHeight + m_nHeightXAxis;
             nScrollBarHeight = nScrollBarHeight + ( m_CommonHScroll != null ? m_CommonHScroll.Height : 0);
             nScrollBarHeight = nScrollBarHeight + ( m_CommonRangeSelectionBar != null && m_CommonRangeSelectionBar.Visible ? m_CommonRangeSelectionBar.Height : 0);
