@@ -7,7 +7,7 @@ using System.IO;
 using System.Linq;
 using CommonDataStructures;
 using Quantification;
-using RALVONODataContainerWrapper;
+using LMSDataContainerWrapper;
 
 namespace QuantificationHost
 {

@@ -11,7 +11,7 @@ using GUISubject.ViewerSubjectNodes;
 using LASLife.Modules;
 using Quantification;
 using Quantification.Forms;
-using RALVONODataContainerWrapper;
+using LMSDataContainerWrapper;
 using SoftwarePatterns;
 
 namespace QuantificationHost
@@ -319,8 +319,8 @@ namespace QuantificationHost
 			m_DarkScheme = !m_DarkScheme;
 			QuantificationUIElements.TableCellColor = m_DarkScheme ? Color.FromArgb(48, 48, 48) : Color.White;
 			QuantificationUIElements.TableTextColor = m_DarkScheme ? Color.WhiteSmoke : Color.Black;
-			QuantificationUIElements.TableBackColor = m_DarkScheme ? Color.DimGray : VelmeTro.General.RALVONOColor.GrayWhite;
-			QuantificationUIElements.TableHeaderColor = m_DarkScheme ? Color.Gray : VelmeTro.General.RALVONOColor.GrayWhite;
+			QuantificationUIElements.TableBackColor = m_DarkScheme ? Color.DimGray : VelmeTro.General.LMSColor.GrayWhite;
+			QuantificationUIElements.TableHeaderColor = m_DarkScheme ? Color.Gray : VelmeTro.General.LMSColor.GrayWhite;
 			QuantificationUIElements.ChartBackColor = QuantificationUIElements.TableBackColor;
 			QuantificationUIElements.ChartViewBackColor = QuantificationUIElements.TableCellColor;
 			QuantificationUIElements.ChartAxisColor = QuantificationUIElements.ChartAxisValuesColor = QuantificationUIElements.ChartAxisDescColor = QuantificationUIElements.ChartMarkerColor = QuantificationUIElements.TableTextColor;

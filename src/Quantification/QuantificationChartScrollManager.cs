@@ -3,7 +3,6 @@ using System.Windows.Forms;
 using VelmeTro.GUI;
 using SoftwarePatterns;
 using CommonDataStructures.SISystem;
-using RALVONOQuantity = CommonDataStructures.SISystem.LMSQuantity;
 
 namespace Quantification
 {
@@ -31,7 +30,7 @@ namespace Quantification
 
 		public event EventHandler EventScrollDataChanged;
 
-		protected RALVONOQuantity m_Quantity;
+		protected LMSQuantity m_Quantity;
 
 		private void CreateObserver()
 		{
@@ -52,7 +51,7 @@ namespace Quantification
 			this.m_HScroll = scrollbar;
 			this.m_HScroll.Maximum = int.MaxValue;
 			this.m_HScroll.Minimum = 0;
-			m_Quantity = new RALVONOQuantity();
+			m_Quantity = new LMSQuantity();
 			this.m_HScroll.Visible = false;
 			this.m_HScroll.Scroll += new ScrollEventHandler(this.OnHScroll);
 

@@ -213,13 +213,6 @@ namespace ChartControl
 			get { return m_ContextMenu; }
 			set { m_ContextMenu = value; }
 		}
-
-		/// <summary>The other spelling of <see cref="LMSContextMenu"/>.</summary>
-		public LMSContextMenu RALVONOContextMenu
-		{
-			get { return LMSContextMenu; }
-			set { LMSContextMenu = value; }
-		}
 		#endregion
 
 		#region Layout

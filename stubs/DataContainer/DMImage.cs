@@ -8,7 +8,7 @@ using System.Drawing;
 using System.Linq;
 using ImageProcessing;
 
-namespace RALVONODataContainerWrapper
+namespace LMSDataContainerWrapper
 {
 	/// <summary>The dimensions an image can have.</summary>
 	public enum EDimIdentifier { DimensionX, DimensionY, DimensionT, DimensionPlane }

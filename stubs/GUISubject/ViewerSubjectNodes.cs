@@ -1,7 +1,7 @@
 // Stand-in for the host's viewer entries: the image a viewer shows, its position along the
 // image's dimensions and the frame there, and the zoom of a viewer partition.
 using ImageProcessing;
-using RALVONODataContainerWrapper;
+using LMSDataContainerWrapper;
 using SoftwarePatterns;
 
 namespace GUISubject.Viewer

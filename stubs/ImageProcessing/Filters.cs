@@ -5,7 +5,7 @@ using System;
 using System.Collections.Generic;
 using System.Drawing;
 using System.Drawing.Imaging;
-using RALVONODataContainerWrapper;
+using LMSDataContainerWrapper;
 
 namespace ImageProcessing
 {

@@ -91,7 +91,4 @@ namespace VelmeTro.GUI
 			m_Strip = null;
 		}
 	}
-
-	/// <summary>The other spelling of <see cref="LMSContextMenu"/>.</summary>
-	public class RALVONOContextMenu : LMSContextMenu { }
 }

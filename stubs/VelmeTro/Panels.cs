@@ -111,9 +111,6 @@ namespace VelmeTro.GUI
 		}
 	}
 
-	/// <summary>The other spelling of <see cref="LMSControlPanel"/>.</summary>
-	public class RALVONOControlPanel : LMSControlPanel { }
-
 	/// <summary>A bitmap that a control draws into and paints from.</summary>
 	public class DoubleBuffer : IDisposable
 	{
@@ -208,9 +205,6 @@ namespace VelmeTro.GUI
 				OnResize(e);
 		}
 	}
-
-	/// <summary>The other spelling of <see cref="LMSPanel"/>.</summary>
-	public class RALVONOPanel : LMSPanel { }
 
 	/// <summary>A panel that scrolls the controls added to it.</summary>
 	public class LMSScrollPanel : Panel

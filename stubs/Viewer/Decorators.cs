@@ -4,7 +4,7 @@
 using System;
 using System.Drawing;
 using System.Drawing.Drawing2D;
-using RALVONODataContainerWrapper;
+using LMSDataContainerWrapper;
 
 namespace Viewer.Decorator
 {

@@ -11,7 +11,7 @@ using ChartControl;
 using CommonDataStructures;
 using GUISubject;
 using Quantification.Forms;
-using RALVONODataContainerWrapper;
+using LMSDataContainerWrapper;
 using SoftwarePatterns;
 using VelmeTro.GUI;
 using Xunit;

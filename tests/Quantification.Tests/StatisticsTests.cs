@@ -158,8 +158,8 @@ namespace Quantification.Tests
 					+ "Mean [a.u.],10,11" + Environment.NewLine
 					+ "Maximum [a.u.],20,21" + Environment.NewLine;
 
-				Assert.Equal(new[] { "Export", "Copy" }, table.RALVONOContextMenu.MenuCommands.Select(c => c.Text));
-				table.RALVONOContextMenu.MenuCommands[1].PerformClick();
+				Assert.Equal(new[] { "Export", "Copy" }, table.LMSContextMenu.MenuCommands.Select(c => c.Text));
+				table.LMSContextMenu.MenuCommands[1].PerformClick();
 				Assert.Equal(expected, Clipboard.GetText());
 
 				string file = Path.GetTempFileName();

@@ -6,7 +6,7 @@ using System.Windows.Forms;
 using GUISubject;
 using LASLife.Modules;
 using Quantification.Forms;
-using RALVONODataContainerWrapper;
+using LMSDataContainerWrapper;
 using SoftwarePatterns;
 using Viewer;
 using Viewer.Decorator;

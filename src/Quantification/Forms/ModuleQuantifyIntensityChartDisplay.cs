@@ -6,7 +6,7 @@ using ResLibrary.ViewModel;
 
 namespace Quantification.Forms
 {
-    public class ModuleQuantifyIntensityChartDisplay : RALVONOControlPanel
+    public class ModuleQuantifyIntensityChartDisplay : LMSControlPanel
     {
         #region fields
         protected IObserver m_Observer = null;

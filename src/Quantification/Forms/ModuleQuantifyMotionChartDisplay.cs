@@ -8,7 +8,7 @@ using VelmeTro.General;
 
 namespace Quantification.Forms
 {
-    public class ModuleQuantifyMotionChartDisplay : RALVONOControlPanel
+    public class ModuleQuantifyMotionChartDisplay : LMSControlPanel
     {
         #region fields
         protected IObserver m_Observer = null;
@@ -36,11 +36,11 @@ namespace Quantification.Forms
             QuantificationChartContextMenu contextmenu = new QuantificationChartContextMenu(ChartEntries);
 
             m_Chart = new QuantificationSingleChartObserver(ChartEntries, m_MotionResults.SystemOfUnits, null, null, null);
-            m_Chart.RALVONOContextMenu = contextmenu;
+            m_Chart.LMSContextMenu = contextmenu;
             m_Chart.Name = "Motion Speed";
-            m_Chart.BackColor = RALVONOColor.GrayWhite;
+            m_Chart.BackColor = LMSColor.GrayWhite;
             m_Chart.ChartBackColor = Color.White;
-            m_Chart.GridColor = RALVONOColor.GrayWhite;
+            m_Chart.GridColor = LMSColor.GrayWhite;
             m_Chart.ActivRanger = false;
             Controls.Add(m_Chart);
             

@@ -8,7 +8,7 @@ using GUISubject;
 using GUISubject.ViewerSubjectNodes;
 using ImageProcessing;
 using VelmeTro.GUI;
-using RALVONODataContainerWrapper;
+using LMSDataContainerWrapper;
 using Quantification;
 using SoftwarePatterns;
 using Viewer;

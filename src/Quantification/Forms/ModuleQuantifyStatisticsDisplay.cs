@@ -7,7 +7,7 @@ using SoftwarePatterns;
 
 namespace Quantification.Forms
 {
-    public class ModuleQuantifyStatisticsDisplay : RALVONOControlPanel
+    public class ModuleQuantifyStatisticsDisplay : LMSControlPanel
     {
         /// <summary>
         ///     Observer instance after registration in subject

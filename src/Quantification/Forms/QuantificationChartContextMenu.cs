@@ -14,7 +14,7 @@ namespace Quantification.Forms
 	/// Context menu.
 	/// Allows the user to select tools that can be used on the chart area.
 	/// </summary>
-    public class QuantificationChartContextMenu : VelmeTro.GUI.RALVONOContextMenu
+    public class QuantificationChartContextMenu : VelmeTro.GUI.LMSContextMenu
     {
         private ChartSubjectEntries m_ChartEntries = null;
         private IObserver m_Observer = null;

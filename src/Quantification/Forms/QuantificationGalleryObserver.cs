@@ -5,7 +5,7 @@ using System.Windows.Forms;
 using VelmeTro.GUI;
 using SoftwarePatterns;
 using ImageProcessing;
-using RALVONODataContainerWrapper;
+using LMSDataContainerWrapper;
 using CommonDataStructures;
 
 namespace Quantification.Forms
@@ -13,7 +13,7 @@ namespace Quantification.Forms
     /// <summary>
     /// Panel showing the image frames along the chart axis
     /// </summary>
-    public class QuantificationGalleryObserver : RALVONOPanel
+    public class QuantificationGalleryObserver : LMSPanel
     {
         // members
         protected IObserver m_Observer;

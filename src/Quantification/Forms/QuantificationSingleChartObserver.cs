@@ -5,7 +5,6 @@ using System.Drawing;
 using System.Linq;
 using System.Windows.Forms;
 using VelmeTro.GUI;
-using AlrinorMicrosystems = VelmeTro;
 using ChartControl;
 using SoftwarePatterns;
 using CommonDataStructures;
@@ -256,11 +255,11 @@ namespace Quantification.Forms
             // adapt WPF style to physical dimensions
             if (null != this.HScroll)
             {
-                this.HScroll.Height = AlrinorMicrosystems.GUI.RenderWPFStyle.Apply ? AlrinorMicrosystems.GUI.RenderWPFStyle.ScrollBarSmallerDimSize : this.HScroll.Height;
+                this.HScroll.Height = VelmeTro.GUI.RenderWPFStyle.Apply ? VelmeTro.GUI.RenderWPFStyle.ScrollBarSmallerDimSize : this.HScroll.Height;
             }
             if (null != this.m_VScroll)
             {
-                this.VScroll.Width = AlrinorMicrosystems.GUI.RenderWPFStyle.Apply ? AlrinorMicrosystems.GUI.RenderWPFStyle.ScrollBarSmallerDimSize : this.VScroll.Width ;
+                this.VScroll.Width = VelmeTro.GUI.RenderWPFStyle.Apply ? VelmeTro.GUI.RenderWPFStyle.ScrollBarSmallerDimSize : this.VScroll.Width ;
             }
 
             // UIElement
@@ -306,7 +305,7 @@ namespace Quantification.Forms
         {
             this.BackColor = System.Drawing.Color.White;
             this.ChartBackColor = ExportChartBackColor;
-            this.GridColor = AlrinorMicrosystems.General.LMSColor.GrayWhite;
+            this.GridColor = VelmeTro.General.LMSColor.GrayWhite;
             this.ChartNameTextColor = SystemColors.Control;
             this.LabelTextColor = ExportLabelTextColor;
             this.DescTextColor = ExportDescTextColor;
@@ -1989,7 +1988,7 @@ namespace Quantification.Forms
 		/// <summary>
 		/// The new context menu assigned to this control
 		/// </summary>
-		public override AlrinorMicrosystems.GUI.LMSContextMenu LMSContextMenu
+		public override VelmeTro.GUI.LMSContextMenu LMSContextMenu
 		{
             set
             {
@@ -2037,7 +2036,7 @@ namespace Quantification.Forms
         /// <param name="e">EventArgs</param>
         private void QuantificationSingleChartObserver_EventBarGraphSelect(object sender, EventArgs e)
         {
-            AlrinorMicrosystems.SubControls.MenuCommand fontButton = (AlrinorMicrosystems.SubControls.MenuCommand)sender;
+            VelmeTro.SubControls.MenuCommand fontButton = (VelmeTro.SubControls.MenuCommand)sender;
             this.RebuildGraphs(m_DataGraphs, true);
             this.TriggerRepaint();
         }
@@ -2050,7 +2049,7 @@ namespace Quantification.Forms
         /// <param name="e">EventArgs</param>
         private void QuantificationSingleChartObserver_EventLineGraphSelect(object sender, EventArgs e)
         {
-            AlrinorMicrosystems.SubControls.MenuCommand button = (AlrinorMicrosystems.SubControls.MenuCommand)sender;
+            VelmeTro.SubControls.MenuCommand button = (VelmeTro.SubControls.MenuCommand)sender;
             this.RebuildGraphs(m_DataGraphs, true);
             this.TriggerRepaint();
         }
@@ -2148,7 +2147,7 @@ namespace Quantification.Forms
 		/// </summary>
 		private void QuantificationSingleChartObserver_EventScalingCommand(object sender, EventArgs e)
 		{
-			AlrinorMicrosystems.SubControls.MenuCommand menuCommand = (AlrinorMicrosystems.SubControls.MenuCommand)sender;
+			VelmeTro.SubControls.MenuCommand menuCommand = (VelmeTro.SubControls.MenuCommand)sender;
 
 			if(LMSContextMenu != null)
 			{
@@ -2158,7 +2157,7 @@ namespace Quantification.Forms
 
         private void QuantificationSingleChartObserver_EventExportToDyeDBCommand(object sender, EventArgs e)
         {
-			AlrinorMicrosystems.SubControls.MenuCommand menuCommand = (AlrinorMicrosystems.SubControls.MenuCommand)sender;
+			VelmeTro.SubControls.MenuCommand menuCommand = (VelmeTro.SubControls.MenuCommand)sender;
 
 			if(LMSContextMenu != null)
 			{
@@ -2184,7 +2183,7 @@ namespace Quantification.Forms
         /// </summary>
         private void QuantificationSingleChartObserver_EventRangeMarkerSelect(object sender, EventArgs e)
         {
-            AlrinorMicrosystems.SubControls.MenuCommand menuCommand = (AlrinorMicrosystems.SubControls.MenuCommand)sender;
+            VelmeTro.SubControls.MenuCommand menuCommand = (VelmeTro.SubControls.MenuCommand)sender;
 
             if ( m_Chart.IsContained(m_RangeControl) )
             {
@@ -2201,7 +2200,7 @@ namespace Quantification.Forms
         /// </summary>
         private void QuantificationSingleChartObserver_EventRangeMarkerZoomSelect(object sender, EventArgs e)
         {
-            AlrinorMicrosystems.SubControls.MenuCommand menuCommand = (AlrinorMicrosystems.SubControls.MenuCommand)sender;
+            VelmeTro.SubControls.MenuCommand menuCommand = (VelmeTro.SubControls.MenuCommand)sender;
             this.ZoomRangeMarker();
         }
 
@@ -2333,7 +2332,7 @@ namespace Quantification.Forms
 
         private void QuantificationSingleChartObserver_EventCrossMarkerSelect(object sender, EventArgs e)
         {
-            AlrinorMicrosystems.SubControls.MenuCommand fontButton = (AlrinorMicrosystems.SubControls.MenuCommand)sender;
+            VelmeTro.SubControls.MenuCommand fontButton = (VelmeTro.SubControls.MenuCommand)sender;
             
             // maybe handled by observer, but observer does not get the shown state
             if ( fontButton.Checked )
@@ -2349,7 +2348,7 @@ namespace Quantification.Forms
         /// </summary>
         private void QuantificationSingleChartObserver_EventShowDataPointsCommand(object sender, EventArgs e)
         {
-            AlrinorMicrosystems.SubControls.MenuCommand fontButton = (AlrinorMicrosystems.SubControls.MenuCommand)sender;
+            VelmeTro.SubControls.MenuCommand fontButton = (VelmeTro.SubControls.MenuCommand)sender;
             this.ShowLineGraphPoints = fontButton.Checked;
             this.TriggerRepaint();
         }
@@ -2536,7 +2535,7 @@ namespace Quantification.Forms
         /// <param name="e">EventArgs</param>
         private void QuantificationSingleChartObserver_EventNormalizeCommand(object sender, EventArgs e)
         {
-            AlrinorMicrosystems.SubControls.MenuCommand fontButton = (AlrinorMicrosystems.SubControls.MenuCommand)sender;
+            VelmeTro.SubControls.MenuCommand fontButton = (VelmeTro.SubControls.MenuCommand)sender;
             m_NormalizeEntry.Set(fontButton.Checked);
             SubjectManager.Update();
         }

@@ -2,7 +2,6 @@ using System.Drawing;
 using System.Windows.Forms;
 using VelmeTro.General;
 using GUISubject;
-using RALVONOQuantityConfiguration = CommonDataStructures.SISystem.LMSQuantityConfiguration;
 using System.Collections;
 using CommonDataStructures.ClonableGenericCollections;
 using CommonDataStructures.SISystem;
@@ -85,14 +84,14 @@ namespace Quantification.Forms
 		/// <param name="eventMarkers"></param>
 		/// <param name="positionMarkers"></param>
 		public void Construct(ChartSubjectEntries chartSubjectEntries
-			, ITSubjectEntryReadOnly<RALVONOQuantityConfiguration> systemOfUnits
+			, ITSubjectEntryReadOnly<LMSQuantityConfiguration> systemOfUnits
 			, EventMarkers eventMarkers
 			, ITSubjectEntry<ClonableList<PositionMarker>> positionMarkers)
 		{			
 			chart = new QuantificationSingleChartObserver(chartSubjectEntries, systemOfUnits, eventMarkers, positionMarkers);
-			chart.BackColor = RALVONOColor.GrayWhite;
+			chart.BackColor = LMSColor.GrayWhite;
 			chart.ChartBackColor = Color.White;
-			chart.GridColor = RALVONOColor.GrayWhite;
+			chart.GridColor = LMSColor.GrayWhite;
 			chart.ActivRanger = false;
 		}
 

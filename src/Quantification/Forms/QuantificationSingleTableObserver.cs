@@ -45,7 +45,7 @@ namespace Quantification.Forms
 		#region Private Functions
 		void CreateContextMenu()
 		{
-			m_ContextMenu = new RALVONOContextMenu();
+			m_ContextMenu = new LMSContextMenu();
 
 			m_mcExport = new MenuCommand( ResLibrary.ViewModel.LanguageService.Instance.GetLocalizedString("ID_QuantificationChartContextMenu_MenuExport") );
 			m_mcExport.Click += new EventHandler( mcExportCSV_Click );
@@ -330,7 +330,7 @@ namespace Quantification.Forms
 		/// <summary>
 		/// Gets/Sets the context menu.
 		/// </summary>
-		public RALVONOContextMenu RALVONOContextMenu
+		public LMSContextMenu LMSContextMenu
 		{
 			get{ return m_ContextMenu; }
 			set{ m_ContextMenu = value; }
@@ -368,7 +368,7 @@ namespace Quantification.Forms
 			public string ID = "";
 		}
 		
-		private RALVONOContextMenu m_ContextMenu;
+		private LMSContextMenu m_ContextMenu;
 		private MenuCommand m_mcExport;
 		private MenuCommand m_mcCopyClipboard;
 		#endregion

@@ -29,7 +29,7 @@ namespace Quantification.Forms
 		/// <summary>
 		/// Chart visible portion background color.
 		/// </summary>
-		public static Color ChartBackColor = RALVONOColor.GrayWhite;
+		public static Color ChartBackColor = LMSColor.GrayWhite;
 
 		/// <summary>
 		/// Background color of the parts of the chart laying outside of the plot field.
@@ -39,7 +39,7 @@ namespace Quantification.Forms
 		/// <summary>
 		/// Color of the grid.
 		/// </summary>
-		public static Color ChartGridColor = RALVONOColor.GrayWhite;
+		public static Color ChartGridColor = LMSColor.GrayWhite;
 
 		/// <summary>
 		/// Chart name text color.
@@ -79,22 +79,22 @@ namespace Quantification.Forms
 		/// <summary>
 		/// Background color of the table (same as WinFormBackColor).
 		/// </summary>
-		public static Color TableBackColor = RALVONOColor.GrayWhite;
+		public static Color TableBackColor = LMSColor.GrayWhite;
 
 		/// <summary>
 		/// Border color of the table (same as WinFormForeColor).
 		/// </summary>
-		public static Color TableBorderColor = RALVONOColor.Black;
+		public static Color TableBorderColor = LMSColor.Black;
 
 		/// <summary>
 		/// Table header color.
 		/// </summary>
-		public static Color TableHeaderColor = RALVONOColor.GrayWhite;
+		public static Color TableHeaderColor = LMSColor.GrayWhite;
 		
 		/// <summary>
 		/// Table header selected color.
 		/// </summary>
-		public static Color TableSelectedHeaderColor = RALVONOColor.AgateGray;
+		public static Color TableSelectedHeaderColor = LMSColor.AgateGray;
 
 		/// <summary>
 		/// Table cell color.
@@ -104,7 +104,7 @@ namespace Quantification.Forms
 		/// <summary>
 		/// Table cell selected color.
 		/// </summary>
-		public static Color TableSelectedCellColor = RALVONOColor.CoralRed;
+		public static Color TableSelectedCellColor = LMSColor.CoralRed;
 
 		/// <summary>
 		/// Table grid color.

@@ -128,7 +128,7 @@ namespace Quantification.Forms
                 {
                     if (m_Graph is CommonDataStructures.DataContainerGraph)
                     {
-                        RALVONODataContainerWrapper.DMImage image = (m_Graph as CommonDataStructures.DataContainerGraph).Image as RALVONODataContainerWrapper.DMImage;
+                        LMSDataContainerWrapper.DMImage image = (m_Graph as CommonDataStructures.DataContainerGraph).Image as LMSDataContainerWrapper.DMImage;
                         if (image != null && image.IsDisposed)
                         {
                             return;
