@@ -58,9 +58,9 @@ namespace Quantification
 			this.m_GlobalScrollData = GlobalScrollData;
 			this.CreateObserver();
 
-			GlobalChartDimensions GlobalScrollDataTmp = (GlobalChartDimensions)m_GlobalScrollData.Get();
+			GlobalChartDimensions GlobalScrollDataTmp = m_GlobalScrollData.Get();
 			this.SetRanges(GlobalScrollDataTmp.GlobalXMin, GlobalScrollDataTmp.GlobalXMax, GlobalScrollDataTmp.ViewXMin, GlobalScrollDataTmp.ViewXMax);
-			CheckScroll((int)0);
+			CheckScroll(0);
 		}
 
 		// ***********************************************************
@@ -89,7 +89,7 @@ namespace Quantification
 					m_HScroll.SmallChange = newWidth / 20;
 
 					double dExp = 0;
-					dExp = (int)m_Quantity.GetNiceExponent(AbsMax - AbsMin);
+					dExp = m_Quantity.GetNiceExponent(AbsMax - AbsMin);
 
 					double dAbsMaxMin = AbsMax - AbsMin;
 					dAbsMaxMin *= Math.Pow(10, -dExp);
@@ -99,7 +99,7 @@ namespace Quantification
 					dAbsMaxMin *= Math.Pow(10, dExp);
 
 					dExp = 0;
-					dExp = (int)m_Quantity.GetNiceExponent(max - min);
+					dExp = m_Quantity.GetNiceExponent(max - min);
 
 					double dMaxMin = max - min;
 					dMaxMin *= Math.Pow(10, -dExp);
@@ -135,11 +135,11 @@ namespace Quantification
 		/// <param name="WStart">Start time.</param>
 		public void SetPos(double WStart)
 		{
-			double Mx = (this.m_AbsMax - m_AbsMin);
-			if (Mx == 0)
-				Mx = 1;
+			double dAbsRange = (this.m_AbsMax - m_AbsMin);
+			if (dAbsRange == 0)
+				dAbsRange = 1;
 
-			this.m_HScroll.Value = (int)(((WStart - this.m_AbsMin) / Mx) * (double)this.m_HScroll.Maximum);
+			this.m_HScroll.Value = (int)(((WStart - this.m_AbsMin) / dAbsRange) * (double)this.m_HScroll.Maximum);
 		}
 
 		// ***********************************************************
@@ -160,14 +160,14 @@ namespace Quantification
 		/// <param name="NewValue"></param>
 		private void CheckScroll(int NewValue)
 		{
-			GlobalChartDimensions GlobalScrollDataTmp = (GlobalChartDimensions)m_GlobalScrollData.Get();
+			GlobalChartDimensions GlobalScrollDataTmp = m_GlobalScrollData.Get();
 			try
 			{
-				double Mx = (this.m_AbsMax - this.m_AbsMin);
-				if (Mx == 0)
-					Mx = 1;
+				double dAbsRange = (this.m_AbsMax - this.m_AbsMin);
+				if (dAbsRange == 0)
+					dAbsRange = 1;
 
-				this.m_WorldStart = (((double)NewValue / this.m_HScroll.Maximum) * Mx) + this.m_AbsMin;
+				this.m_WorldStart = (((double)NewValue / this.m_HScroll.Maximum) * dAbsRange) + this.m_AbsMin;
 				this.m_WorldEnd = this.m_WorldStart + (this.m_Max - this.m_Min);
 
 				if (EventScrollDataChanged != null)
@@ -199,7 +199,7 @@ namespace Quantification
 		{
 			if (m_Observer.HasEntryChanged(m_GlobalScrollData))
 			{
-				GlobalChartDimensions GlobalScrollDataTmp = (GlobalChartDimensions)m_GlobalScrollData.Get();
+				GlobalChartDimensions GlobalScrollDataTmp = m_GlobalScrollData.Get();
 				this.SetRanges(GlobalScrollDataTmp.GlobalXMin, GlobalScrollDataTmp.GlobalXMax, GlobalScrollDataTmp.ViewXMin, GlobalScrollDataTmp.ViewXMax);
 				this.SetPos(GlobalScrollDataTmp.ViewXMin);
 			}

@@ -230,7 +230,7 @@ namespace Quantification.Forms
         {
             //Keep the old map, which possibly contains QuantificationResults which are
             //deleted from the QuantificationResultCollection
-            Hashtable Temp = m_ResultsMap;
+            Hashtable OldResultsMap = m_ResultsMap;
             //Store the latest Dictionary
             m_ResultsMap = new Hashtable();
             //Load the Updated Results
@@ -241,9 +241,9 @@ namespace Quantification.Forms
                 if (ResEntry.ID != m_ResultsCollection.MainQuantResultID)
                 {
                     //Register/Remove Entries
-                    if (Temp.Contains(ResEntry.ID))
+                    if (OldResultsMap.Contains(ResEntry.ID))
                     {
-                        Temp.Remove(ResEntry.ID);
+                        OldResultsMap.Remove(ResEntry.ID);
                     }
                     else
                     {
@@ -254,7 +254,7 @@ namespace Quantification.Forms
             }
 
             //Remove all left dictionary Entries, which are no longer present in the QuantificationResultsCollection
-            foreach (QuantificationResults Obsolate in Temp.Values)
+            foreach (QuantificationResults Obsolate in OldResultsMap.Values)
             {
                 m_Observer.UnRegister(Obsolate.SubjectEntry);
             }
@@ -314,9 +314,6 @@ namespace Quantification.Forms
                 if (m_Observer.HasEntryChanged(QuantificationSubjectNode.Instance.RangeMarkerActiveState) ||
                     m_Observer.HasEntryChanged(m_QEntries.ChartCommonRangeData))
                 {
-                    TwoValues tempRange = m_QEntries.ChartCommonRangeData.Value;
-                    float fLeft = (float)tempRange.val1;
-                    float fRight = (float)tempRange.val2;
                     xAxisChanged = true;
                 }
             }
@@ -335,7 +332,7 @@ namespace Quantification.Forms
 
         private void ExportToImage(QuantificationCommandExportImage Exporter)
         {
-            Cursor temp = this.Cursor;
+            Cursor oldCursor = this.Cursor;
             try
             {
                 this.Cursor = Cursors.WaitCursor;
@@ -345,11 +342,11 @@ namespace Quantification.Forms
                     nChartCount++;
                 }
 
-                int nChartWidth = 0;
                 int nWidthYAxis = 0;
-                int nCurrentX = m_nChartYDist;
+                int nChartWidth = 0;
+                int nTotalHeight = m_nChartYDist;
                 int nMaximalX = 0;
-                int nCurrentY = nCurrentX;
+                int nCurrentY = nTotalHeight;
                 int nMaximalY = 0 + m_nChartYDist;
                 Bitmap bmpTemp = new Bitmap(640, 480);
                 Graphics grfxTemp = Graphics.FromImage(bmpTemp);
@@ -373,8 +370,8 @@ namespace Quantification.Forms
                         nSizeWidth = ctrl2.ClientSize.Width;
                         if (chart != null)
                         {
-                            nChartWidth = chart.ChartArea.Left;
-                            nWidthYAxis = chart.ChartArea.Width;
+                            nWidthYAxis = chart.ChartArea.Left;
+                            nChartWidth = chart.ChartArea.Width;
 
                             if (chart.DrawXAxis)
                             {
@@ -385,12 +382,12 @@ namespace Quantification.Forms
                         if (i == 0)
                         {
                             nMaximalX = Math.Max(nMaximalX, nSizeWidth);
-                            nCurrentX += nSizeHeight;
-                            nCurrentX += nSizeHeight > 0 ? m_nChartYDist : 0;
+                            nTotalHeight += nSizeHeight;
+                            nTotalHeight += nSizeHeight > 0 ? m_nChartYDist : 0;
 
                             if (nc == nChartCount)
                             {
-                                nMaximalY = nCurrentX + (bDrawXAxis ? (int)m_CommonXAxis.CalculateXAxisDrawRectHeight(grfxTemp) : 0);
+                                nMaximalY = nTotalHeight + (bDrawXAxis ? (int)m_CommonXAxis.CalculateXAxisDrawRectHeight(grfxTemp) : 0);
                             }
                         }
                         else
@@ -407,7 +404,7 @@ namespace Quantification.Forms
                                 QuantificationGalleryObserver GalleryChart = (QuantificationGalleryObserver)ctrl2;
                                 bmpChart = new Bitmap(nMaximalX, nSizeHeight);
                                 Graphics gfxGalleryExport = Graphics.FromImage(bmpChart);
-                                GalleryChart.DrawGallery(ref gfxGalleryExport, nChartWidth, 0);
+                                GalleryChart.DrawGallery(ref gfxGalleryExport, nWidthYAxis, 0);
                             }
                             if (bmpChart != null)
                             {
@@ -434,7 +431,7 @@ namespace Quantification.Forms
                         if (bDrawXAxis)
                         {
                             RectangleF chartArea = m_CommonXAxis.ChartArea;
-                            RectangleF newChartArea = new RectangleF(nChartWidth, 0, nWidthYAxis, nCurrentX);
+                            RectangleF newChartArea = new RectangleF(nWidthYAxis, 0, nChartWidth, nTotalHeight);
                             m_CommonXAxis.ChartArea = newChartArea;
                             m_CommonXAxis.Draw(grfxTemp);
                             m_CommonXAxis.ChartArea = chartArea;
@@ -457,26 +454,23 @@ namespace Quantification.Forms
             }
             finally
             {
-                this.Cursor = temp;
+                this.Cursor = oldCursor;
             }
         }
 
         private void Context_EventExportJpegCommand(object sender, EventArgs e)
         {
-            QuantificationCommandExportJpeg QCEJ = new QuantificationCommandExportJpeg();
-            ExportToImage(QCEJ);
+            ExportToImage(new QuantificationCommandExportJpeg());
         }
 
         private void Context_EventExportTiffCommand(object sender, EventArgs e)
         {
-            QuantificationCommandExportTiff QCEJ = new QuantificationCommandExportTiff();
-            ExportToImage(QCEJ);
+            ExportToImage(new QuantificationCommandExportTiff());
         }
 
         private void Context_EventCopyAllClipboardCommand(object sender, EventArgs e)
         {
-            QuantificationCommandExportBitmapToClipboard QCEJ = new QuantificationCommandExportBitmapToClipboard();
-            ExportToImage(QCEJ);
+            ExportToImage(new QuantificationCommandExportBitmapToClipboard());
         }
 
 
@@ -731,7 +725,6 @@ namespace Quantification.Forms
                         nDigits = 0;
                     }
 
-                    GlobalChartDimensions tmpChartDim = m_QEntries.GlobalChartDimensionEntry.Value;
                     LMSQuantity TextQuantity = new LMSQuantity();
                     TextQuantity.BaseUnit = m_CommonXAxis.Unit;
                     TextQuantity.Format = EnumDataFormat.Automatic;
@@ -1183,7 +1176,7 @@ namespace Quantification.Forms
                             {
                                 chartName = names[0];
                             }
-                            uint uniqueChartID = (uint)((results[0] as ResultObject).SubjectEntry as ISubjectEntryReadOnly).ID;
+                            uint uniqueChartID = (results[0] as ResultObject).SubjectEntry.ID;
                             CreateSingleOtherChart(TestList_ExistingCharts, OtherChartID(Res.ID, uniqueChartID), Res, results, chartName);
                         }
                     }
@@ -1195,7 +1188,7 @@ namespace Quantification.Forms
                             ArrayList oneResultData = new ArrayList();
                             oneResultData.Add(DataGraphs[nResultsIndex]);
                             string chartName = (string)ROINames[nResultsIndex];
-                            CreateSingleOtherChart(TestList_ExistingCharts, OtherChartID(Res.ID, (uint)((DataGraphs[nResultsIndex] as ResultObject).SubjectEntry as ISubjectEntryReadOnly).ID), Res, oneResultData, chartName);
+                            CreateSingleOtherChart(TestList_ExistingCharts, OtherChartID(Res.ID, (DataGraphs[nResultsIndex] as ResultObject).SubjectEntry.ID), Res, oneResultData, chartName);
                         }
                     }
                 }
@@ -1503,7 +1496,7 @@ namespace Quantification.Forms
 
             int defGalleryHeight = m_DefGalleryHeight - m_nChartYDist; //Zwischenraum anpassen
 
-            Size delta = new Size( );
+            Size newSize = new Size( );
             int newWidthCharts = 0;
 
             int TotalRequired = m_MainChartContainer.Height - (bShowGallery ? (defGalleryHeight + m_nChartYDist) : 0);
@@ -1545,15 +1538,15 @@ namespace Quantification.Forms
                 int deltaY = 0;
                 if (CurrControl is QuantificationGalleryObserver)
                 {
-                    delta = new Size(defWidth, bShowGallery ? ( bGalleryChanged ? defGalleryHeight : CurrControl.Height) : 0);
-                    deltaY = delta.Height > 0 ? delta.Height + m_nChartYDist : 0;
+                    newSize = new Size(defWidth, bShowGallery ? ( bGalleryChanged ? defGalleryHeight : CurrControl.Height) : 0);
+                    deltaY = newSize.Height > 0 ? newSize.Height + m_nChartYDist : 0;
                 }
                 else
                 {
-                    delta = new Size(defWidth, bResetChartSize ? SizeY : CurrControl.Height);
-                    if (CurrControl.Size != delta)
+                    newSize = new Size(defWidth, bResetChartSize ? SizeY : CurrControl.Height);
+                    if (CurrControl.Size != newSize)
                     {
-                        CurrControl.Size = delta;
+                        CurrControl.Size = newSize;
                     }
                     deltaY = CurrControl.Height + m_nChartYDist;
                 }
@@ -1594,10 +1587,10 @@ namespace Quantification.Forms
                 if (CurrControl is QuantificationGalleryObserver)
                 {
                     CurrControl.Location = new Point(xPos, CurrControl.Location.Y);
-                    delta = new Size(defWidth, delta.Height);
-                    if (CurrControl.Size != delta)
+                    newSize = new Size(defWidth, newSize.Height);
+                    if (CurrControl.Size != newSize)
                     {
-                        CurrControl.Size = delta;
+                        CurrControl.Size = newSize;
                     }
                 }
             }
@@ -1744,8 +1737,7 @@ namespace Quantification.Forms
 #region ControlChanges
         private void OnSizeableChartsLayouterMouseUp(object sender, MouseEventArgs e)
         {
-            Point tempPoint = e.Location;
-            ResizeChart(tempPoint.Y);
+            ResizeChart(e.Location.Y);
             m_SizeableChartsLayouter.Cursor = Cursors.Default;
             m_ChartResize = null;
         }
@@ -1848,9 +1840,9 @@ namespace Quantification.Forms
                 m_CommonRangeSelectionBar.MinimumWorldRange = 0;
                 m_CommonRangeSelectionBar.Minimum = xmin;
                 m_CommonRangeSelectionBar.Maximum = xmax;
-                GlobalChartDimensions m_ChartDim = m_QEntries.GlobalChartDimensionEntry.Value;
-                m_CommonRangeSelectionBar.MinimumVisible = m_ChartDim.ViewXMin;
-                m_CommonRangeSelectionBar.MaximumVisible = m_ChartDim.ViewXMax;
+                GlobalChartDimensions chartDim = m_QEntries.GlobalChartDimensionEntry.Value;
+                m_CommonRangeSelectionBar.MinimumVisible = chartDim.ViewXMin;
+                m_CommonRangeSelectionBar.MaximumVisible = chartDim.ViewXMax;
                 if (bGenerateEvent)
                 {
                     GenerateSelectionBarEvent(0, 0, 0);
