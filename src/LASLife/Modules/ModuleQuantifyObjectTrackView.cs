@@ -41,9 +41,9 @@ namespace LASLife.Modules
 			m_Partition.PartitionMargin = 30;
 			m_FrameFilter = new FrameFilter();
 			m_MotionResults = QuanificationLogic.Instance.TrackingResults;
-			ArrayList TableResultList = m_MotionResults.Select(new Hashtable(), "");
-			m_obj = (ResultObject)TableResultList[0];
-			m_snapImage = (ResultObject)TableResultList[4];
+			ArrayList trackingResults = m_MotionResults.Select(new Hashtable(), "");
+			m_obj = (ResultObject)trackingResults[0];
+			m_snapImage = (ResultObject)trackingResults[4];
 
 			m_Observer = SubjectManager.CreateObserver("ModuleQuantifyObjectTrackView");
 			m_Observer.UpdateEvent += OnUpdateObserver;
@@ -104,9 +104,9 @@ namespace LASLife.Modules
 				{
 					m_Observer.UnRegister(m_snapImage.SubjectEntry);
 				}
-				ArrayList TableResultList = m_MotionResults.Select(new Hashtable(), "");
-				m_obj = (ResultObject)TableResultList[0];
-				m_snapImage = (ResultObject)TableResultList[4];
+				ArrayList trackingResults = m_MotionResults.Select(new Hashtable(), "");
+				m_obj = (ResultObject)trackingResults[0];
+				m_snapImage = (ResultObject)trackingResults[4];
 				if (m_obj != null)
 				{
 					m_Observer.Register(m_obj.SubjectEntry);
@@ -136,25 +136,25 @@ namespace LASLife.Modules
 		
 		private void UpdateMotionImage()
 		{
-			m_FrameFilter.InputImage = (IImage) DataManager.RetrieveImage(ViewerSubjectNode.Instance.CurrentImageID.Value);
-			IImage image2 = m_FrameFilter.GetFrame(ViewerSubjectNode.Instance.CurrentDimPositions.Reference);
-			m_ImageDisplay.SetInputImage(image2, true);
+			m_FrameFilter.InputImage = DataManager.RetrieveImage(ViewerSubjectNode.Instance.CurrentImageID.Value);
+			IImage image = m_FrameFilter.GetFrame(ViewerSubjectNode.Instance.CurrentDimPositions.Reference);
+			m_ImageDisplay.SetInputImage(image, true);
 			m_ImageDisplay.Invalidate();
 			m_ImageDisplay.Update();
 		}
 
 		private void SnapMotionImage()
 		{
-			m_FrameFilter.InputImage = (IImage)DataManager.RetrieveImage(ViewerSubjectNode.Instance.CurrentImageID.Value);
+			m_FrameFilter.InputImage = DataManager.RetrieveImage(ViewerSubjectNode.Instance.CurrentImageID.Value);
 			IImage image = m_FrameFilter.GetFrame(ViewerSubjectNode.Instance.CurrentDimPositions.Reference);
 			m_ImageDisplay.SetInputImage(image, true);
 			m_ImageDisplay.Invalidate();
 			m_ImageDisplay.Update();
 			Bitmap bmp = m_ImageDisplay.Snapshot();
-			DMImage splitImage = DMImage.CreateNewImage("Object Path", "Object Path", bmp, false);
-			ArrayList TableResultList = QuanificationLogic.Instance.TrackingResults.Select(new Hashtable(), "");
-			ResultObject snapobj	  = (ResultObject)TableResultList[4];
-			snapobj.Object = splitImage;
+			DMImage snapshotImage = DMImage.CreateNewImage("Object Path", "Object Path", bmp, false);
+			ArrayList trackingResults = QuanificationLogic.Instance.TrackingResults.Select(new Hashtable(), "");
+			ResultObject snapobj	  = (ResultObject)trackingResults[4];
+			snapobj.Object = snapshotImage;
 		}
 	}
 }

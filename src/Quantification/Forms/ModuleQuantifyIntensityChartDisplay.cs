@@ -87,7 +87,7 @@ namespace Quantification.Forms
         //
         private void UpdateDisplay()
         {
-            EQuantifyIntensityToolType type = (EQuantifyIntensityToolType)QuanificationLogic.Instance.QuantifyEntries.CurrentIntensityTool.Get();
+            EQuantifyIntensityToolType type = QuanificationLogic.Instance.QuantifyEntries.CurrentIntensityTool.Get();
             switch (type)
             {
                 case EQuantifyIntensityToolType.LineProfile:

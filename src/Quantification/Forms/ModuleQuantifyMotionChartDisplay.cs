@@ -74,11 +74,11 @@ namespace Quantification.Forms
 
             // filter for a single graph
             ArrayList VisibleResults = new ArrayList();
-            foreach (ResultObject roMax in allResults)
+            foreach (ResultObject resultObject in allResults)
             {
-                if (roMax.Object is IGraph)
+                if (resultObject.Object is IGraph)
                 {
-                    VisibleResults.Add(roMax);
+                    VisibleResults.Add(resultObject);
                     break;
                 }
             }
@@ -122,9 +122,9 @@ namespace Quantification.Forms
                 }
             }
 
-            GlobalChartDimensions dim = (GlobalChartDimensions)m_ChartEntries.GlobalChartDimensionEntry.Get();
+            GlobalChartDimensions dim = m_ChartEntries.GlobalChartDimensionEntry.Get();
 
-            bool bChanged = (dim.ViewXMax >= dim.GlobalXMax) && (dim.ViewXMin < dim.GlobalXMax);
+            bool bViewAtGlobalXMax = (dim.ViewXMax >= dim.GlobalXMax) && (dim.ViewXMin < dim.GlobalXMax);
             bool bGlobalViewChanged = (dim.GlobalXMax != 0 && dim.GlobalXMax < XMax); // vorher nicht reseted (z.B. 1000) 
             
             dim.GlobalXMax = XMax;
@@ -132,7 +132,7 @@ namespace Quantification.Forms
 
             // correctly display and handle the range marker
             {
-                EAutoScalingType eType = (EAutoScalingType)m_ChartEntries.XAutoScalingTypeEntry.Get();
+                EAutoScalingType eType = m_ChartEntries.XAutoScalingTypeEntry.Get();
                 if (eType == EAutoScalingType.OptimumView)
                 {
                     dim.ViewXMax = dim.GlobalXMax;
@@ -140,7 +140,7 @@ namespace Quantification.Forms
                 }
 
                 double vl = 0;
-                if (bChanged)
+                if (bViewAtGlobalXMax)
                 { // if viewmanager delivers a valid height
                     if (bGlobalViewChanged)
                     { // adapt ViewMax to old Value

@@ -122,7 +122,7 @@ namespace Quantification.Forms
 		{
 			if (m_Observer.HasEntryChanged(ViewerSubjectNode.Instance.CurrentImageID))
 			{
-				m_FrameFilter.InputImage = (IImage) DataManager.RetrieveImage(ViewerSubjectNode.Instance.CurrentImageID.Value);
+				m_FrameFilter.InputImage = DataManager.RetrieveImage(ViewerSubjectNode.Instance.CurrentImageID.Value);
 			}
 
 			if (m_Observer.HasEntryChanged(m_MotionResults.SubjectEntry))
@@ -142,8 +142,8 @@ namespace Quantification.Forms
 			if (currentImageFrameIndex < (m_FrameFilter.GetFrameCount() - 1))
 			{
 
-				IImage image2 = m_FrameFilter.GetFrame(currentImageFrameIndex);
-				m_ImageDisplay.SetInputImage(image2, true);
+				IImage image = m_FrameFilter.GetFrame(currentImageFrameIndex);
+				m_ImageDisplay.SetInputImage(image, true);
 				if (m_MotionVectorFieldResult != null)
 				{
 					m_MotionDecorator.MotionImage = (m_MotionVectorFieldResult.Object as DMImage);
@@ -156,7 +156,6 @@ namespace Quantification.Forms
 
 		private void UpdateDisplay()
 		{
-			EQuantifyMotionToolType currentMotionMethod = (EQuantifyMotionToolType) QuanificationLogic.Instance.QuantifyEntries.CurrentMotionTool.Get();
 			SetControlsSize();
 			Refresh();
 		}

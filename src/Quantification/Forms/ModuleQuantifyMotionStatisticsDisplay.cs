@@ -37,10 +37,10 @@ namespace Quantification.Forms
 
 		private void UpdateTable()
 		{
-			ArrayList TableResultList = m_MotionResults.Select(new Hashtable(), "");
-			ArrayList ResultTableList = new ArrayList();
+			ArrayList allResults = m_MotionResults.Select(new Hashtable(), "");
+			ArrayList tableResults = new ArrayList();
 
-			if (TableResultList.Count == 0)
+			if (allResults.Count == 0)
 			{
 				
 				m_Table.Visible = false;
@@ -50,15 +50,15 @@ namespace Quantification.Forms
 				m_Table.Visible = true;
 			}
 
-			foreach (ResultObject resultobj in TableResultList)
+			foreach (ResultObject resultobj in allResults)
 			{
 				if (resultobj.Object is ITable)
 				{
-					ResultTableList.Add(resultobj);
+					tableResults.Add(resultobj);
 					break;
 				}
 			}
-			m_Table.Init(ResultTableList, SelectorName.Channels);
+			m_Table.Init(tableResults, SelectorName.Channels);
 		}
 
 		protected override void Dispose(bool disposing)

@@ -35,8 +35,8 @@ namespace Quantification.Forms
 			m_Chart.ActivRanger = false;
 			base.Controls.Add(m_Chart);
 
-			ArrayList TableResultList = m_MotionResults.Select(new Hashtable(), "");
-			m_obj = (ResultObject)TableResultList[3];
+			ArrayList trackingResults = m_MotionResults.Select(new Hashtable(), "");
+			m_obj = (ResultObject)trackingResults[3];
 		
 			base.LinkHelp("OVW/Quantify/OVW_quantify_object_velocity.html");
 
@@ -54,8 +54,8 @@ namespace Quantification.Forms
 		
 		private void UpdateChart()
 		{
-			ArrayList TableResultList = m_MotionResults.Select(new Hashtable(), "");
-			MinMaxUpdate(TableResultList);
+			ArrayList trackingResults = m_MotionResults.Select(new Hashtable(), "");
+			MinMaxUpdate(trackingResults);
 			ArrayList ResultGraphList = new ArrayList();
 			if (m_obj != null && m_obj.Object is Graph)
 			{
@@ -90,14 +90,14 @@ namespace Quantification.Forms
 				}
 			}
 			{
-				GlobalChartDimensions gDim = (GlobalChartDimensions)(m_ChartEntries.GlobalChartDimensionEntry.Get());
+				GlobalChartDimensions gDim = m_ChartEntries.GlobalChartDimensionEntry.Get();
 				bool isViewXMaxEqualToGlobXMax = gDim.ViewXMax >= gDim.GlobalXMax && gDim.ViewXMin < gDim.GlobalXMax;
 				bool isGlobalXMaxChanged = gDim.GlobalXMax != 0 && gDim.GlobalXMax < max;
 				
 				gDim.GlobalXMax = max;
 				gDim.GlobalXMin = min;
 
-				EAutoScalingType xAutoScalingType = (EAutoScalingType)m_ChartEntries.XAutoScalingTypeEntry.Get();
+				EAutoScalingType xAutoScalingType = m_ChartEntries.XAutoScalingTypeEntry.Get();
 				
 				if (xAutoScalingType == EAutoScalingType.Total)
 				{
@@ -146,8 +146,8 @@ namespace Quantification.Forms
 				{
 					m_Observer.UnRegister(m_obj.SubjectEntry);
 				}
-				ArrayList TableResultList = m_MotionResults.Select(new Hashtable(), "");
-				m_obj = (ResultObject)TableResultList[3];
+				ArrayList trackingResults = m_MotionResults.Select(new Hashtable(), "");
+				m_obj = (ResultObject)trackingResults[3];
 				if (m_obj != null)
 				{
 					m_Observer.Register(m_obj.SubjectEntry);

@@ -102,7 +102,7 @@ namespace Quantification.Forms
 
         private void UpdateDisplay()
         {
-            EQuantifyIntensityToolType l_CurrentIntensityTool = (EQuantifyIntensityToolType)QuanificationLogic.Instance.QuantifyEntries.CurrentIntensityTool.Get();
+            EQuantifyIntensityToolType l_CurrentIntensityTool = QuanificationLogic.Instance.QuantifyEntries.CurrentIntensityTool.Get();
             switch(l_CurrentIntensityTool)
             {
                 case EQuantifyIntensityToolType.LineProfile:
