@@ -132,14 +132,14 @@ namespace Quantification.Forms
         {
             if(m_ChartEntries != null)
             {
-                m_CanDoRangeMarker = (bool)m_ChartEntries.CanDoRangeMarkerEntry.Get();
-                m_bCanDoRangeSelection = (bool)m_ChartEntries.CanDoRangeSelectionEntry.Get();
-                m_bCanDoDataPicker = (bool)m_ChartEntries.CanDoDataPickerEntry.Get();
-                m_bCanDoExport = (bool)m_ChartEntries.CanDoExportEntry.Get();
-                m_bCanDoExportAllCharts = (bool)m_ChartEntries.CanDoExportAllChartsEntry.Get();
-                m_bCanDoScaling = (bool)m_ChartEntries.CanDoScalingEntry.Get();
-                m_CanDoChangeDataAppearance = (bool)m_ChartEntries.CanDoChangeDataAppearanceEntry.Get();
-                m_bCanDoNormalize = (bool)m_ChartEntries.CanDoNormalizeEntry.Get();
+                m_CanDoRangeMarker = m_ChartEntries.CanDoRangeMarkerEntry.Get();
+                m_bCanDoRangeSelection = m_ChartEntries.CanDoRangeSelectionEntry.Get();
+                m_bCanDoDataPicker = m_ChartEntries.CanDoDataPickerEntry.Get();
+                m_bCanDoExport = m_ChartEntries.CanDoExportEntry.Get();
+                m_bCanDoExportAllCharts = m_ChartEntries.CanDoExportAllChartsEntry.Get();
+                m_bCanDoScaling = m_ChartEntries.CanDoScalingEntry.Get();
+                m_CanDoChangeDataAppearance = m_ChartEntries.CanDoChangeDataAppearanceEntry.Get();
+                m_bCanDoNormalize = m_ChartEntries.CanDoNormalizeEntry.Get();
             }
         }
 
@@ -149,9 +149,9 @@ namespace Quantification.Forms
 
             if(m_ChartEntries != null)
             {
-                ArrayList aCurrSelections = (ArrayList)m_ChartEntries.ChartRangeSelection.Get();
+                ArrayList aCurrSelections = m_ChartEntries.ChartRangeSelection.Get();
                 iNrOfSelectors = aCurrSelections.Count;
-                uiMaxSelectors = (uint)m_ChartEntries.ChartMaxRangeSelections.Get();
+                uiMaxSelectors = m_ChartEntries.ChartMaxRangeSelections.Get();
             }
             return iNrOfSelectors;
         }
@@ -327,7 +327,7 @@ namespace Quantification.Forms
                 MCRangeTool.Text          = LanguageService.Instance.GetLocalizedString("ID_QuantificationChartContextMenu_MenuRangeMarker");
                 this.MenuCommands.Add(MCRangeTool);
 
-				bool bMarkerEnabled = (bool)QuantificationSubjectNode.Instance.RangeMarkerActiveState.Get();
+				bool bMarkerEnabled = QuantificationSubjectNode.Instance.RangeMarkerActiveState.Get();
                 mcRangeMarker = new MenuCommand();
                 mcRangeMarker.Text = LanguageService.Instance.GetLocalizedString("ID_QuantificationChartContextMenu_MenuDelete");
                 mcRangeMarker.Click += new System.EventHandler(mcRangeMarker_Click);
@@ -482,7 +482,7 @@ namespace Quantification.Forms
 			{
 				if (m_CanDoRangeMarker)
 				{
-                    mcRangeMarker.Enabled = (bool)QuantificationSubjectNode.Instance.RangeMarkerActiveState.Get();
+                    mcRangeMarker.Enabled = QuantificationSubjectNode.Instance.RangeMarkerActiveState.Get();
                     mcRangeMarkerZoom.Enabled = QuantificationSubjectNode.Instance.RangeMarkerActiveState.Value;
 				}
 			}

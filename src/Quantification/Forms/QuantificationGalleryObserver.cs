@@ -28,14 +28,14 @@ namespace Quantification.Forms
 
         private System.Drawing.Size m_naturalSize = System.Drawing.Size.Empty;
         private Rectangle m_imageRectangle = new Rectangle();
-        private double m_aspectRatio = 1;
+        private double m_scale = 1;
         private Size m_textSize = System.Drawing.Size.Empty;
 
         private int m_minWidth = m_margin * 2 + 20;
         private int m_minHeight = m_margin * 2 + 50;
 
         private ChartSubjectEntries m_Qentries;
-        private IQuantificationResults m_ResultsCollection = null;
+        private IQuantificationResults m_Results = null;
 
 
         public bool m_bActive = false;
@@ -48,20 +48,17 @@ namespace Quantification.Forms
 
         public QuantificationGalleryObserver(
             ChartSubjectEntries Qentries,
-            IQuantificationResults ResultsCollection)
+            IQuantificationResults Results)
         {
             {
                 // Register the Observer
                 m_Observer = SubjectManager.CreateObserver("QuantificationGalleryObserver");
                 m_Observer.UpdateEvent += new ObserverUpdateHandler(this.OnUpdateObserver);
                 m_Qentries = Qentries;
-                m_ResultsCollection = ResultsCollection;
-                object FirstResultObject = null;
-                if (ResultsCollection.GetAllResultObjects().Count > 0)
-                    FirstResultObject = ((ResultObject)ResultsCollection.GetAllResultObjects()[0]).Object;
+                m_Results = Results;
 
                 //add Entries for Subject test to the observer
-                m_GlobalChartDimensionEntry = (ITSubjectEntry<GlobalChartDimensions>)Qentries.GlobalChartDimensionEntry;
+                m_GlobalChartDimensionEntry = Qentries.GlobalChartDimensionEntry;
                 m_Observer.Register(m_GlobalChartDimensionEntry);
                 m_Observer.Register(QuanificationLogic.Instance.SourceData.ViewerInputElementID);
                 m_Observer.Register(m_Qentries.Sorting_ShowImageGallery);
@@ -94,8 +91,8 @@ namespace Quantification.Forms
             {
                 uint AxisCounter = 0;
                 IGraph Graph = null;
-                if (m_ResultsCollection.GetAllResultObjects().Count > 0)
-                        Graph = ((ResultObject)m_ResultsCollection.GetAllResultObjects()[0]).Object as IGraph;
+                if (m_Results.GetAllResultObjects().Count > 0)
+                        Graph = ((ResultObject)m_Results.GetAllResultObjects()[0]).Object as IGraph;
                 if (Graph == null)
                     return;
                 FrameFilter Frames = new FrameFilter();
@@ -109,21 +106,21 @@ namespace Quantification.Forms
                 m_DoubleBuffer.GetBufferGraphicsDevice(BackColor, DrawingSize);
 
                 ///////////////////////////////////////////////////////////
-                DMImage m_currentImage = (m_CurrentElement as DMImage);
-                if (m_currentImage == null || m_bActive == false)
+                DMImage currentImage = (m_CurrentElement as DMImage);
+                if (currentImage == null || m_bActive == false)
                     return;
                 //it's only ok if no other dims are presented e.g; a Z or XYT or XYZT image with PXPL > 0
-                if (m_currentImage.GetImageDescription().NumberOfDimensions < 2 ||
-                    m_currentImage.GetImageDescription().HasDimension(EDimIdentifier.DimensionPlane))
+                if (currentImage.GetImageDescription().NumberOfDimensions < 2 ||
+                    currentImage.GetImageDescription().HasDimension(EDimIdentifier.DimensionPlane))
                     return;
-                m_BitmapFilter.InputImage = m_currentImage;
+                m_BitmapFilter.InputImage = currentImage;
                 BitmapFilter.ParameterSet Parameters = m_BitmapFilter.Parameters;
                 Parameters.ChannelBitMask = QuanificationLogic.Instance.SourceData.ViewerActiveChannelMask.Value;
 
                 m_BitmapFilter.Parameters = Parameters;
-                m_naturalSize = m_currentImage.FrameRectangle.Size;
+                m_naturalSize = currentImage.FrameRectangle.Size;
                 //get details for main image
-                Frames.InputImage = m_currentImage;
+                Frames.InputImage = currentImage;
                 ulong FrameCount = Frames.GetFrameCount();
                 GlobalChartDimensions GlobalDimensions = m_GlobalChartDimensionEntry.Value;
                 int LastX = 0;
@@ -145,11 +142,11 @@ namespace Quantification.Forms
                         }
                         IImage frame = Frames.GetFrame(FrameCounter);
                         m_BitmapFilter.InputImage = frame;
-                        double aspectRatio = (double)m_currentImage.FrameRectangle.Height / (double)m_currentImage.FrameRectangle.Width;
+                        double aspectRatio = (double)currentImage.FrameRectangle.Height / (double)currentImage.FrameRectangle.Width;
                         m_imageRectangle.Height = DrawingHeight;
                         m_imageRectangle.Width = (int)(DrawingHeight / aspectRatio);
                         
-                        m_BitmapFilter.RenderBitmap(m_currentImage.FrameRectangle, m_DoubleBuffer.GetBufferBitmap(DrawingSize), m_imageRectangle);
+                        m_BitmapFilter.RenderBitmap(currentImage.FrameRectangle, m_DoubleBuffer.GetBufferBitmap(DrawingSize), m_imageRectangle);
                         LastX = m_imageRectangle.X + m_imageRectangle.Width;
                     }
                     AxisCounter += 1;
@@ -159,11 +156,11 @@ namespace Quantification.Forms
             {
                 uint AxisCounter = 0;
                 IGraph Graph = null;
-                if (m_ResultsCollection.GetAllResultObjects().Count > 0)
+                if (m_Results.GetAllResultObjects().Count > 0)
                 {
-                    for (int index = 0; index < m_ResultsCollection.GetAllResultObjects().Count; index++)
+                    for (int index = 0; index < m_Results.GetAllResultObjects().Count; index++)
                     {
-                        Graph = ((ResultObject)m_ResultsCollection.GetAllResultObjects()[index]).Object as IGraph;
+                        Graph = ((ResultObject)m_Results.GetAllResultObjects()[index]).Object as IGraph;
                         if (Graph != null)
                             break;
                     }
@@ -212,8 +209,8 @@ namespace Quantification.Forms
                                 AxisCounter++;
                                 continue;
                             }
-                            DMImage m_currentImage = (DMImage)DataContainerClient.Instance().GetFactory().GetElement(CurrentImageNode.ElementID);
-                            Frames.InputImage = m_currentImage;
+                            DMImage currentImage = (DMImage)DataContainerClient.Instance().GetFactory().GetElement(CurrentImageNode.ElementID);
+                            Frames.InputImage = currentImage;
                             IImage frame = Frames.GetFrame(FrameCounter);
                             m_BitmapFilter.InputImage = frame;
                             BitmapFilter.ParameterSet Parameters = m_BitmapFilter.Parameters;
@@ -278,10 +275,10 @@ namespace Quantification.Forms
                 double scaleY = (double)iAvailableHeight / (double)m_naturalSize.Height;
 
                 //fit on smaller side
-                m_aspectRatio = Math.Min(scaleX, scaleY);
+                m_scale = Math.Min(scaleX, scaleY);
                 Rectangle rect = new Rectangle(m_margin, m_margin,
-                                             (int)(m_naturalSize.Width * m_aspectRatio),
-                                              (int)(m_naturalSize.Height * m_aspectRatio));
+                                             (int)(m_naturalSize.Width * m_scale),
+                                              (int)(m_naturalSize.Height * m_scale));
                 return rect;
             }
             else
@@ -331,12 +328,11 @@ namespace Quantification.Forms
                     m_CurrentImageID = QuanificationLogic.Instance.SourceData.ViewerInputElementID;
                     if (m_CurrentElement == null)
                     {
-                        int Id = (int)m_CurrentImageID.Get();
+                        int Id = m_CurrentImageID.Get();
                         if (Id == 0)
                             return;
                         //In case of z stack the id is not included within the collection but belongs to a sub level
-                        DMObject ptrMain = DataContainerClient.Instance().GetFactory().GetElement(Id);
-                        m_CurrentElement = ptrMain;
+                        m_CurrentElement = DataContainerClient.Instance().GetFactory().GetElement(Id);
                     }
                     ForceRedraw();
                     bRedraw = true;
@@ -349,12 +345,11 @@ namespace Quantification.Forms
                 if (bShow)
                 {
                     m_CurrentImageID = QuanificationLogic.Instance.SourceData.ViewerInputElementID;
-                    int Id = (int)m_CurrentImageID.Get();
+                    int Id = m_CurrentImageID.Get();
                     if (Id == 0)
                         return;
                     //In case of z stack the id is not included within the collection but belongs to a sub level
-                    DMObject ptrMain = DataContainerClient.Instance().GetFactory().GetElement(Id);
-                    m_CurrentElement = ptrMain;
+                    m_CurrentElement = DataContainerClient.Instance().GetFactory().GetElement(Id);
                     ForceRedraw();
                     bRedraw = true;
                 }

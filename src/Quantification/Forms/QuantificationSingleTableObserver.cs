@@ -297,14 +297,14 @@ namespace Quantification.Forms
 				i++;
 			}
 			
-			int actualCX_new = ( count_RowsNew + 1 ) * GlobalCellHeight + m_HScroll.Height + 10;
-			int actualCY_new = count_ColumnsNew * GlobalCellWidth + WidthHeader_Y + 1;
+			int newHeight = ( count_RowsNew + 1 ) * GlobalCellHeight + m_HScroll.Height + 10;
+			int newWidth = count_ColumnsNew * GlobalCellWidth + WidthHeader_Y + 1;
 			
-			bool bSizeHasChanged = ( count_RowsNew != m_nLastRowCount || count_ColumnsNew != m_nLastColumnCount || actualCY_new > this.Size.Width );
+			bool bSizeHasChanged = ( count_RowsNew != m_nLastRowCount || count_ColumnsNew != m_nLastColumnCount || newWidth > this.Size.Width );
 			
 			if( bSizeHasChanged )
 			{
-				this.Size = new Size(actualCY_new, actualCX_new);
+				this.Size = new Size(newWidth, newHeight);
 			}
 			
 			m_nLastRowCount = count_RowsNew;

@@ -46,7 +46,7 @@ namespace Quantification.Forms
 
         public override ChartControl.XYZBounds GetBounds()
         {
-            ChartControl.XYZBounds GtBnds = new ChartControl.XYZBounds();
+            ChartControl.XYZBounds bounds = new ChartControl.XYZBounds();
 
             double YMin = 0;
             double XMin, XMax;
@@ -69,7 +69,6 @@ namespace Quantification.Forms
                     double WorldXRight = m_Graph.Count; // in World/unit meassure
                     uint minDiscreteValuesClusterSize = m_Graph.Count/1000; // only a starting value for the first pro-take recalculation 
 
-                    RectangleF chartara = m_TheTransform.ChartArea;
                     if (m_TheTransform.ChartArea.IsEmpty == false)
                     {
                         // PreView!
@@ -82,11 +81,11 @@ namespace Quantification.Forms
                         CalculateWorldXMinMax(tmpScaleTransform, out WorldXLeft, out WorldXRight);
                         minDiscreteValuesClusterSize = CalculateClusterSize(WorldXLeft, WorldXRight);
                     }
-                    uint[] tmp = new uint[0];
+                    uint[] pauses = new uint[0];
                     PointF[] maximumDataPoints = CommonDataStructures.GraphConvert.GetValueRange(
                         m_Graph[0].AxisIndex,
                         m_Graph[m_Graph.Count - 1].AxisIndex, true, m_Graph, (int)m_TheTransform.ChartArea.Width,
-                        minDiscreteValuesClusterSize, ref tmp);
+                        minDiscreteValuesClusterSize, ref pauses);
 
                     if (maximumDataPoints != null)
                     {
@@ -103,12 +102,12 @@ namespace Quantification.Forms
                 }
             }
 
-            GtBnds.XBounds.Min = (float)XMin;
-            GtBnds.XBounds.Max = (float)XMax;
-            GtBnds.YBounds.Min = (float)YMin * (float)m_ViewFactorY;
-            GtBnds.YBounds.Max = (float)YMax * (float)m_ViewFactorY;
+            bounds.XBounds.Min = (float)XMin;
+            bounds.XBounds.Max = (float)XMax;
+            bounds.YBounds.Min = (float)YMin * (float)m_ViewFactorY;
+            bounds.YBounds.Max = (float)YMax * (float)m_ViewFactorY;
 
-            return GtBnds;
+            return bounds;
         }
 
         public override void Draw(System.Drawing.Graphics grfx)
@@ -234,8 +233,6 @@ namespace Quantification.Forms
             try
             {
                 
-                RectangleF chartArea = m_TheTransform.ChartArea;
-                RectangleF rectChartArea = new RectangleF(chartArea.X, chartArea.Y, chartArea.Width, chartArea.Height);
                 
                 // Draw LineProfile
                 int iMaxIndex = XYData.GetLength(0);
@@ -461,8 +458,8 @@ namespace Quantification.Forms
             {
                 uint indexFirst, indexLast, StreamSizeCount;
 
-                RectangleF chartara = m_TheTransform.ChartArea;
-                if ((uint)chartara.Width > 0)
+                RectangleF chartArea = m_TheTransform.ChartArea;
+                if ((uint)chartArea.Width > 0)
                 {
                     StreamSizeCount = CommonDataStructures.GraphConvert.GetRangeBounds(minAxis, maxAxis, m_Graph, out indexFirst, out indexLast);
                     if (StreamSizeCount > m_TheTransform.ChartArea.Width)

@@ -213,10 +213,10 @@ namespace Quantification.Forms
 							foreach (Control c in m_SizeableStatisticsLayouter.Controls)
 							{
 								
-								QuantificationSingleTableObserver col = c as QuantificationSingleTableObserver;
-								if (col != null )
+								QuantificationSingleTableObserver existingTable = c as QuantificationSingleTableObserver;
+								if (existingTable != null )
 								{
-									if (this.ExtractSortKey(OuterRow.name).CompareTo(this.ExtractSortKey(col.Name)) < 0)
+									if (this.ExtractSortKey(OuterRow.name).CompareTo(this.ExtractSortKey(existingTable.Name)) < 0)
 									{
 										break; // the right position for adding is found
 									}
@@ -259,10 +259,10 @@ namespace Quantification.Forms
 					m_SizeableStatisticsLayouter.Controls.Add(AllInOneTable);
 					foreach (DictionaryEntry unnecessaryTable in OldTablesMap)
 					{
-						QuantificationSingleTableObserver  _Table = (QuantificationSingleTableObserver )unnecessaryTable.Value;
-                        _Table.SizeChanged -= new EventHandler(OnTableSizeChanged);
-                        m_SizeableStatisticsLayouter.Controls.Remove(_Table);
-						_Table.Dispose();
+						QuantificationSingleTableObserver  table = (QuantificationSingleTableObserver )unnecessaryTable.Value;
+                        table.SizeChanged -= new EventHandler(OnTableSizeChanged);
+                        m_SizeableStatisticsLayouter.Controls.Remove(table);
+						table.Dispose();
 					}
 				}
 				OldTablesMap.Clear();
@@ -338,12 +338,12 @@ namespace Quantification.Forms
 
         private void UpdateTables(bool createDisplayArea)
         {
-            ArrayList ROIList = (ArrayList)m_ROIListEntry.Get();
+            ArrayList ROIList = m_ROIListEntry.Get();
             SortTableList(ROIList);
-            ArrayList ChannelList = (ArrayList)m_ChannelListEntry.Get();
+            ArrayList ChannelList = m_ChannelListEntry.Get();
             SortTableList(ChannelList);
 
-            EQuantifyDisplaySort sort = (EQuantifyDisplaySort)m_SortEntry.Get();
+            EQuantifyDisplaySort sort = m_SortEntry.Get();
 			switch(sort)
 			{
 				case EQuantifyDisplaySort.ByChannels:
@@ -499,15 +499,15 @@ namespace Quantification.Forms
         {
             int maxHeight = 0;
             int maxWidth = 0;
-            ArrayList contToDelete = new ArrayList();
+            ArrayList tables = new ArrayList();
             foreach (Control myControl in m_SizeableStatisticsLayouter.Controls)
             {
                 if (myControl is QuantificationSingleTableObserver)
                 {
-                    contToDelete.Add(myControl);
+                    tables.Add(myControl);
                 }
             }
-            foreach (QuantificationSingleTableObserver myControl in contToDelete)
+            foreach (QuantificationSingleTableObserver myControl in tables)
             {
                 // move the controll to the right position in the scrolled window
                 myControl.Location = new Point(10, maxHeight);
@@ -516,7 +516,7 @@ namespace Quantification.Forms
                 maxWidth = Math.Max(maxWidth, myControl.Right);
             }
             // adjust the scroll range of the window
-            int numTables = contToDelete.Count;
+            int numTables = tables.Count;
             bool bSizeChanged = numTables != _NumTables || maxHeight > m_SizeableStatisticsLayouter.Height || maxWidth > m_SizeableStatisticsLayouter.Width;
             if (bSizeChanged)
             {
