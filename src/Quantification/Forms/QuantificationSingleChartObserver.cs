@@ -751,22 +751,22 @@ namespace Quantification.Forms
             double dLenView = dim.ViewXMax - dim.ViewXMin;
             if (dLenView != 0)
             {
-                PointF pointFComma = GetMouseWorldCoordinates();
+                PointF mouseWorldPos = GetMouseWorldCoordinates();
                 double factor = 1.1;
                 if (e.Delta > 0)
                 {
                     factor = 0.9;
                 }
                     
-                double diff = dLenView * factor;
-                double diff2 = pointFComma.X - dim.ViewXMin;
-                diff2 *= factor;
-                dim.ViewXMin = pointFComma.X - diff2;
+                double newViewLength = dLenView * factor;
+                double mouseOffset = mouseWorldPos.X - dim.ViewXMin;
+                mouseOffset *= factor;
+                dim.ViewXMin = mouseWorldPos.X - mouseOffset;
                 if ( dim.ViewXMin > dim.GlobalXMax )
                     dim.ViewXMin = dim.GlobalXMax;
                 if ( dim.ViewXMin < dim.GlobalXMin )
                     dim.ViewXMin = dim.GlobalXMin;
-                dim.ViewXMax = dim.ViewXMin + diff;
+                dim.ViewXMax = dim.ViewXMin + newViewLength;
                 if ( dim.ViewXMax > dim.GlobalXMax )
                     dim.ViewXMax = dim.GlobalXMax;
                 if ( dim.ViewXMax < dim.GlobalXMin )
@@ -1118,7 +1118,7 @@ namespace Quantification.Forms
                         Color markColor = GetColorAndNameForEvent(aEvent, out colorToolTip);
                         if (aEvent.RelativeTime != accPos)
                         {
-                            EventMarker anObj = new EventMarker((double) aEvent.RelativeTime, colorToolTip + ": " + aEvent.Name, markColor, FontChartValuesText);
+                            EventMarker anObj = new EventMarker(aEvent.RelativeTime, colorToolTip + ": " + aEvent.Name, markColor, FontChartValuesText);
                             m_Chart.AddObject(anObj);
                             m_ExistingEvents.Add(anObj);
                             accPos = aEvent.RelativeTime;
@@ -1127,7 +1127,7 @@ namespace Quantification.Forms
                         {
                             if (info.RelativeTime != accPos)
                             {
-                                EventMarker anObj = new EventMarker((double) info.RelativeTime, colorToolTip + ": " + aEvent.Name, markColor, FontChartValuesText);
+                                EventMarker anObj = new EventMarker(info.RelativeTime, colorToolTip + ": " + aEvent.Name, markColor, FontChartValuesText);
                                 m_Chart.AddObject(anObj);
                                 m_ExistingEvents.Add(anObj);
                                 accPos = aEvent.RelativeTime;
@@ -1340,8 +1340,8 @@ namespace Quantification.Forms
             }
 
             // get optimal scaling values only when switched to auto-scaling, or anew data loaded
-            bool bLastScaling = m_Chart.HasAutoScaleProperties();
-            if ( bResetMinMax || m_LastAutoScale != bLastScaling || m_NewAutoValsSet == false )
+            bool bAutoScale = m_Chart.HasAutoScaleProperties();
+            if ( bResetMinMax || m_LastAutoScale != bAutoScale || m_NewAutoValsSet == false )
             {
                 m_NewAutoValsSet = m_Chart.GetAutoScaleParameters(
                     ref m_AutoXMin, ref m_AutoXMax, ref m_AutoYMin, ref m_AutoYMax, ref m_AutoZMin, ref m_AutoZMax);
@@ -1351,7 +1351,7 @@ namespace Quantification.Forms
 			{
 		        m_Chart.UpdateAutoScaleMinMaxParameters(ref m_AutoXMin, ref m_AutoXMax,ref m_AutoYMin, ref m_AutoYMax, ref m_AutoZMin, ref m_AutoZMax);
 			}
-			m_LastAutoScale = bLastScaling;
+			m_LastAutoScale = bAutoScale;
         }
 
         /// <summary>Determines a color for the plot line. Default colors are used,<para>
@@ -1472,14 +1472,14 @@ namespace Quantification.Forms
 
             if ( this.m_Observer.HasEntryChanged(m_CommonRangeData) )
             {
-                TwoValues tmpValues = (TwoValues)m_CommonRangeData.Get();
-                this.PositionRangeControl(new PointF( (float)tmpValues.val1, 0), new PointF((float)tmpValues.val2, 0));
+                TwoValues rangeValues = (TwoValues)m_CommonRangeData.Get();
+                this.PositionRangeControl(new PointF( (float)rangeValues.val1, 0), new PointF((float)rangeValues.val2, 0));
 				dirty = true;
             }
 
             if ( this.m_Observer.HasEntryChanged(this.m_RangeSelectionEntry) )
             {
-                ArrayList tmpValues = (ArrayList)m_RangeSelectionEntry.Get();
+                ArrayList rangeSelections = (ArrayList)m_RangeSelectionEntry.Get();
                 if ( this.m_bManagedByContainer == false ) 
                 {
                     // within WPF we only fill the selections list to draw 
@@ -1487,16 +1487,16 @@ namespace Quantification.Forms
                     // (removing, add, drawing line only ) myst be evaluated here.
                     List<double> rt1 = new List<double>();
                     List<double> rt2 = new List<double>();
-					for (int i=0; i<tmpValues.Count; i++)
+					for (int i=0; i<rangeSelections.Count; i++)
 					{
-						TwoValues theValues = (TwoValues) tmpValues[i];
+						TwoValues theValues = (TwoValues) rangeSelections[i];
 						rt1.Add(theValues.val1);
 						rt2.Add(theValues.val2);
 					}
 					this.PositionRangeSelections(rt1, rt2);
                 }
                 m_ListSelections.Clear();
-                m_ListSelections = (ArrayList)tmpValues;
+                m_ListSelections = rangeSelections;
                 this.TriggerRepaint();
             }
             if (dirty)
@@ -1648,39 +1648,39 @@ namespace Quantification.Forms
                         m_YRight /= base.YAxisMax;
                     }
 
-                    string strX1 = "-";
-                    string strX2 = "-";
-                    string strX1X2 = "-";
+                    string strY1 = "-";
+                    string strY2 = "-";
+                    string strDY = "-";
                     LMSQuantity lmsquant = new LMSQuantity();
                     lmsquant.BaseUnit = firstPrimaryGraph.Unit;
                     lmsquant.UseImperialUnits = lmsquant.GetUseImperial(_SystemOfUnits.Reference);
                     if (!bLeftTooSmallForGraph)
                     {
                         lmsquant.Value = m_YLeft / m_dNorm;
-                        strX1 = lmsquant.ToString();
+                        strY1 = lmsquant.ToString();
                     }
                     if (!bRightTooSmallForGraph)
                     {
                         lmsquant.Value = m_YRight / m_dNorm;
-                        strX2 = lmsquant.ToString();
+                        strY2 = lmsquant.ToString();
                     }
                     if (!bLeftTooSmallForGraph && !bRightTooSmallForGraph)
                     {
                         lmsquant.Value = Math.Abs((m_YLeft / m_dNorm) - (m_YRight / m_dNorm));
-                       strX1X2 = lmsquant.ToString();
+                       strDY = lmsquant.ToString();
                     } 
                     
-                    this.m_strYLeft  = "y1 = " + strX1;
-                    this.m_strYRight = "y2 = " + strX2;
-                    this.m_strDY = "dy = " + strX1X2;
+                    this.m_strYLeft  = "y1 = " + strY1;
+                    this.m_strYRight = "y2 = " + strY2;
+                    this.m_strDY = "dy = " + strDY;
                     int axisIndexExponent = GetNiceXAxisExponent(globalxDims, lmsquant);
                     this.XDescriptionText = String.Format("y1 = f(x1={0}) = {1}    y2 = f(x2={2}) = {3}    dx = {4}  dy = {5}",
                         Math.Round(m_XLeft / Math.Pow(10, axisIndexExponent), nDecimals),
-                        strX1, 
+                        strY1, 
                         Math.Round(m_XRight / Math.Pow(10, axisIndexExponent), nDecimals),
-                        strX2,
+                        strY2,
                         Math.Round(Math.Abs(m_XLeft-m_XRight) / Math.Pow(10, axisIndexExponent), nDecimals),
-                        strX1X2);
+                        strDY);
                 }
                 else if ((nonFittedGraphList.Count > 1) && (isActive != false))
                 {
@@ -1709,7 +1709,7 @@ namespace Quantification.Forms
             int exponent = 0;
             if (!LMSUnits.UnitForbidsPotentials(chartDims.XUnit))
             {
-                exponent = (int)quantity.GetNiceExponent(chartDims.GlobalXMax - chartDims.GlobalXMin);
+                exponent = quantity.GetNiceExponent(chartDims.GlobalXMax - chartDims.GlobalXMin);
             }
             return exponent;
         }
@@ -1723,17 +1723,17 @@ namespace Quantification.Forms
             bool bResult = false; 
             if ( !this.ChartDisplay.IsContained(m_RangeControl) )    // if the range control is not shown
             {
-                Point MouseScreenPoint = GetSaveMouseCoordinates();
+                Point MouseScreenPoint = GetSafeMouseCoordinates();
                 PointF MouseWorldPoint = m_Chart.TheTransform.TransScreenToWorld(MouseScreenPoint);
                 m_CurrX = MouseWorldPoint.X;
 
-                ArrayList nfited = ExtractNonFittedGraphs();
+                ArrayList nonFittedGraphList = ExtractNonFittedGraphs();
                 CommonDataStructures.IGraph nearestGraph = null;
                 // find the graph nearest to MouseScreenPoint
                 double minDelta = Double.MaxValue;
-                for (int i = 0; i < nfited.Count; i++)
+                for (int i = 0; i < nonFittedGraphList.Count; i++)
                 {
-                    ResultObject resultObj = (ResultObject)nfited[i];
+                    ResultObject resultObj = (ResultObject)nonFittedGraphList[i];
                     CommonDataStructures.IGraph graph = resultObj.Object as CommonDataStructures.IGraph;
                     if (graph != null)
                     {
@@ -1755,17 +1755,17 @@ namespace Quantification.Forms
                     }
                 }
 
-                if (nearestGraph != null && nfited.Count == 1 && m_NormalizeEntry.Value )
+                if (nearestGraph != null && nonFittedGraphList.Count == 1 && m_NormalizeEntry.Value )
                 {
                     m_YLeft /= base.YAxisMax;
                 }
                 // find event marker
-                double fMarkerCatchDelta = Math.Abs(this.m_Chart.TheTransform.TransScreenToWorld_X(MouseScreenPoint.X - 1));
-                double fMarkerCatchDeltaPos = Math.Abs(this.m_Chart.TheTransform.TransScreenToWorld_X(MouseScreenPoint.X + 1));
+                double fMarkerCatchXMin = Math.Abs(this.m_Chart.TheTransform.TransScreenToWorld_X(MouseScreenPoint.X - 1));
+                double fMarkerCatchXMax = Math.Abs(this.m_Chart.TheTransform.TransScreenToWorld_X(MouseScreenPoint.X + 1));
                 m_CurrEventMarkerTxt = "";
                 foreach(EventMarker aEvent in this.m_ExistingEvents)
                 {
-                    if (aEvent.XPos >= fMarkerCatchDelta && aEvent.XPos <= fMarkerCatchDeltaPos)
+                    if (aEvent.XPos >= fMarkerCatchXMin && aEvent.XPos <= fMarkerCatchXMax)
                     {
                         m_CurrEventMarkerTxt = aEvent.Text;
                         break;
@@ -1963,7 +1963,7 @@ namespace Quantification.Forms
             return listResult;
         }
 
-        private Point GetSaveMouseCoordinates()
+        private Point GetSafeMouseCoordinates()
         {
             Point mousePos = new Point(Math.Max(m_ChartArea.Left, Math.Min(m_ChartArea.Right, m_CurrMousePos.X)),
                                        Math.Max(m_ChartArea.Top, Math.Min(m_ChartArea.Bottom, m_CurrMousePos.Y)));
@@ -1976,7 +1976,7 @@ namespace Quantification.Forms
         /// <returns>a world coordinate point</returns>
         private PointF GetMouseWorldCoordinates()
         {	
-            Point mousePos = GetSaveMouseCoordinates();
+            Point mousePos = GetSafeMouseCoordinates();
 
             PointF loc = m_Chart.TheTransform.TransScreenToWorld(mousePos);
             return loc;
@@ -2036,7 +2036,7 @@ namespace Quantification.Forms
         /// <param name="e">EventArgs</param>
         private void QuantificationSingleChartObserver_EventBarGraphSelect(object sender, EventArgs e)
         {
-            VelmeTro.SubControls.MenuCommand fontButton = (VelmeTro.SubControls.MenuCommand)sender;
+            VelmeTro.SubControls.MenuCommand menuCommand = (VelmeTro.SubControls.MenuCommand)sender;
             this.RebuildGraphs(m_DataGraphs, true);
             this.TriggerRepaint();
         }
@@ -2085,10 +2085,10 @@ namespace Quantification.Forms
 		private void QuantificationSingleChartObserver_EventCopyClipboardCommand(object sender, EventArgs e)
 		{
             QuantificationCommandExportExcelToClipboard aCommand = new QuantificationCommandExportExcelToClipboard();
-            ((QuantificationCommandExportExcel)aCommand).Graphs = this.m_DataGraphs;
-            ((QuantificationCommandExportExcel)aCommand).Name = this.ChartName;
-            ((QuantificationCommandExportExcel)aCommand).DoNotShowSelector = this.DoNotShowSelectorName;
-            ((QuantificationCommandExportExcel)aCommand).NormalizeData = m_NormalizeEntry.Value;
+            aCommand.Graphs = this.m_DataGraphs;
+            aCommand.Name = this.ChartName;
+            aCommand.DoNotShowSelector = this.DoNotShowSelectorName;
+            aCommand.NormalizeData = m_NormalizeEntry.Value;
             ExportToImage(aCommand, new Size(0, 0));
 		}
 
@@ -2244,7 +2244,7 @@ namespace Quantification.Forms
             if (m_RangeSelectionBar != null)
             {
                 int numSelections = m_RangeSelectionBar.NumberOfRangeMarkers;
-                uint maxSelections = (uint)(m_RangeMaxSelectionsEntry != null ? (uint)m_RangeMaxSelectionsEntry.Get() : 0);
+                uint maxSelections = m_RangeMaxSelectionsEntry != null ? (uint)m_RangeMaxSelectionsEntry.Get() : 0;
                 if (numSelections >= maxSelections)
                 {
                     bAdd = false;
@@ -2332,10 +2332,10 @@ namespace Quantification.Forms
 
         private void QuantificationSingleChartObserver_EventCrossMarkerSelect(object sender, EventArgs e)
         {
-            VelmeTro.SubControls.MenuCommand fontButton = (VelmeTro.SubControls.MenuCommand)sender;
+            VelmeTro.SubControls.MenuCommand menuCommand = (VelmeTro.SubControls.MenuCommand)sender;
             
             // maybe handled by observer, but observer does not get the shown state
-            if ( fontButton.Checked )
+            if ( menuCommand.Checked )
                 this.SetTool(ChartControl.EChartTools.CrossMarker);
             else 
                 this.RemoveTool(ChartControl.EChartTools.CrossMarker);
@@ -2348,8 +2348,8 @@ namespace Quantification.Forms
         /// </summary>
         private void QuantificationSingleChartObserver_EventShowDataPointsCommand(object sender, EventArgs e)
         {
-            VelmeTro.SubControls.MenuCommand fontButton = (VelmeTro.SubControls.MenuCommand)sender;
-            this.ShowLineGraphPoints = fontButton.Checked;
+            VelmeTro.SubControls.MenuCommand menuCommand = (VelmeTro.SubControls.MenuCommand)sender;
+            this.ShowLineGraphPoints = menuCommand.Checked;
             this.TriggerRepaint();
         }
 
@@ -2535,8 +2535,8 @@ namespace Quantification.Forms
         /// <param name="e">EventArgs</param>
         private void QuantificationSingleChartObserver_EventNormalizeCommand(object sender, EventArgs e)
         {
-            VelmeTro.SubControls.MenuCommand fontButton = (VelmeTro.SubControls.MenuCommand)sender;
-            m_NormalizeEntry.Set(fontButton.Checked);
+            VelmeTro.SubControls.MenuCommand menuCommand = (VelmeTro.SubControls.MenuCommand)sender;
+            m_NormalizeEntry.Set(menuCommand.Checked);
             SubjectManager.Update();
         }
         #endregion
