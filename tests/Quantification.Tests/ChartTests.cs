@@ -142,7 +142,7 @@ namespace Quantification.Tests
 		}
 		#endregion
 
-		#region Jobs
+		#region Charts and their menus
 		[Fact]
 		public void MotionChart_ShowsTheFirstGraph_AndItsXRangeFollowsTheData()
 		{
