@@ -214,6 +214,8 @@ namespace Quantification
 				m_Observer.Dispose();
 				m_Observer = null;
 			}
+			if (m_HScroll != null)
+				m_HScroll.Scroll -= new ScrollEventHandler(this.OnHScroll);
 		}
 	}
 }

@@ -52,7 +52,7 @@ namespace Quantification
 		/// <summary>The curve colour under a selector, or <see cref="QuantificationColor.Default"/>.</summary>
 		public Color GetSelectorColor(string selector)
 		{
-			return SelectorColors.ContainsKey(selector ?? "") ? (Color)SelectorColors[selector] : QuantificationColor.Default;
+			return SelectorColors.ContainsKey(selector ?? "") ? (Color)SelectorColors[selector ?? ""] : QuantificationColor.Default;
 		}
 
 		/// <summary>The smallest value of the result's graph (0 for other results).</summary>

@@ -220,6 +220,11 @@ namespace Quantification.Tests
 
 			Assert.Equal(new Size(600, 400), picture.Size);
 			Assert.True(DarkPixels(picture) > axesOnly + 1000);
+
+			// Without a colour selector, the curve takes the colour filed under the empty name.
+			((ResultObject)results.GetAllResultObjects()[0]).SelectorColors[""] = Color.Navy;
+			creator.Initialize(results.Select(new Hashtable(), ""), null);
+			Assert.True(DarkPixels(creator.CreateChartBitmap()) > axesOnly + 1000);
 		}
 
 		[Fact]
@@ -370,6 +375,9 @@ namespace Quantification.Tests
 				Assert.Equal(EAutoScalingType.FixedToDefault, entries.XAutoScalingTypeEntry.Value);
 				Assert.False(chart.HScroll.Visible);
 			}
+			typeof(ScrollBar).GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance)
+				.Invoke(chart.HScroll, new object[] { new ScrollEventArgs(ScrollEventType.ThumbPosition, 5000) });
+			Assert.Equal(0, entries.GlobalChartDimensionEntry.Value.ViewXMin);
 		}
 
 		[Fact]
@@ -387,9 +395,10 @@ namespace Quantification.Tests
 				Assert.Equal(new[] { 4.0, 7 }, shown.Select(m => m.XPos));
 				Assert.Equal(new[] { "Comment: drug added", "Viewer position 1" }, shown.Select(m => m.Text));
 
-				markers.Add(new AcquisitionEvent { Name = "later", RelativeTime = 8 });
+				var again = new AcquisitionEvent.TimeInfo { RelativeTime = 9 };
+				markers.Add(new AcquisitionEvent { Name = "later", RelativeTime = 8, ExtraTimeStamps = { again, again } });
 				Pump();
-				Assert.Equal(3, chart.ChartDisplay.Objects.OfType<EventMarker>().Count());
+				Assert.Equal(new[] { 4.0, 8, 9, 7 }, chart.ChartDisplay.Objects.OfType<EventMarker>().Select(m => m.XPos));
 			}
 		}
 
@@ -520,6 +529,12 @@ namespace Quantification.Tests
 				Assert.Empty(chart.ChartDisplay.Objects.OfType<BarGraph>());
 				Assert.Equal(0, chart.ChartDisplay.TheTransform.m_xmin);
 				Assert.Equal(1, chart.YAxisMin);
+
+				// Discrete values: the curve without a colour of its own in the half transparent contrast colour.
+				chart.ChartBackColor = Color.Navy;
+				entries.DiscreteValues.Set(true);
+				Pump();
+				Assert.Equal(Color.FromArgb(127, 255, 255, 127), chart.ChartDisplay.Objects.OfType<LineGraph>().Single().LineColor);
 			}
 		}
 		#endregion

@@ -64,29 +64,12 @@ namespace Quantification.Tests
 			return chart.ChartDisplay.Objects.OfType<LineGraph>().Count();
 		}
 
-		/// <summary>
-		/// Runs a test on the intensity charts shown in a form, then disposes all four tool
-		/// containers: the display disposes only the one it shows, and a container left over
-		/// would answer the next test's changes of the same tool's entries.
-		/// </summary>
+		/// <summary>Runs a test on the intensity charts shown in a form.</summary>
 		private static void WithIntensityCharts(Action<ModuleQuantifyIntensityChartDisplay> test)
 		{
 			ModuleQuantifyIntensityChartDisplay display = new ModuleQuantifyIntensityChartDisplay();
-			try
-			{
-				using (Show(display))
-					test(display);
-			}
-			finally
-			{
-				DisposeContainers(display);
-			}
-		}
-
-		internal static void DisposeContainers(ModuleQuantifyIntensityChartDisplay display)
-		{
-			foreach (string name in new[] { "m_LineProfileCharts", "m_StackProfileCharts", "m_HistogramCharts", "m_PSFCharts" })
-				Field<Control>(display, name).Dispose();
+			using (Show(display))
+				test(display);
 		}
 
 		/// <summary>A mouse event at a pixel of a control.</summary>
@@ -101,8 +84,10 @@ namespace Quantification.Tests
 		public void IntensityCharts_ShowAChartPerChannel_OverACommonXAxis_AndFollowTheTool()
 		{
 			LoadLineProfile();
+			ModuleQuantifyIntensityChartDisplay shown = null;
 			WithIntensityCharts(display =>
 			{
+				shown = display;
 				var charts = Charts(display);
 				Assert.Equal(new[] { "Ch 1", "Ch 2" }, charts.Select(c => c.ChartName));
 				Assert.All(charts, c => Assert.Equal(2, Curves(c)));
@@ -120,6 +105,9 @@ namespace Quantification.Tests
 				display.OnHelpIconClicked();
 				Assert.Equal("HistogramCharts", GUISubjectNode.Instance.HelpID.Value);
 			});
+			// Closing the display disposes the containers of all four tools, shown or not.
+			foreach (string name in new[] { "m_LineProfileCharts", "m_StackProfileCharts", "m_HistogramCharts", "m_PSFCharts" })
+				Assert.True(Field<Control>(shown, name).IsDisposed);
 		}
 
 		[Fact]
@@ -345,6 +333,14 @@ namespace Quantification.Tests
 				MouseAt(layouter, "OnMouseDoubleClick", MouseButtons.Left, x, charts[0].Bottom + 1, 2);
 				Assert.Equal(height, charts[0].Height);
 				Assert.Equal(Cursors.Default, layouter.Cursor);
+
+				// The chart below takes the freed space, and no more than is shown.
+				MouseAt(layouter, "OnMouseMove", MouseButtons.None, x, gap);
+				MouseAt(layouter, "OnMouseMove", MouseButtons.Left, x, gap - 40);
+				MouseAt(layouter, "OnMouseUp", MouseButtons.Left, x, gap - 40);
+				Assert.Equal(height - 39, charts[0].Height);
+				Assert.True(charts[1].Height > height);
+				Assert.True(charts[1].Bottom <= layouter.Parent.ClientSize.Height);
 			});
 		}
 

@@ -19,7 +19,7 @@ namespace Quantification.Tests
 		#region Helpers
 		/// <summary>
 		/// Starts the example host on a new data folder that <paramref name="fill"/> writes, runs a
-		/// test on it, then closes it and disposes the intensity charts' tool containers.
+		/// test on it, then closes it.
 		/// </summary>
 		private static void WithHost(Action<string> fill, Action<HostForm, string> test)
 		{
@@ -35,9 +35,7 @@ namespace Quantification.Tests
 				}
 				finally
 				{
-					ModuleQuantifyIntensityChartDisplay charts = Find<ModuleQuantifyIntensityChartDisplay>(host).Single();
 					host.Dispose();
-					DisposeContainers(charts);
 				}
 			});
 		}

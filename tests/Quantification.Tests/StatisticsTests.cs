@@ -49,6 +49,9 @@ namespace Quantification.Tests
 				Assert.Equal(new[] { "Mean [pixels]", "Maximum [pixels]" }, Rows(tables[0]));
 				Assert.Equal("9", tables[0].GetItemText(1, 0));
 			}
+			// Closing the display disposes the containers of all four tools, shown or not.
+			foreach (string name in new[] { "m_LineProfileStatistics", "m_StackProfileStatistics", "m_HistogramStatistics", "m_PSFStatistics" })
+				Assert.True(ChartTests.Field<Control>(display, name).IsDisposed);
 		}
 
 		[Fact]

@@ -47,6 +47,13 @@ namespace Quantification.Forms
                 m_Observer.UpdateEvent -= new ObserverUpdateHandler(this.OnUpdateObserver);
                 m_Observer.Dispose();
             }
+            if (disposing)
+            {
+                m_LineProfileCharts.Dispose();
+                m_StackProfileCharts.Dispose();
+                m_HistogramCharts.Dispose();
+                m_PSFCharts.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -55,6 +55,13 @@ namespace Quantification.Forms
                 m_Observer.UpdateEvent -= OnUpdateObserver;
                 m_Observer.Dispose();
             }
+            if (disposing)
+            {
+                m_LineProfileStatistics.Dispose();
+                m_StackProfileStatistics.Dispose();
+                m_HistogramStatistics.Dispose();
+                m_PSFStatistics.Dispose();
+            }
             base.Dispose(disposing);
         }
 

@@ -271,6 +271,8 @@ namespace Quantification.Forms
             if (m_Subject != null)
                 m_Subject.Dispose();
             base.Dispose(disposing);   // Zerstörung der Basisklasse auslösen!
+            m_CreateDisplayAreaTimer.Dispose();
+            m_ToolTip.Dispose();
 
             if (m_CommonScrollManager != null)
             {
@@ -405,10 +407,12 @@ namespace Quantification.Forms
                                 bmpChart = new Bitmap(nMaximalX, nSizeHeight);
                                 Graphics gfxGalleryExport = Graphics.FromImage(bmpChart);
                                 GalleryChart.DrawGallery(ref gfxGalleryExport, nWidthYAxis, 0);
+                                gfxGalleryExport.Dispose();
                             }
                             if (bmpChart != null)
                             {
                                 grfxTemp.DrawImageUnscaled(bmpChart, new Point(0, nCurrentY));
+                                bmpChart.Dispose();
                             }
                             nCurrentY += nSizeHeight;
                             nCurrentY += nSizeHeight > 0 ? m_nChartYDist : 0;
@@ -417,6 +421,8 @@ namespace Quantification.Forms
                     if (i == 0)
                     {
                         //Create Bitmap of right size and create Graphics for this bitmap
+                        grfxTemp.Dispose();
+                        bmpTemp.Dispose();
                         bmpTemp = new Bitmap(nMaximalX, nMaximalY);
                         grfxTemp = Graphics.FromImage(bmpTemp);
 
@@ -438,6 +444,7 @@ namespace Quantification.Forms
                         }
                     }
                 }
+                grfxTemp.Dispose();
                 SetDisplayColors();
 
                 if (bmpTemp != null)
@@ -1661,9 +1668,9 @@ namespace Quantification.Forms
                 }
 
                 
+                int cAfterControls = 0;
                 if (maxRes > 0)
                 {
-                    int cAfterControls = 0;
                     foreach( Control ctrl in m_SizeableChartsLayouter.Controls )
                     {
                         cAfterControls += ctrl.Top > m_ChartResize.Bottom ? 1 : 0;
@@ -1685,10 +1692,10 @@ namespace Quantification.Forms
                     CurrControl.Top = newStartY;
                     if (maxRes > 0 && CurrControl.Top > m_ChartResize.Bottom)
                     {
-                        int nStretch = maxRes;
+                        int nStretch = maxRes / cAfterControls;
                         if ( cCtrlNum == m_SizeableChartsLayouter.Controls.Count )
                         {
-                            nStretch += maxRes - nStretched;
+                            nStretch = maxRes - nStretched;
                         }
 
                         if ( nStretch > 0 )
@@ -1959,7 +1966,10 @@ namespace Quantification.Forms
                 //delete the unused sliders
                 for(int j = m_CommonRangeSelectionBar.NumberOfRangeMarkers; j > i; j-- )
                 {
-                    RemoveRangeSelection(false);
+                    if (i > 0)
+                        m_CommonRangeSelectionBar.RemoveControl(j - 1);
+                    else
+                        RemoveRangeSelection(false);
                 }
             }
         }

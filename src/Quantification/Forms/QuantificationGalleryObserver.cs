@@ -355,8 +355,8 @@ namespace Quantification.Forms
                 }
             }
 
-            if (m_Observer.HasEntryChanged(m_Qentries.Sorting_ShowImageGallery) ||
-                m_Observer.HasEntryChanged(m_Qentries.Show_ShowImageGallery) && !bRedraw)
+            if ((m_Observer.HasEntryChanged(m_Qentries.Sorting_ShowImageGallery) ||
+                m_Observer.HasEntryChanged(m_Qentries.Show_ShowImageGallery)) && !bRedraw)
             {
                 ForceRedraw();
                 bRedraw = true;

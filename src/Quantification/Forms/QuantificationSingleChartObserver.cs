@@ -1130,7 +1130,7 @@ namespace Quantification.Forms
                                 EventMarker anObj = new EventMarker(info.RelativeTime, colorToolTip + ": " + aEvent.Name, markColor, FontChartValuesText);
                                 m_Chart.AddObject(anObj);
                                 m_ExistingEvents.Add(anObj);
-                                accPos = aEvent.RelativeTime;
+                                accPos = info.RelativeTime;
                             }
                         }
                     }
@@ -1361,13 +1361,13 @@ namespace Quantification.Forms
         private Color GetLineColor(ResultObject obj)
         {
             Color lineColor = obj.GetSelectorColor(m_SelectorName);
-            if (this.m_DiscreteValuesEntry.Value)
-            {
-                lineColor = Color.FromArgb(lineColor.A / 2, lineColor);
-            }
             if (lineColor == QuantificationColor.Default)
             {
                 lineColor = Color.FromArgb((int)lineColor.A, (255 - this.ChartBackColor.R), (255 - this.ChartBackColor.G), (255 - this.ChartBackColor.B));
+            }
+            if (this.m_DiscreteValuesEntry.Value)
+            {
+                lineColor = Color.FromArgb(lineColor.A / 2, lineColor);
             }
             return lineColor;
         }
@@ -1460,8 +1460,8 @@ namespace Quantification.Forms
                     this.m_Observer.Update();
                 }
                 this.UpdateChartViewDimensions();
-                this.CreateGraphics();
-                m_ChartArea = CalculateOptimalChartArea(this.CreateGraphics(), this.ClientRectangle);
+                using (Graphics g = this.CreateGraphics())
+                    m_ChartArea = CalculateOptimalChartArea(g, this.ClientRectangle);
                 this.TriggerRepaint();
             }
 
@@ -2111,11 +2111,12 @@ namespace Quantification.Forms
 	        if (ImageSize.Equals(new Size(0,0)))
 	        {
 				ImageSize = this.ClientSize;
-                Graphics g = this.CreateGraphics();
-                ImageSize.Height += (int) this.XAxisCtrl.CalculateXAxisDrawRectHeight(g);
+                using (Graphics g = this.CreateGraphics())
+                    ImageSize.Height += (int) this.XAxisCtrl.CalculateXAxisDrawRectHeight(g);
 			}
 			// Resize
-            m_ChartArea = CalculateOptimalChartArea(this.CreateGraphics(), new Rectangle(new Point(0,0), ImageSize));
+            using (Graphics g = this.CreateGraphics())
+                m_ChartArea = CalculateOptimalChartArea(g, new Rectangle(new Point(0,0), ImageSize));
     		UpdateChartViewDimensions();
 			
 			// PNG Colors in charts ...
@@ -2436,6 +2437,10 @@ namespace Quantification.Forms
                     _LazyLiveCalculationEntry.Value = false;
                     theDialog.Dispose();
                     this.TriggerRepaint();
+                }
+                else
+                {
+                    theDialog.Dispose();
                 }
             }
             catch (System.Exception ex)

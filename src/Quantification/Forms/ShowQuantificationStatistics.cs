@@ -95,6 +95,7 @@ namespace Quantification.Forms
 				m_Observer.Dispose();
 			}
 			base.Dispose( disposing );
+			m_CreateDisplayAreaTimer.Dispose();
 		}
 
 		private void UpdateResultsMap()
