@@ -275,6 +275,7 @@ namespace Quantification.Tests
 			{
 				var charts = Charts(display);
 				QuantificationChartContainer container = Find<QuantificationChartContainer>(display).Single();
+				Mouse(charts[0], "OnMouseMove", MouseButtons.None, 2, MiddleY(charts[0]));
 				Mouse(charts[0], "OnMouseWheel", MouseButtons.None, 2, MiddleY(charts[0]), 120);
 				Pump();
 				GlobalChartDimensions dim = Logic.QuantifyEntries.LineProfileEntries.GlobalChartDimensionEntry.Value;
