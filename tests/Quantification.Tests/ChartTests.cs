@@ -341,6 +341,7 @@ namespace Quantification.Tests
 		{
 			ChartSubjectEntries entries = new ChartSubjectEntries("MouseTest");
 			var chart = Chart(entries, Results(Line(0, 10, 20, 30, 40, 50, 60, 70, 80, 90)));
+			MethodInfo onScroll = typeof(ScrollBar).GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance);
 			using (Show(chart))
 			{
 				float y = MiddleY(chart);
@@ -359,8 +360,7 @@ namespace Quantification.Tests
 				Assert.True(chart.HScroll.Visible);
 
 				HScrollBar bar = chart.HScroll;
-				typeof(ScrollBar).GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance)
-					.Invoke(bar, new object[] { new ScrollEventArgs(ScrollEventType.ThumbPosition, bar.Maximum - bar.LargeChange + 1) });
+				onScroll.Invoke(bar, new object[] { new ScrollEventArgs(ScrollEventType.ThumbPosition, bar.Maximum - bar.LargeChange + 1) });
 				Pump();
 				view = entries.GlobalChartDimensionEntry.Value;
 				Assert.Equal(9, view.ViewXMax, 1);
@@ -375,8 +375,7 @@ namespace Quantification.Tests
 				Assert.Equal(EAutoScalingType.FixedToDefault, entries.XAutoScalingTypeEntry.Value);
 				Assert.False(chart.HScroll.Visible);
 			}
-			typeof(ScrollBar).GetMethod("OnScroll", BindingFlags.NonPublic | BindingFlags.Instance)
-				.Invoke(chart.HScroll, new object[] { new ScrollEventArgs(ScrollEventType.ThumbPosition, 5000) });
+			onScroll.Invoke(chart.HScroll, new object[] { new ScrollEventArgs(ScrollEventType.ThumbPosition, 5000) });
 			Assert.Equal(0, entries.GlobalChartDimensionEntry.Value.ViewXMin);
 		}
 

@@ -2435,13 +2435,9 @@ namespace Quantification.Forms
                     theDialog.EventAutoScalingState -= new EventHandler(this.OnScalingDialog_AutoScalingChanged);
                     theDialog.EventMinMaxSettingsChanged -= new EventHandler(this.OnScalingDialog_MinMaxChanged);
                     _LazyLiveCalculationEntry.Value = false;
-                    theDialog.Dispose();
                     this.TriggerRepaint();
                 }
-                else
-                {
-                    theDialog.Dispose();
-                }
+                theDialog.Dispose();
             }
             catch (System.Exception ex)
             {
